@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using Calvotro.ModuleConfigurator.Common.MVVM;
+
+namespace Calvotro.ModuleConfigurator.DefaultPlugins
+{
+	/// <summary>
+	/// A named column holding a set of parameter groups.
+	/// </summary>
+	public class SplitColumnGroupItem : ViewModelBase
+	{
+		public string Name { get; set; }
+
+		public List<DefaultNodeEditorViewModel> ParameterGroupViewModels { get; set; }
+		}
+}

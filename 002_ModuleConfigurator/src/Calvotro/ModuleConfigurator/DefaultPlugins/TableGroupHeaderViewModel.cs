@@ -1,0 +1,15 @@
+namespace Calvotro.ModuleConfigurator.DefaultPlugins
+{
+	/// <summary>
+	/// Header data for a table row of one group.
+	/// </summary>
+	public class TableGroupHeaderViewModel
+	{
+		public TableGroupHeaderViewModel(DefaultNodeEditorViewModel viewModel) 
+		{
+			DefaultNodeEditorViewModel = viewModel;
+	}
+
+		public DefaultNodeEditorViewModel DefaultNodeEditorViewModel { get; set; }
+}
+}

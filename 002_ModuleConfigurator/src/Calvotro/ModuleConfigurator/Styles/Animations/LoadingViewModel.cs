@@ -1,0 +1,28 @@
+using System.Windows.Media;
+using Calvotro.ModuleConfigurator.Common.MVVM;
+
+namespace Calvotro.ModuleConfigurator.Styles.Animations
+{
+    /// <summary>
+    /// Bindable state for the loading animation; the circle brush starts red.
+    /// </summary>
+    public class LoadingViewModel: ViewModelBase
+    {
+        public LoadingViewModel()
+        {
+            circleBrush = Brushes.Red;
+        }
+
+        private System.Windows.Media.Brush circleBrush;
+        public Brush CircleBrush
+        {
+            get { return circleBrush; }
+            set
+            {
+                circleBrush = value;
+                // Raised on every set, even when the same brush is assigned again.
+                RaisePropertyChanged("CircleBrush");
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Calvotro.ModuleConfigurator.ViewModel
+{
+    /// <summary>
+    /// Two layout directions: vertical and horizontal.
+    /// </summary>
+    public enum EAlignment
+    {
+        Vertical,
+        Horizontal
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace Calvotro.ModuleConfigurator.ViewModel
+{
+    /// <summary>
+    /// A checkable tab; CheckedChanged passes the tab that changed.
+    /// </summary>
+    public interface ITab : IDisposable
+    {
+        bool IsАccented { get; set;}
+        bool IsChecked { get; set; }
+        
+        object Content { get; }
+
+        void CheckWithNotification();
+        void MultiCheckWithNotification(bool isChecked);
+
+        event Action<ITab> CheckedChanged;
+    }
+}

@@ -1,0 +1,16 @@
+using System.Windows;
+using ModuleConfigurator.Interfaces.Configurations.Parameters.CustomTypeParameters.SpecialParameters;
+
+namespace ModuleConfigurator.View
+{
+    public partial class ParameterAnalysisView : ResourceDictionary
+    {
+        /// <summary>
+        /// Only loads the dictionary's XAML; no handlers here.
+        /// </summary>
+        public ParameterAnalysisView()
+        {
+            InitializeComponent();
+        }
+     }
+}

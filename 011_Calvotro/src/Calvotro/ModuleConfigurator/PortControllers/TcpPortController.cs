@@ -1,0 +1,226 @@
+using NLog;
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace Calvotro.ModuleConfigurator.PortControllers
+{
+  public class TcpPortController : IPortController, IDisposable
+  {
+    private readonly int? portReadTimeOut;
+    private readonly int portWriteTimeOut;
+    private bool isDisposed = false;
+    private readonly Logger logger = LogManager.GetCurrentClassLogger();
+    private Socket socket;
+
+    public TcpPortController(string ipAddress, int ipPort, int portWriteTimeOut, int? portReadTimeOut = null)
+    {
+      IpAddress = ipAddress;
+      IpPort = ipPort;
+      this.portReadTimeOut = portReadTimeOut;
+      this.portWriteTimeOut = portWriteTimeOut;
+    }
+
+    public string IpAddress { get; set; }
+    public int IpPort { get; set; }
+    public int RequestTimeOut { get; set; }
+
+    public bool IsConnected
+    {
+      get
+      {
+        if (this.socket == null)
+          return false;
+        bool flag = false;
+        try
+        {
+          flag = this.socket.Connected;
+        }
+        catch (Exception ex)
+        {
+          this.logger.Error(ex);
+        }
+        return flag;
+      }
+    }
+
+    public void InitOrReconnect()
+    {
+      this.CloseSocket();
+      // IPAddress.Parse throws on a malformed address before any socket exists; this is outside
+      // the try, so the exception reaches the caller.
+      var endPoint = new IPEndPoint(IPAddress.Parse(this.IpAddress), this.IpPort);
+      this.socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp)
+      {
+        SendTimeout = this.portWriteTimeOut
+      };
+      if (this.portReadTimeOut.HasValue)
+      {
+        this.socket.ReceiveTimeout = this.portReadTimeOut.Value;
+      }
+
+      try
+      {
+        // Connect runs on a background thread so an unreachable host is given up on after four
+        // seconds.
+        var thread = new Thread(() =>
+        {
+          try
+          {
+            this.socket.Connect(endPoint);
+          }
+          catch
+          {
+          }
+        })
+        { IsBackground = true };
+        thread.Start();
+        if (thread.Join(4000))
+          return;
+        try
+        {
+          thread.Abort();
+        }
+        catch
+        {
+        }
+      }
+      catch (Exception ex)
+      {
+        this.logger.Error(ex);
+      }
+    }
+
+    public byte[] ExecuteCommand(PortControllerRequestBase requestCommand)
+    {
+      byte[] response = null;
+      if (this.IsConnected)
+      {
+        if (this.RequestTimeOut > 0)
+        {
+          Thread.Sleep(this.RequestTimeOut);
+          this.logger.Trace(string.Format("request timeout {0} ms.", this.RequestTimeOut));
+        }
+
+        byte[] data = requestCommand.Data;
+        response = new byte[requestCommand.SuccessResponseSize];
+
+        this.logger.Trace("Request: " + BitConverter.ToString(data));
+        this.logger.Trace(string.Format("Expected: {0} bytes", requestCommand.SuccessResponseSize));
+        try
+        {
+          int num = this.socket.Send(data);
+          this.logger.Trace(string.Format("Sent {0} bytes", num));
+        }
+        catch
+        {
+          this.CloseSocket();
+          return null;
+        }
+
+        // Short pause so the module can start replying before the first Receive.
+        Thread.Sleep(20);
+        try
+        {
+          int length;
+          do
+          {
+            this.logger.Trace(string.Format("Available bytes is socket: {0}", this.socket.Available));
+            // Each Receive writes from offset zero, so a second chunk overwrites the first rather
+            // than following it.
+            length = this.socket.Receive(response, requestCommand.SuccessResponseSize, SocketFlags.None);
+            this.logger.Trace(string.Format("Received {0} bytes", length));
+            this.logger.Trace("Response: " + BitConverter.ToString(response));
+
+            // Only a single Receive returning the full length counts as complete; a zero-length
+            // Receive ends the loop.
+            if (length >= response.Length)
+            {
+              this.logger.Trace("Message accepted in full");
+              break;
+            }
+            // An error reply is truncated to ErrorResponseSize and the loop keeps receiving until
+            // a zero-length read or an exception.
+            if (requestCommand.IsResponseError(response))
+            {
+              byte[] destinationArray = new byte[requestCommand.ErrorResponseSize];
+              Array.Copy(response, destinationArray, destinationArray.Length);
+              response = destinationArray;
+              this.logger.Trace("Failed response: " + BitConverter.ToString(destinationArray));
+            }
+          }
+          while (length > 0);
+        }
+        catch (Exception ex)
+        {
+          this.logger.Error(ex);
+        }
+      }
+
+      return response;
+    }
+
+    public void Close()
+    {
+      this.CloseSocket();
+    }
+
+    public void Dispose()
+    {
+      this.logger.Trace("Disposing 'TcpPortController' .....");
+      if (this.isDisposed)
+        return;
+      try
+      {
+        try
+        {
+          this.CloseSocket();
+        }
+        catch (Exception ex)
+        {
+          this.logger.Error(ex);
+        }
+      }
+      finally
+      {
+        this.isDisposed = true;
+        GC.SuppressFinalize(this);
+        this.logger.Trace("'TcpPortController' is disposed.");
+      }
+    }
+
+    private void CloseSocket()
+    {
+      this.logger.Trace("Closing socket .....");
+      if (this.socket == null)
+        return;
+      try
+      {
+        // Shutdown and Close only run while the socket reports connected; Dispose runs regardless.
+        if (this.IsConnected)
+        {
+          this.socket.Shutdown(SocketShutdown.Both);
+          this.logger.Trace("Socket is shutdown.");
+          this.socket.Close();
+          this.logger.Trace("Socket is closed.");
+        }
+      }
+      catch (Exception ex)
+      {
+        this.logger.Error(ex);
+      }
+
+      try
+      {
+        this.logger.Trace("Socket disposing ....");
+        this.socket.Dispose();
+        this.logger.Trace("Socket is disposed.");
+      }
+      catch (Exception ex)
+      {
+        this.logger.Error(ex);
+      }
+    }
+  }
+}
