@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 
-namespace Calvotro.ModuleConfigurator.Plugins.Common.LogicRules
+namespace ModuleConfigurator.Plugins.Common.LogicRules
 {
     /// <summary>
     /// Представляет дизассемблер кода операций модуля API

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Controls;
 
-namespace Calvotro.ModuleConfigurator.Plugins.Common.LogicRules
+namespace ModuleConfigurator.Plugins.Common.LogicRules
 {
     public class FormulaTextBoxValidationRule : ValidationRule
     {

@@ -1,8 +1,8 @@
 using System;
-using Calvotro.ModuleConfigurator.Plugins.Common.LogicRules.Expressions;
-using Calvotro.ModuleConfigurator.Plugins.Common.LogicRules.Properties;
+using ModuleConfigurator.Plugins.Common.LogicRules.Expressions;
+using ModuleConfigurator.Plugins.Common.LogicRules.Properties;
 
-namespace Calvotro.ModuleConfigurator.Plugins.Common.LogicRules
+namespace ModuleConfigurator.Plugins.Common.LogicRules
 {
     public class InstructionCodeGen : CodeGeneratorBase
     {

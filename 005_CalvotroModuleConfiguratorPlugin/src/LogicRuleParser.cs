@@ -4,11 +4,11 @@ using System.IO;
 using System.Reflection;
 using com.calitha.commons;
 using com.calitha.goldparser;
-using Calvotro.ModuleConfigurator.Plugins.Common.LogicRules.Exceptions;
-using Variable = Calvotro.ModuleConfigurator.Plugins.Common.LogicRules.Expressions.Variable;
-using Calvotro.ModuleConfigurator.Plugins.Common.LogicRules.Expressions;
+using ModuleConfigurator.Plugins.Common.LogicRules.Exceptions;
+using Variable = ModuleConfigurator.Plugins.Common.LogicRules.Expressions.Variable;
+using ModuleConfigurator.Plugins.Common.LogicRules.Expressions;
 
-namespace Calvotro.ModuleConfigurator.Plugins.Common.LogicRules
+namespace ModuleConfigurator.Plugins.Common.LogicRules
 {
     public class LogicRuleParser
     {

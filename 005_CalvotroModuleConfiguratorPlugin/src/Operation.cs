@@ -1,4 +1,4 @@
-namespace Calvotro.ModuleConfigurator.Plugins.Common.LogicRules
+namespace ModuleConfigurator.Plugins.Common.LogicRules
 {
     /// <summary>
     /// Класс для описания операций формулы

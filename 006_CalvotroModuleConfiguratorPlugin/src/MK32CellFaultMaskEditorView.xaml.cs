@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace Calvotro.ModuleConfigurator.Plugins.MK32.MK32CellFaultMaskEditor
+namespace ModuleConfigurator.Plugins.MK32.MK32CellFaultMaskEditor
 {
     /// <summary>
     /// Логика взаимодействия для MK32CellFaultMaskEditorView.xaml

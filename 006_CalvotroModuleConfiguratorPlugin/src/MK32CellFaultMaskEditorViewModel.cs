@@ -2,11 +2,11 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Text;
-using Calvotro.ModuleConfigurator.Common.MVVM;
-using Calvotro.ModuleConfigurator.Interfaces.Plugins;
-using Calvotro.ModuleConfigurator.XmlModuleConfigurationsProviderDataTypes.DataTypes;
+using ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Interfaces.Plugins;
+using ModuleConfigurator.XmlModuleConfigurationsProviderDataTypes.DataTypes;
 
-namespace Calvotro.ModuleConfigurator.Plugins.MK32.MK32CellFaultMaskEditor
+namespace ModuleConfigurator.Plugins.MK32.MK32CellFaultMaskEditor
 {
     /// <summary>
     /// Exported through MEF as an IPlugin so the editor host can discover it; it edits a union
@@ -107,7 +107,7 @@ namespace Calvotro.ModuleConfigurator.Plugins.MK32.MK32CellFaultMaskEditor
             get { return "MK32CellFaultMask"; }
         }
 
-        Calvotro.ModuleConfigurator.XmlModuleConfigurationsProviderDataTypes.DataTypes.UnionDataType _union_data_type;
+        ModuleConfigurator.XmlModuleConfigurationsProviderDataTypes.DataTypes.UnionDataType _union_data_type;
         public override void UpdateValue(string stringValue)
         {
             // Items are built only once, from the union keys, and Items[ind] is later matched by

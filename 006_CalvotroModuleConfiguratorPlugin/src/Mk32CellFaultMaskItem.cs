@@ -1,7 +1,7 @@
 using System;
-using Calvotro.ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Common.MVVM;
 
-namespace Calvotro.ModuleConfigurator.Plugins.MK32.MK32CellFaultMaskEditor
+namespace ModuleConfigurator.Plugins.MK32.MK32CellFaultMaskEditor
 {
     /// <summary>
     /// One checkbox row; setting IsChecked pushes the combined mask back through the parent's

@@ -4,10 +4,10 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using com.calitha.goldparser;
-using Calvotro.ModuleConfigurator.Interfaces.Plugins;
-using Calvotro.ModuleConfigurator.Plugins.MK32.MK32CellLogicRuleEditor.Properties;
+using ModuleConfigurator.Interfaces.Plugins;
+using ModuleConfigurator.Plugins.MK32.MK32CellLogicRuleEditor.Properties;
 
-namespace Calvotro.ModuleConfigurator.Plugins.MK32.MK32CellLogicRuleEditor
+namespace ModuleConfigurator.Plugins.MK32.MK32CellLogicRuleEditor
 {
     /// <summary>
     /// Editor plugin that turns a 32-byte rule table into a formula for display and compiles an
@@ -257,7 +257,7 @@ namespace Calvotro.ModuleConfigurator.Plugins.MK32.MK32CellLogicRuleEditor
             if (_formulaParser == null)
             {
                 _formulaParser =
-                    new LogicRuleParser("Calvotro.ModuleConfigurator.Plugins.MK32.MK32CellLogicRuleEditor.Properties.Resources", "MK32LogicRule");
+                    new LogicRuleParser("ModuleConfigurator.Plugins.MK32.MK32CellLogicRuleEditor.Properties.Resources", "MK32LogicRule");
                 _formulaParser.SetParseErrorHandler(ParseErrorEvent);
                 _formulaParser.SetTokenErrorHandler(TokenErrorEvent);
             }

@@ -4,13 +4,13 @@ using System.Linq;
 using System.Windows.Controls;
 using System.ComponentModel.Composition;
 using System.Windows.Media;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.Interfaces.Plugins;
-using Calvotro.ModuleConfigurator.Common.Styles;
-using Calvotro.ModuleConfigurator.Interfaces.Communicators;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Interfaces.Plugins;
+using ModuleConfigurator.Common.Styles;
+using ModuleConfigurator.Interfaces.Communicators;
 
-namespace Calvotro.ModuleConfigurator.Plugins.MK32.MK32MeasurementResults
+namespace ModuleConfigurator.Plugins.MK32.MK32MeasurementResults
 {
     /// <summary>
     /// Логика взаимодействия для MK32MeasurementResultsView.xaml

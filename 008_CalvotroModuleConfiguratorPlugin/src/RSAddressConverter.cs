@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Data;
 
-namespace Calvotro.ModuleConfigurator.Plugins.MK32.MK32MeasurementResults
+namespace ModuleConfigurator.Plugins.MK32.MK32MeasurementResults
 {
     /// <summary>
     /// The bus address is shown in both decimal and two-digit hex, so 10 becomes "10 (0x0A)". Input

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text.RegularExpressions;
 
-namespace Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider
+namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 {
 	/// <summary>
 	/// Агрегирует данные в что то единое

@@ -1,15 +1,15 @@
 using System.Windows.Forms;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Entities;
-using Calvotro.ModuleConfigurator.XmlModuleConfigurationsProviderDataTypes.DataTypes;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.XmlModuleConfigurationsProvider.Entities;
+using ModuleConfigurator.XmlModuleConfigurationsProviderDataTypes.DataTypes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using Calvotro.ModuleConfigurator.ConfigurationFirmwareVersionsComparer;
+using ModuleConfigurator.ConfigurationFirmwareVersionsComparer;
 
-namespace Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider
+namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 {
     /// <summary>
     /// Парсинг конфигурационного файла.

@@ -10,12 +10,12 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Schema;
 using NLog;
-using Calvotro.ModuleConfigurator.ConfigurationFirmwareVersionsComparer;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Entities;
+using ModuleConfigurator.ConfigurationFirmwareVersionsComparer;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.XmlModuleConfigurationsProvider.Entities;
 
-namespace Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider
+namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 {
 	/// <summary>
 	/// Lists XML module layouts from FullDir and builds full layouts from them. The list is read

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Properties;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.XmlModuleConfigurationsProvider.Properties;
 
-namespace Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider
+namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 {
 	public class XmlModuleConfigurationInfo: IModuleLayoutInfo
 	{

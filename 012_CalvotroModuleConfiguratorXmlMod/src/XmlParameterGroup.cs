@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Configurations;
 
-namespace Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider
+namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 {
 	/// <summary>
 	/// Node in the parameter tree. Parent links, levels and TagsPath are filled in after parsing by

@@ -5,9 +5,9 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
 using System.Xml;
 using NLog;
-using Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Properties;
+using ModuleConfigurator.XmlModuleConfigurationsProvider.Properties;
 
-namespace Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider
+namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 {
     /// <summary>
     /// XML сигнатур проверщик.

@@ -1,4 +1,4 @@
-namespace Calvotro.ModuleConfigurator.Plugins.MK32.MK32MeasurementResults.Properties {
+namespace ModuleConfigurator.Plugins.MK32.MK32MeasurementResults.Properties {
     
     
     /// <summary>
@@ -28,7 +28,7 @@ namespace Calvotro.ModuleConfigurator.Plugins.MK32.MK32MeasurementResults.Proper
         public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if ((resourceMan == null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Calvotro.ModuleConfigurator.Plugins.MK32.MK32MeasurementResults.Properties.Res" +
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("ModuleConfigurator.Plugins.MK32.MK32MeasurementResults.Properties.Res" +
                             "ources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }

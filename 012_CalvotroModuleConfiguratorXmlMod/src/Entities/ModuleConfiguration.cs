@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Configurations;
 
-namespace Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Entities
+namespace ModuleConfigurator.XmlModuleConfigurationsProvider.Entities
 {
     /// <summary>
     /// Конфигурация модуля

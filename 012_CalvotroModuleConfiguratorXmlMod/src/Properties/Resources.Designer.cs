@@ -1,4 +1,4 @@
-namespace Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Properties {
+namespace ModuleConfigurator.XmlModuleConfigurationsProvider.Properties {
     /// <summary>
     ///   Класс ресурса со строгой типизацией для поиска локализованных строк и т.д.
     /// </summary>
@@ -26,7 +26,7 @@ namespace Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Properties
         public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Properties.Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("ModuleConfigurator.XmlModuleConfigurationsProvider.Properties.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Widget
+namespace ModuleConfigurator.XmlModuleConfigurationsProvider.Widget
 {
     /// <summary>
     /// Interaction logic for XmlConfigurationsProviderSettingsView.xaml

@@ -1,8 +1,8 @@
 using System;
-using Calvotro.ModuleConfigurator.Common.MVVM;
-using Calvotro.ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Interfaces;
 
-namespace Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Widget
+namespace ModuleConfigurator.XmlModuleConfigurationsProvider.Widget
 {
     /// <summary>
     /// Вьюмодель для настроек провайдера конфигураций Xml

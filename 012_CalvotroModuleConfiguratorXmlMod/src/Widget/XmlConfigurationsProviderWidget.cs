@@ -2,10 +2,10 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Windows;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Configurations;
 
-namespace Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Widget
+namespace ModuleConfigurator.XmlModuleConfigurationsProvider.Widget
 {
     /// <summary>
     /// Класс - виждет для установки настроек провайдера XML конфигураций

@@ -3,7 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows;
 
-namespace Calvotro.ModuleConfigurator
+namespace ModuleConfigurator
 {
     public partial class AboutWindow
     {

@@ -1,6 +1,6 @@
-using Calvotro.ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces;
 
-namespace Calvotro.ModuleConfigurator {
+namespace ModuleConfigurator {
     /// <summary>
     /// Rights that gate privileged actions.
     /// </summary>

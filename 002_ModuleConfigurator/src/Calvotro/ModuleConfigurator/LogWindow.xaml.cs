@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Calvotro.ModuleConfigurator.Interfaces.Communicators;
+using ModuleConfigurator.Interfaces.Communicators;
 
-namespace Calvotro.ModuleConfigurator
+namespace ModuleConfigurator
 {
     public partial class LogWindow
     {

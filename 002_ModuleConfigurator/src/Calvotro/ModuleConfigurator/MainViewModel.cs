@@ -9,18 +9,18 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using Calvotro.ModuleConfigurator.Common.MVVM;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.Properties;
-using Calvotro.ModuleConfigurator.Storage;
-using Calvotro.ModuleConfigurator.View;
-using Calvotro.ModuleConfigurator.View.Tabs;
-using Calvotro.ModuleConfigurator.ViewModel;
+using ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Properties;
+using ModuleConfigurator.Storage;
+using ModuleConfigurator.View;
+using ModuleConfigurator.View.Tabs;
+using ModuleConfigurator.ViewModel;
 
 #endregion
 
-namespace Calvotro.ModuleConfigurator
+namespace ModuleConfigurator
 {
     /// <summary>
     /// Central visual controller: the constructor registers this instance as

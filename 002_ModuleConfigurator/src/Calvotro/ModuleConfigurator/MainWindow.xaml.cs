@@ -8,12 +8,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Threading;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.Properties;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Properties;
 
 #endregion
 
-namespace Calvotro.ModuleConfigurator
+namespace ModuleConfigurator
 {
     /// <summary> Interaction logic for MainWindow.xaml. </summary>
     public partial class MainWindow : Window, System.Windows.Forms.IWin32Window

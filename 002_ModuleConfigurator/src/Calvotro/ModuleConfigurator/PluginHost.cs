@@ -5,9 +5,9 @@ using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Calvotro.ModuleConfigurator.Interfaces.Plugins;
+using ModuleConfigurator.Interfaces.Plugins;
 
-namespace Calvotro.ModuleConfigurator
+namespace ModuleConfigurator
 {
     public class PluginHost
     {

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 
-namespace Calvotro.ModuleConfigurator.Converters
+namespace ModuleConfigurator.Converters
 {
     internal class BoolToVisibilityConverter : IValueConverter
     {

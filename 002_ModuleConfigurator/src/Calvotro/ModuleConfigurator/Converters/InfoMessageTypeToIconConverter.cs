@@ -1,10 +1,10 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Styles;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Styles;
 
-namespace Calvotro.ModuleConfigurator.Converters {
+namespace ModuleConfigurator.Converters {
     internal class InfoMessageTypeToIconConverter : IValueConverter {
         /// <summary>
         /// Anything that is not an EInfoMessageType, null included, falls back to the information

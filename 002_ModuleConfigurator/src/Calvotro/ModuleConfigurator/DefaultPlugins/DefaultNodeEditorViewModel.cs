@@ -7,18 +7,18 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
-using Calvotro.ModuleConfigurator.Common.MVVM;
-using Calvotro.ModuleConfigurator.Helper;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.Interfaces.Plugins;
-using Calvotro.ModuleConfigurator.Properties;
-using Calvotro.ModuleConfigurator.ViewModel;
+using ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Helper;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Interfaces.Plugins;
+using ModuleConfigurator.Properties;
+using ModuleConfigurator.ViewModel;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
 using DialogResult = System.Windows.Forms.DialogResult;
 
-namespace Calvotro.ModuleConfigurator.DefaultPlugins
+namespace ModuleConfigurator.DefaultPlugins
 {
 	#region Класс DefaultNodeEditorViewModel
 

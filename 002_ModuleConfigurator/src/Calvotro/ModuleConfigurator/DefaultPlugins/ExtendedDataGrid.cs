@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-namespace Calvotro.ModuleConfigurator.DefaultPlugins
+namespace ModuleConfigurator.DefaultPlugins
 {
 	/// <summary>
 	/// A data grid that moves the group header text blocks tagged "ScrollChangedBag" along with

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Calvotro.ModuleConfigurator.ViewModel;
+using ModuleConfigurator.ViewModel;
 
-namespace Calvotro.ModuleConfigurator.DefaultPlugins
+namespace ModuleConfigurator.DefaultPlugins
 {
 	/// <summary>
 	/// One table row for a child group: its header plus that group's parameters.

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using Calvotro.ModuleConfigurator.ViewModel;
+using ModuleConfigurator.ViewModel;
 
-namespace Calvotro.ModuleConfigurator.DefaultPlugins
+namespace ModuleConfigurator.DefaultPlugins
 {
 	/// <summary>
 	/// A table row for one parameter; Parameters starts empty and the caller fills it.

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-namespace Calvotro.ModuleConfigurator.DefaultPlugins {
+namespace ModuleConfigurator.DefaultPlugins {
     public partial class SimpleCellEditorView {
         public SimpleCellEditorView() {
             InitializeComponent();

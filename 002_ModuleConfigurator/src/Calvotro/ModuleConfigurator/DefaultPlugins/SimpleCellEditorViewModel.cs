@@ -1,12 +1,12 @@
 using System;
 using System.Globalization;
 using System.Windows;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Plugins;
-using Calvotro.ModuleConfigurator.Properties;
-using Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Plugins;
+using ModuleConfigurator.Properties;
+using ModuleConfigurator.XmlModuleConfigurationsProvider;
 
-namespace Calvotro.ModuleConfigurator.DefaultPlugins {
+namespace ModuleConfigurator.DefaultPlugins {
     /// <summary>
     /// Text editor for a single parameter value; shows a placeholder while no value is set.
     /// </summary>

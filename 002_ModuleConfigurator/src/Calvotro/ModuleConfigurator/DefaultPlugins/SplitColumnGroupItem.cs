@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Calvotro.ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Common.MVVM;
 
-namespace Calvotro.ModuleConfigurator.DefaultPlugins
+namespace ModuleConfigurator.DefaultPlugins
 {
 	/// <summary>
 	/// A named column holding a set of parameter groups.

@@ -1,4 +1,4 @@
-namespace Calvotro.ModuleConfigurator.DefaultPlugins
+namespace ModuleConfigurator.DefaultPlugins
 {
 	/// <summary>
 	/// Header data for a table row of one group.

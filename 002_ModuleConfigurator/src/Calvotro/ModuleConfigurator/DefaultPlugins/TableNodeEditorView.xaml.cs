@@ -1,8 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
-using Calvotro.ModuleConfigurator.ViewModel;
+using ModuleConfigurator.ViewModel;
 
-namespace Calvotro.ModuleConfigurator.DefaultPlugins
+namespace ModuleConfigurator.DefaultPlugins
 {
 	/// <summary>
 	/// Логика взаимодействия для TableNodeEditorView.xaml

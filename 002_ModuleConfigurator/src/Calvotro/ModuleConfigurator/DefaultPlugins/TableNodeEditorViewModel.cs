@@ -9,14 +9,14 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
-using Calvotro.ModuleConfigurator.Common.MVVM;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.Interfaces.Plugins;
-using Calvotro.ModuleConfigurator.Properties;
-using Calvotro.ModuleConfigurator.ViewModel;
-using Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider;
+using ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Interfaces.Plugins;
+using ModuleConfigurator.Properties;
+using ModuleConfigurator.ViewModel;
+using ModuleConfigurator.XmlModuleConfigurationsProvider;
 
-namespace Calvotro.ModuleConfigurator.DefaultPlugins {
+namespace ModuleConfigurator.DefaultPlugins {
     /// <summary>
     /// Shows a parameter group's child groups as a DataGrid, either one row per parameter or one
     /// row per group, or as pages of split columns picked from a combo box.

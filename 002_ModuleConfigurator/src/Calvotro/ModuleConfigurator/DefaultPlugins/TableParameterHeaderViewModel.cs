@@ -1,8 +1,8 @@
-using Calvotro.ModuleConfigurator.Common.MVVM;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.ViewModel;
+using ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.ViewModel;
 
-namespace Calvotro.ModuleConfigurator.DefaultPlugins
+namespace ModuleConfigurator.DefaultPlugins
 {
 	/// <summary>
 	/// Header data for a table row of one parameter.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Calvotro.ModuleConfigurator.Storage
+namespace ModuleConfigurator.Storage
 {
     /// <summary>
     /// Descriptive data stored with a saved configuration.

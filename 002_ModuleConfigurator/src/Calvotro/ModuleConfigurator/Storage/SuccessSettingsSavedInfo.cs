@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Calvotro.ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces;
 
-namespace Calvotro.ModuleConfigurator.Storage
+namespace ModuleConfigurator.Storage
 {
     /// <summary>
     /// Данные об успешном сохранении настроек в файле

@@ -6,11 +6,11 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Xml.Linq;
 using System.Xml.Serialization;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider;
-using Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Properties;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.XmlModuleConfigurationsProvider;
+using ModuleConfigurator.XmlModuleConfigurationsProvider.Properties;
 
-namespace Calvotro.ModuleConfigurator.Storage
+namespace ModuleConfigurator.Storage
 {
     /// <summary>
     /// Хранилище кэшированных настроек.

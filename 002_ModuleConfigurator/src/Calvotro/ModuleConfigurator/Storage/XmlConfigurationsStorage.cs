@@ -5,14 +5,14 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.Properties;
-using Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider;
-using Calvotro.ModuleConfigurator.ViewModel;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Properties;
+using ModuleConfigurator.XmlModuleConfigurationsProvider;
+using ModuleConfigurator.ViewModel;
 using NLog;
 
-namespace Calvotro.ModuleConfigurator.Storage
+namespace ModuleConfigurator.Storage
 {
     /// <summary>
     /// Сохранение/загрузка конфигурации в xml.

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Data;
 
-namespace Calvotro.ModuleConfigurator.Styles
+namespace ModuleConfigurator.Styles
 {
     public class HalfSizeConverter : IValueConverter
     {

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Media;
 
-namespace Calvotro.ModuleConfigurator.Styles
+namespace ModuleConfigurator.Styles
 {
 	/// <summary>
 	/// Логика взаимодействия для MessageBoxIcons.xaml

@@ -1,4 +1,4 @@
-namespace Calvotro.ModuleConfigurator.ViewModel
+namespace ModuleConfigurator.ViewModel
 {
     /// <summary>
     /// Two layout directions: vertical and horizontal.

@@ -1,4 +1,4 @@
-namespace Calvotro.ModuleConfigurator.ViewModel
+namespace ModuleConfigurator.ViewModel
 {
     /// <summary>
     /// Where the current configuration comes from or what is being worked on.

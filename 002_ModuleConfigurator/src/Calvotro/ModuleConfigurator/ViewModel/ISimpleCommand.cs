@@ -1,4 +1,4 @@
-namespace Calvotro.ModuleConfigurator.ViewModel
+namespace ModuleConfigurator.ViewModel
 {
     /// <summary>
     /// A reversible action that can be undone and redone.

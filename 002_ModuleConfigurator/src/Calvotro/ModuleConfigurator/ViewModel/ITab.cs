@@ -1,6 +1,6 @@
 using System;
 
-namespace Calvotro.ModuleConfigurator.ViewModel
+namespace ModuleConfigurator.ViewModel
 {
     /// <summary>
     /// A checkable tab; CheckedChanged passes the tab that changed.

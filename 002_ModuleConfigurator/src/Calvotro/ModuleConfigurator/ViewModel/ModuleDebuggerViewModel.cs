@@ -12,13 +12,13 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.Windows.Forms;
 using NLog;
-using Calvotro.ModuleConfigurator.Common.MVVM;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Communicators;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.Interfaces.Plugins;
-using Calvotro.ModuleConfigurator.Properties;
-using Calvotro.ModuleConfigurator.XmlModuleConfigurationsProviderDataTypes.DataTypes;
+using ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Communicators;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Interfaces.Plugins;
+using ModuleConfigurator.Properties;
+using ModuleConfigurator.XmlModuleConfigurationsProviderDataTypes.DataTypes;
 using OxyPlot;
 using OxyPlot.Axes;
 
@@ -27,7 +27,7 @@ using Timer = System.Threading.Timer;
 using MessageBox = System.Windows.MessageBox;
 // ReSharper disable ExplicitCallerInfoArgument
 
-namespace Calvotro.ModuleConfigurator.ViewModel
+namespace ModuleConfigurator.ViewModel
 {
     public class ModuleDebuggerViewModel : ViewModelBase
     {        
@@ -64,9 +64,9 @@ namespace Calvotro.ModuleConfigurator.ViewModel
                 // before falling back to the first one.
                 communicators = PluginHost.GetNewPluginInstancesByType<CommunicatorWidgetBase>();
                 communicators.ForEach(x => x.DisplayMode = ECommunicatorWidgetMode.Modules);
-                if (!string.IsNullOrEmpty(Calvotro.ModuleConfigurator.Properties.Settings.Default.LastCommunicatorName))
+                if (!string.IsNullOrEmpty(ModuleConfigurator.Properties.Settings.Default.LastCommunicatorName))
                 {
-                    var lastCommunicator = communicators.Find(x => x.Title == Calvotro.ModuleConfigurator.Properties.Settings.Default.LastCommunicatorName);
+                    var lastCommunicator = communicators.Find(x => x.Title == ModuleConfigurator.Properties.Settings.Default.LastCommunicatorName);
                     if (lastCommunicator != null)
                     {
                         SelectedCommunicator = lastCommunicator;

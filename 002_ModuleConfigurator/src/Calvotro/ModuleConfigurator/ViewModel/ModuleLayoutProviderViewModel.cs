@@ -7,17 +7,17 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Calvotro.ModuleConfigurator.Common.MVVM;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.Properties;
-using Calvotro.ModuleConfigurator.Styles;
-using Calvotro.ModuleConfigurator.Styles.Dialogs;
-using Calvotro.ModuleConfigurator.Styles.Pages.LayoutXmlPage;
-using Calvotro.ModuleConfigurator.Styles.Animations;
-using ProviderResources = Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Properties.Resources;
+using ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Properties;
+using ModuleConfigurator.Styles;
+using ModuleConfigurator.Styles.Dialogs;
+using ModuleConfigurator.Styles.Pages.LayoutXmlPage;
+using ModuleConfigurator.Styles.Animations;
+using ProviderResources = ModuleConfigurator.XmlModuleConfigurationsProvider.Properties.Resources;
 
-namespace Calvotro.ModuleConfigurator.ViewModel
+namespace ModuleConfigurator.ViewModel
 {
     /// <summary>
     /// Lists one provider's module configurations, grouped by equipment type, and opens a chosen

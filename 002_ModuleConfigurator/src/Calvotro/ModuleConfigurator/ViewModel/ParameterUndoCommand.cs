@@ -1,6 +1,6 @@
-using Calvotro.ModuleConfigurator.DefaultPlugins;
+using ModuleConfigurator.DefaultPlugins;
 
-namespace Calvotro.ModuleConfigurator.ViewModel
+namespace ModuleConfigurator.ViewModel
 {
 	/// <summary>
 	/// Undo/redo step for one parameter value; it selects the owning group first so the change

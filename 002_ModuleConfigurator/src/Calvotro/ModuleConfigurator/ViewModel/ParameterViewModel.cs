@@ -1,15 +1,15 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using Calvotro.ModuleConfigurator.Common.MVVM;
-using Calvotro.ModuleConfigurator.DefaultPlugins;
-using Calvotro.ModuleConfigurator.Helpers;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.Interfaces.Plugins;
-using Calvotro.ModuleConfigurator.Properties;
+using ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.DefaultPlugins;
+using ModuleConfigurator.Helpers;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Interfaces.Plugins;
+using ModuleConfigurator.Properties;
 
-namespace Calvotro.ModuleConfigurator.ViewModel
+namespace ModuleConfigurator.ViewModel
 {
 	public class ParameterViewModel : ViewModelBase
 	{

@@ -4,12 +4,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Input;
-using Calvotro.ModuleConfigurator.Common.MVVM;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.ReportGenerator;
+using ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.XmlModuleConfigurationsProvider.ReportGenerator;
 
-namespace Calvotro.ModuleConfigurator.ViewModel
+namespace ModuleConfigurator.ViewModel
 {
     /// <summary>
     /// Lists the layout's report groups, runs one report generation at a time into the given file

@@ -1,8 +1,8 @@
-using Calvotro.ModuleConfigurator.Common.MVVM;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.Interfaces.ModuleScanner;
-using Calvotro.ModuleConfigurator.ViewModel;
+using ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Interfaces.ModuleScanner;
+using ModuleConfigurator.ViewModel;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
@@ -12,7 +12,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Forms;
 
-namespace Calvotro.ModuleConfigurator.ViewModel
+namespace ModuleConfigurator.ViewModel
 {
 	public class ScannerViewModel : ViewModelBase
 	{

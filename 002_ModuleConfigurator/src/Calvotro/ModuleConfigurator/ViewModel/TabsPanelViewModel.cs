@@ -5,13 +5,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using Calvotro.ModuleConfigurator.Common.MVVM;
-using Calvotro.ModuleConfigurator.Helpers;
-using Calvotro.ModuleConfigurator.Interfaces;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.View.Tabs;
+using ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Helpers;
+using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.View.Tabs;
 
-namespace Calvotro.ModuleConfigurator.ViewModel
+namespace ModuleConfigurator.ViewModel
 {
 	/// <summary>
 	/// Holds open tabs and lays out the editors of all checked tabs in one grid, split by rows or

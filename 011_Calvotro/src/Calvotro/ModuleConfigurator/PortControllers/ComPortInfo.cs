@@ -1,4 +1,4 @@
-namespace Calvotro.ModuleConfigurator.PortControllers
+namespace ModuleConfigurator.PortControllers
 {
   /// <summary>
   /// Two instances are equal when their port names match; the description is ignored, and

@@ -1,6 +1,6 @@
 using System;
 
-namespace Calvotro.ModuleConfigurator.PortControllers
+namespace ModuleConfigurator.PortControllers
 {
   /// <summary>
   /// ExecuteCommand returns null when not connected or when the send fails; other failures return

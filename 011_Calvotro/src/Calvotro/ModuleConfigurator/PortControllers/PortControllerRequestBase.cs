@@ -1,4 +1,4 @@
-namespace Calvotro.ModuleConfigurator.PortControllers
+namespace ModuleConfigurator.PortControllers
 {
   /// <summary>
   /// Describes one exchange: the bytes to send, the reply length on success and the shorter length

@@ -5,8 +5,8 @@ using System.Linq;
 using System.Management;
 using System.Text;
 using System.Threading;
-using Calvotro.ModuleConfigurator.CommonLibrary;
-namespace Calvotro.ModuleConfigurator.PortControllers
+using ModuleConfigurator.CommonLibrary;
+namespace ModuleConfigurator.PortControllers
 {
   public class SerialPortController : IPortController, IDisposable
   {

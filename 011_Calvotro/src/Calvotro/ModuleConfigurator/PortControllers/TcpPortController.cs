@@ -4,7 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 
-namespace Calvotro.ModuleConfigurator.PortControllers
+namespace ModuleConfigurator.PortControllers
 {
   public class TcpPortController : IPortController, IDisposable
   {

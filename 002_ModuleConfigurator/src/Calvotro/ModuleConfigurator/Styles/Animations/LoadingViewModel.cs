@@ -1,7 +1,7 @@
 using System.Windows.Media;
-using Calvotro.ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Common.MVVM;
 
-namespace Calvotro.ModuleConfigurator.Styles.Animations
+namespace ModuleConfigurator.Styles.Animations
 {
     /// <summary>
     /// Bindable state for the loading animation; the circle brush starts red.

@@ -1,13 +1,13 @@
-namespace Calvotro.ModuleConfigurator.View.Tabs
+namespace ModuleConfigurator.View.Tabs
 {
     using System;
     using System.Windows;
     using System.Windows.Forms;
     using System.Windows.Input;
 
-    using Calvotro.ModuleConfigurator.Common.MVVM;
-    using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-    using Calvotro.ModuleConfigurator.Properties;
+    using ModuleConfigurator.Common.MVVM;
+    using ModuleConfigurator.Interfaces.Configurations;
+    using ModuleConfigurator.Properties;
     
     using Storage;
     

@@ -1,4 +1,4 @@
-namespace Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Properties {
+namespace ModuleConfigurator.XmlModuleConfigurationsProvider.Properties {
     /// <summary>
     ///   Класс ресурсов со строгой типизацией для поиска локализованных строк и пр.
     /// </summary>
@@ -26,7 +26,7 @@ namespace Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Properties
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Calvotro.ModuleConfigurator.XmlModuleConfigurationsProvider.Properties.Resources" +
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("ModuleConfigurator.XmlModuleConfigurationsProvider.Properties.Resources" +
                             "", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }

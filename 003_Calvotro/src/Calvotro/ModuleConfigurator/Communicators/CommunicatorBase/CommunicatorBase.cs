@@ -6,12 +6,12 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using NLog;
-using Calvotro.ModuleConfigurator.Communicators.CommunicatorBase.Properties;
-using Calvotro.ModuleConfigurator.Interfaces.Communicators;
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.Splitter;
+using ModuleConfigurator.Communicators.CommunicatorBase.Properties;
+using ModuleConfigurator.Interfaces.Communicators;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Splitter;
 
-namespace Calvotro.ModuleConfigurator.Communicators.CommunicatorBase
+namespace ModuleConfigurator.Communicators.CommunicatorBase
 {
   /// <summary>
   /// Base for a device communicator: register reads and writes become size-limited operations,

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Calvotro.ModuleConfigurator.Interfaces.Communicators;
+using ModuleConfigurator.Interfaces.Communicators;
 
-namespace Calvotro.ModuleConfigurator.Communicators.CommunicatorBase
+namespace ModuleConfigurator.Communicators.CommunicatorBase
 {
   /// <summary>
   /// A queued unit of work: the operations for one BeginRead or BeginWrite call, plus the callback

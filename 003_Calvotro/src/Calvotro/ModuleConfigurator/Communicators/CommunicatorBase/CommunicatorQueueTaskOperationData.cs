@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Calvotro.ModuleConfigurator.Communicators.CommunicatorBase
+namespace ModuleConfigurator.Communicators.CommunicatorBase
 {
   /// <summary>
   /// One sized request, with the trackers of the registers it covers and the start address used

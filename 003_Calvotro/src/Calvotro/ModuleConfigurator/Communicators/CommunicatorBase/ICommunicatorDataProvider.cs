@@ -1,6 +1,6 @@
 using System;
 
-namespace Calvotro.ModuleConfigurator.Communicators.CommunicatorBase
+namespace ModuleConfigurator.Communicators.CommunicatorBase
 {
   /// <summary>
   /// Transport below a communicator: opening the port, exchanging raw frames, and listing available

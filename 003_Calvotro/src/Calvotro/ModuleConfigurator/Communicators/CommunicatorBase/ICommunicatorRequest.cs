@@ -1,4 +1,4 @@
-namespace Calvotro.ModuleConfigurator.Communicators.CommunicatorBase
+namespace ModuleConfigurator.Communicators.CommunicatorBase
 {
   /// <summary>
   /// One encoded frame. IsTestRequest marks link-test traffic in the reported events.

@@ -1,6 +1,6 @@
 using System.Text;
 
-namespace Calvotro.ModuleConfigurator.Communicators.CommunicatorBase
+namespace ModuleConfigurator.Communicators.CommunicatorBase
 {
 
   /// <summary>

@@ -1,6 +1,6 @@
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Interfaces.Configurations;
 
-namespace Calvotro.ModuleConfigurator.Communicators.CommunicatorBase
+namespace ModuleConfigurator.Communicators.CommunicatorBase
 {
   /// <summary>
   /// Counts completed parts of one register that was split across requests.

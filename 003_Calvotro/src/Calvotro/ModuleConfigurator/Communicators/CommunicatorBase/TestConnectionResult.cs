@@ -1,4 +1,4 @@
-namespace Calvotro.ModuleConfigurator.Communicators.CommunicatorBase
+namespace ModuleConfigurator.Communicators.CommunicatorBase
 {
   /// <summary>
   /// Outcome of a link test together with its error message.

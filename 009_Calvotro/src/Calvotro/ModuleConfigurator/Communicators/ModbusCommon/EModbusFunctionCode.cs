@@ -1,4 +1,4 @@
-namespace Calvotro.ModuleConfigurator.Communicators.ModbusCommon
+namespace ModuleConfigurator.Communicators.ModbusCommon
 {
     /// <summary>
     /// Each Failed value is its base code with bit 7 set, matching the code an exception reply

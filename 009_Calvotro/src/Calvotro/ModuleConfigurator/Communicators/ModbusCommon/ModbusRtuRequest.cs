@@ -1,7 +1,7 @@
-using Calvotro.ModuleConfigurator.Communicators.CommunicatorBase;
-using Calvotro.ModuleConfigurator.PortControllers;
+using ModuleConfigurator.Communicators.CommunicatorBase;
+using ModuleConfigurator.PortControllers;
 
-namespace Calvotro.ModuleConfigurator.Communicators.ModbusCommon
+namespace ModuleConfigurator.Communicators.ModbusCommon
 {
     public class ModbusRtuRequest : PortControllerRequestBase, ICommunicatorRequest
     {

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Calvotro.ModuleConfigurator.PortControllers;
+using ModuleConfigurator.PortControllers;
 
-namespace Calvotro.ModuleConfigurator.Communicators.ModbusCommon
+namespace ModuleConfigurator.Communicators.ModbusCommon
 {
     public static class ModbusRtuRequests
     {

@@ -1,18 +1,18 @@
-using Calvotro.ModuleConfigurator.Interfaces.Configurations;
-using Calvotro.ModuleConfigurator.Interfaces.ModuleScanner;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Interfaces.ModuleScanner;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections;
 using System.Threading.Tasks;
-using Calvotro.ModuleConfigurator.Communicators.ModuleCommunicator;
-using Calvotro.ModuleConfigurator.PortControllers;
+using ModuleConfigurator.Communicators.ModuleCommunicator;
+using ModuleConfigurator.PortControllers;
 using System.Windows.Media;
 using NLog;
-using Calvotro.ModuleConfigurator.Common.MVVM;
-using Calvotro.ModuleConfigurator.Communicators.ModuleCommunicator.Enums;
+using ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Communicators.ModuleCommunicator.Enums;
 
-namespace Calvotro.ModuleConfigurator.ModuleScanners.MC01
+namespace ModuleConfigurator.ModuleScanners.MC01
 {
     public class MC01ModuleScannerViewModel : ViewModelBase, IModuleScanner
     {

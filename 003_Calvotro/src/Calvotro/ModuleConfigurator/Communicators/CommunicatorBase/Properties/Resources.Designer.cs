@@ -1,4 +1,4 @@
-namespace Calvotro.ModuleConfigurator.Communicators.CommunicatorBase.Properties {
+namespace ModuleConfigurator.Communicators.CommunicatorBase.Properties {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
@@ -26,7 +26,7 @@ namespace Calvotro.ModuleConfigurator.Communicators.CommunicatorBase.Properties 
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Calvotro.ModuleConfigurator.Communicators.CommunicatorBase.Properties.Resourc" +
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("ModuleConfigurator.Communicators.CommunicatorBase.Properties.Resourc" +
                             "es", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
