@@ -59,15 +59,15 @@ namespace ModuleConfigurator.Interfaces
                 FillParameterGroupsListFromParametersGroup(childGroup, groupList);
         }
 
-        public static bool HasParametersWithSetValue(IParameterGroup group)
+        public static bool HasParametersWithSetValue(this IParameterGroup group)
         {
             // A read-write parameter counts as set when it has any current value; a write-only one
             // counts when its current value differs by reference from the module value. Read-only
             // parameters are ignored.
-            return group.Parameters.Where(param => param.Register.AccessMode == ERegisterAccessMode.ReadWriteOnly || param.Register.AccessMode == ERegisterAccessMode.WriteOnly).Any(param => (param.Register.AccessMode == ERegisterAccessMode.ReadWriteOnly && param.CurrentValue != null) || (param.Register.AccessMode == ERegisterAccessMode.WriteOnly && param.CurrentValue != param.ModuleValue)) || group.ChildGroups.Any(HasParametersWithSetValue);
+            return group.Parameters.Where(param => param.Register.AccessMode == ERegisterAccessMode.ReadWrite || param.Register.AccessMode == ERegisterAccessMode.WriteOnly).Any(param => (param.Register.AccessMode == ERegisterAccessMode.ReadWrite && param.CurrentValue != null) || (param.Register.AccessMode == ERegisterAccessMode.WriteOnly && param.CurrentValue != param.ModuleValue)) || group.ChildGroups.Any(HasParametersWithSetValue);
         }
 
-        public static List<IParameter> GetAllParametersFromParameterGroup(IParameterGroup group)
+        public static List<IParameter> GetAllParametersFromParameterGroup(this IParameterGroup group)
         {
             var parametersList = new List<IParameter>();
             FillParametersListFromParametersGroup(group, parametersList);
@@ -85,7 +85,7 @@ namespace ModuleConfigurator.Interfaces
         /// same index to its children. Returns null when the path is exhausted or the tag
         /// mismatches, otherwise a possibly empty list of every match.
         /// </summary>
-        public static List<IParameterGroup> FindParameterGroupsByTagPath(IParameterGroup group, string[] arPath, int index)
+        public static List<IParameterGroup> FindParameterGroupsByTagPath(this IParameterGroup group, string[] arPath, int index)
         {
             if (index >= arPath.Length || !String.IsNullOrEmpty(group.Tag) && group.Tag != arPath[index])
                 return null;
@@ -113,7 +113,7 @@ namespace ModuleConfigurator.Interfaces
         /// <summary>
         /// Same matching rules as the list version, but stops at the first match found depth-first.
         /// </summary>
-        public static IParameterGroup FindParameterGroupByTagPath(IParameterGroup group, string[] arPath, int index)
+        public static IParameterGroup FindParameterGroupByTagPath(this IParameterGroup group, string[] arPath, int index)
         {
             if (index >= arPath.Length || !String.IsNullOrEmpty(group.Tag) && group.Tag != arPath[index])
                 return null;
@@ -141,7 +141,7 @@ namespace ModuleConfigurator.Interfaces
             return outputList;
         }
 
-        public static bool ParameterGroupIsContainsObjectWithTag(IParameterGroup group, string tagsPath)
+        public static bool ParameterGroupIsContainsObjectWithTag(this IParameterGroup group, string tagsPath)
         {
             var objectList = new List<Object>();
             FindAllObjectsFromParametersGroupByTag(group, objectList, tagsPath);
@@ -161,7 +161,7 @@ namespace ModuleConfigurator.Interfaces
                 FindAllObjectsFromParametersGroupByTag(childGroup, objectList, tagsPath);
         }
 
-        public static IParameter FindParameterByTagAndAddress(IParameterGroup parameterGroup, String parameterTag, Int32 parameterAddress)
+        public static IParameter FindParameterByTagAndAddress(this IParameterGroup parameterGroup, String parameterTag, Int32 parameterAddress)
         {
             // Tag comparison ignores case; more than one match is an error, none returns null.
             var existingParameters = GetAllParametersFromParameterGroup(parameterGroup).FindAll(x => x.Tag.ToUpper() == parameterTag.ToUpper() && x.Register.Address == parameterAddress);
@@ -170,7 +170,7 @@ namespace ModuleConfigurator.Interfaces
             return existingParameters.Count == 1 ? existingParameters[0] : null;
         }
 
-        public static IParameter FindParameterByTagAndAddress(IParameterGroup parameterGroup, String parameterTagAndAddressHex)
+        public static IParameter FindParameterByTagAndAddress(this IParameterGroup parameterGroup, String parameterTagAndAddressHex)
         {
             // Compares against the tag followed by the address as four hex digits,
             // case-insensitively.
@@ -180,14 +180,14 @@ namespace ModuleConfigurator.Interfaces
             return existingParameters.Count == 1 ? existingParameters[0] : null;
         }
 
-        public static String GetTagAndAddressStringFromParameter(IParameter parameter)
+        public static String GetTagAndAddressStringFromParameter(this IParameter parameter)
         {
             // Address 10 gives "000A", so tag "P" yields "P000A". Addresses above 0xFFFF keep all
             // their digits.
             return parameter.Tag + parameter.Register.Address.ToString("x2").PadLeft(4, '0').ToUpper();
         }
 
-        public static Boolean IsEnableTable(IParameterGroup parameterGroup)
+        public static Boolean IsEnableTable(this IParameterGroup parameterGroup)
         {
             //Все параметры должны быть у каких-либо дочерних групп и не быть у самой группы
             if (string.IsNullOrEmpty(parameterGroup.GuiPluginName?.ToLower()) || parameterGroup.GuiPluginName?.ToLower() != "table" || parameterGroup.Parameters.Any() || !parameterGroup.ChildGroups.Any())

@@ -9,6 +9,10 @@ namespace ModuleConfigurator.Interfaces.Communicators
         InProcess,
         CompletedWithSuccess,
         CompleteWithError,
-        Canceled
+        Canceled,
+        /// <summary>
+        /// Finished with data, but with remarks.
+        /// </summary>
+        Warning
     }
 }

@@ -24,6 +24,16 @@ namespace ModuleConfigurator.Interfaces.Configurations
         /// <summary>
         /// Никакого доступа.
         /// </summary>
-        None
+        None,
+
+        /// <summary>
+        /// Written only with private (protected) access; not read with the group.
+        /// </summary>
+        PrivateWriteOnly,
+
+        /// <summary>
+        /// Written as a whole word: an odd-sized write is padded with a zero byte.
+        /// </summary>
+        WriteOneAndWriteZero
     }
 }

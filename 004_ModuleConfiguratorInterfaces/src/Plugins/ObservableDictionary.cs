@@ -65,9 +65,8 @@ namespace ModuleConfigurator.Interfaces.Plugins
             // failed add.
             dictionary.Add(item);
 
-            // The Add event carries no changed item or index, so bound views have to re-read the
-            // whole collection.
-            CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add));
+            // The Add event carries the added pair, without an index.
+            CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Keys"));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Values"));
         }
@@ -118,7 +117,7 @@ namespace ModuleConfigurator.Interfaces.Plugins
             {
                 // The event is raised only when something was actually removed, so a missing item
                 // stays silent.
-                CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove));
+                CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item));
 
                 if (PropertyChanged != null)
                 {
@@ -165,7 +164,7 @@ namespace ModuleConfigurator.Interfaces.Plugins
             // A duplicate key throws here and no events are raised.
             dictionary.Add(key, value);
 
-            CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add));
+            CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, new KeyValuePair<TKey, DictValue<TValue>>(key, value)));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Keys"));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Values"));
         }
@@ -176,11 +175,11 @@ namespace ModuleConfigurator.Interfaces.Plugins
         public bool Remove(TKey key)
         {
             // A missing key returns false with no events.
-            bool result = dictionary.Remove(key);
+            bool result = dictionary.TryGetValue(key, out var value) && dictionary.Remove(key);
 
             if (result)
             {
-                CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove));
+                CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, new KeyValuePair<TKey, DictValue<TValue>>(key, value)));
 
                 if (PropertyChanged != null)
                 {

@@ -112,8 +112,8 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
                     {
                         // Intermediate changes such as progress also raise the callback, so only a
                         // final state ends the wait.
-                        if (f.State != ECommunicatorRequestState.IsCompleted 
-                            && f.State != ECommunicatorRequestState.IsError)
+                        if (f.State != ECommunicatorRequestState.CompletedWithSuccess 
+                            && f.State != ECommunicatorRequestState.CompleteWithError)
                             return;
                         isCompleted = true;
                     });
@@ -135,7 +135,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
             BeginWrite(registers, ECommunicatorRequestPriority.Low, isCommand,
                 f =>
                     {
-                        if (f.State != ECommunicatorRequestState.IsCompleted &&  f.State != ECommunicatorRequestState.IsError)
+                        if (f.State != ECommunicatorRequestState.CompletedWithSuccess &&  f.State != ECommunicatorRequestState.CompleteWithError)
                             return;
                         isCompleted = true;
                     });
@@ -217,7 +217,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
                             // already sent are not undone.
                             if (currentTask.StateInfo.IsCancellationRequest || !IsConnected)
                             {
-                                currentTask.StateInfo.State = ECommunicatorRequestState.IsCancel;
+                                currentTask.StateInfo.State = ECommunicatorRequestState.Canceled;
                                 break;
                             }
 
@@ -278,14 +278,14 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
 
                         // A cancel set after the last packet still wins over errors or success.
                         if (currentTask.StateInfo.IsCancellationRequest)
-                            currentTask.StateInfo.State = ECommunicatorRequestState.IsCancel;
+                            currentTask.StateInfo.State = ECommunicatorRequestState.Canceled;
                         else if (hasError)
                         {
                             currentTask.StateInfo.ErrorMessage = errorMessageBuilder.ToString();
-                            currentTask.StateInfo.State = ECommunicatorRequestState.IsError;
+                            currentTask.StateInfo.State = ECommunicatorRequestState.CompleteWithError;
                             }
                         else
-                            currentTask.StateInfo.State = ECommunicatorRequestState.IsCompleted;
+                            currentTask.StateInfo.State = ECommunicatorRequestState.CompletedWithSuccess;
                     }
                 }
                 catch (Exception ex)
@@ -504,7 +504,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
         public CommunicatorRequestCallback BeginRead(IEnumerable<IRegister> registers,
             ECommunicatorRequestPriority priority, Action<CommunicatorRequestCallback> readCallbackAction = null)
         {
-            var feedBack = new CommunicatorRequestCallback(ECommunicatorRequestType.Read);
+            var feedBack = new CommunicatorRequestCallback(ECommunicatorRequestType.OnRead);
             if (readCallbackAction != null)
                 feedBack.PropertyChanged += (s, e) => readCallbackAction(feedBack);
 
@@ -517,12 +517,12 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
                 {
                     logger.Error(Resources.BeginReadError);
                 }
-                feedBack.State = ECommunicatorRequestState.IsError;
+                feedBack.State = ECommunicatorRequestState.CompleteWithError;
                 return feedBack;
             }
 
             IEnumerable<CommunicatorQueueTaskOperationData> packets = CreateOperations(registers,
-                ECommunicatorRequestType.Read);
+                ECommunicatorRequestType.OnRead);
 
             // Packets are built on the caller's thread; Set wakes the queue thread.
             synchPriorityTaskQueue.Enqueue(new CommunicatorQueueTask(packets, feedBack,
@@ -545,7 +545,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
             Action<CommunicatorRequestCallback> writeStateChanged = null)
         {
             // WriteCommand and WriteData differ only in the flag passed to GetWriteRequest.
-            var requestType = isCommand ? ECommunicatorRequestType.WriteCommand : ECommunicatorRequestType.WriteData;
+            var requestType = isCommand ? ECommunicatorRequestType.OnWriteCommand : ECommunicatorRequestType.OnWrite;
 
             var feedBack = new CommunicatorRequestCallback(requestType);
             if (writeStateChanged != null)
@@ -558,7 +558,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
                 {
                     logger.Error(Resources.BeginWriteError);
                 }
-                feedBack.State = ECommunicatorRequestState.IsError;
+                feedBack.State = ECommunicatorRequestState.CompleteWithError;
                 return feedBack;
             }
 
@@ -580,7 +580,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
 
             switch (requestType)
             {
-                case ECommunicatorRequestType.Read:
+                case ECommunicatorRequestType.OnRead:
                     checkedRegisters =
                         registerInfoList.ToList()
                             .FindAll(
@@ -588,7 +588,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
                                     x.AccessMode == ERegisterAccessMode.ReadOnly ||
                                     x.AccessMode == ERegisterAccessMode.ReadWrite);
                     break;
-                case ECommunicatorRequestType.WriteCommand:
+                case ECommunicatorRequestType.OnWriteCommand:
                     checkedRegisters =
                         registerInfoList.ToList()
                             .FindAll(
@@ -596,7 +596,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
                                     x.AccessMode == ERegisterAccessMode.WriteOnly ||
                                     x.AccessMode == ERegisterAccessMode.ReadWrite);
                     break;
-                case ECommunicatorRequestType.WriteData:
+                case ECommunicatorRequestType.OnWrite:
                     checkedRegisters =
                         registerInfoList.ToList()
                             .FindAll(
@@ -651,13 +651,13 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
                 ICommunicatorRequest request;
                 switch (requestType)
                 {
-                    case ECommunicatorRequestType.Read:
+                    case ECommunicatorRequestType.OnRead:
                         request = GetReadRequest(registersGroup.Address, registersGroup.Size);
                         break;
-                    case ECommunicatorRequestType.WriteData:
+                    case ECommunicatorRequestType.OnWrite:
                         request = GetWriteRequest(registersGroup.Address, registersGroup.Content, false);
                         break;
-                    case ECommunicatorRequestType.WriteCommand:
+                    case ECommunicatorRequestType.OnWriteCommand:
                         request = GetWriteRequest(registersGroup.Address, registersGroup.Content, true);
                         break;
                     default:

@@ -16,8 +16,8 @@ namespace ModuleConfigurator.Communicators.ModbusCommon
 
 		public override bool IsResponseError(byte[] response)
 		{
-			// An empty reply counts as no error; a one-byte reply would throw here.
-			if (response.Length == 0)
+			// Replies shorter than two bytes are not treated as errors.
+			if (response.Length < 2)
 				return false;
 			// Modbus sets the top bit of the function code byte in an exception reply.
 			return ((response[1] >> 7) & 1) == 1;
