@@ -117,14 +117,14 @@ namespace ModuleConfigurator.ViewModel
                         }));
             }
 
-            if (state.State == EScanState.Error)
+            if (state.State == EScanState.IsError)
             {
                 Locator.VisualController.ShowInfoMessage(new InfoMessageData(state.ErrorMessage,
-                    EInfoMessageType.Error, EDelayType.Default));
+                    EInfoMessageType.Error, EDelayType.Medium));
             }
-            else if (state.State != EScanState.Finished)
+            else if (state.State == EScanState.InProcess)
                 return;
-            // Error and Finished both end the scan by setting Progress to zero, which re-enables
+            // IsError, IsCanceled and IsSuccess all end the scan by setting Progress to zero, which re-enables
             // Start.
             Progress = 0;
         }

@@ -124,7 +124,7 @@ namespace ModuleConfigurator.ModuleScanners
 
 		public void BeginScan(Action<ScanningState> callbackState)
 		{
-			var state = new ScanningState(callbackState) { State = EScanState.NotReady };
+			var state = new ScanningState(callbackState) { State = EScanState.InProcess };
 			Task.Factory.StartNew(() => Scanning(state));
 		}
 
@@ -157,7 +157,7 @@ namespace ModuleConfigurator.ModuleScanners
 				catch (Exception e)
 				{
 					callbackState.ErrorMessage = e.Message;
-					callbackState.State = EScanState.Failure;
+					callbackState.State = EScanState.IsError;
 					return;
 				}
 
@@ -169,14 +169,14 @@ namespace ModuleConfigurator.ModuleScanners
 					if (CheckStop != null && CheckStop() == false)
 					{
 						serialPortController.Close();
-						callbackState.State = EScanState.Aborted;
+						callbackState.State = EScanState.IsCanceled;
 						return;
 					}
 
 					if (callbackState.IsCancellationRequest)
 					{
 						serialPortController.Close();
-						callbackState.State = EScanState.Aborted;
+						callbackState.State = EScanState.IsCanceled;
 						return;
 					}
 
@@ -185,11 +185,11 @@ namespace ModuleConfigurator.ModuleScanners
 					var getIdentityRequest = GetIdentityInfoRequest(address);
 					var response = serialPortController.ExecuteCommand(getIdentityRequest);
 
-					// A port lost mid-scan ends the scan as Aborted, not Failure.
+					// A port lost mid-scan ends the scan as IsCanceled, not IsError.
 					if (serialPortController.IsConnected == false)
 					{
 						serialPortController.Close();
-						callbackState.State = EScanState.Aborted;
+						callbackState.State = EScanState.IsCanceled;
 						return;
 					}
 
@@ -210,12 +210,12 @@ namespace ModuleConfigurator.ModuleScanners
 						callbackState.FoundModules.Add(new ScanResult(moduleLayoutInfos, stateMessage, comInfo));
 					}
 
-					// The final value is 100*254/255, about 99.6; the Ready state, not progress,
+					// The final value is 100*254/255, about 99.6; the IsSuccess state, not progress,
 					// marks completion.
 					callbackState.Progress = 100.0d*address/255;
 				}
 
-				callbackState.State = EScanState.Ready;
+				callbackState.State = EScanState.IsSuccess;
 				serialPortController.Close();
 			}
 		}
