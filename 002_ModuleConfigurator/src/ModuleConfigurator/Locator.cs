@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Forms;
 using ModuleConfigurator.Interfaces;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Properties;
 using ModuleConfigurator.ViewModel;
+using ModuleConfigurator.XmlModuleConfigurationsProvider;
 
 namespace ModuleConfigurator
 {
@@ -27,6 +32,26 @@ namespace ModuleConfigurator
         public static void OpenConfigurationWithConfirmIfRequired(Action openConfig)
         {
             openConfig();
+        }
+
+        /// <summary>
+        /// A layout whose signature is not valid opens only after the user answers Yes; a signed
+        /// layout, or one from a provider without signatures, opens at once.
+        /// </summary>
+        public static void OpenConfigurationWithConfirmIfRequired(IModuleLayoutInfo info, Action openConfig)
+        {
+            if (!(info is XmlModuleConfigurationInfo xmlInfo) || xmlInfo.SignatureIsValid)
+            {
+                openConfig();
+                return;
+            }
+
+            VisualController.ShowMessageBox(string.Format(Resources.SignatureIsNotValidQuestion, info.Name),
+                MessageBoxButton.YesNo, MessageBoxIcon.Question, result =>
+                {
+                    if (result == DialogResult.Yes)
+                        openConfig();
+                });
         }
 
         internal static object _locker = new object();

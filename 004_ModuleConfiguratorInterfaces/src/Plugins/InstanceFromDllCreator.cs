@@ -25,7 +25,7 @@ namespace ModuleConfigurator.Interfaces.Plugins
 				{
 					// Any file that fails to load or enumerate types is logged and skipped, and
 					// the other files are still scanned.
-					var dllFileAssembly = Assembly.LoadFile(dllFile);
+					var dllFileAssembly = Assembly.LoadFrom(dllFile);
 					foreach (Type type in dllFileAssembly.GetTypes())
 					{
 						//Class instances

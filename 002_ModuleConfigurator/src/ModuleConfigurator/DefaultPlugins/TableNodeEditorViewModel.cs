@@ -1,5 +1,4 @@
 using ModuleConfigurator.Common.MVVM;
-using ModuleConfigurator.Common.ViewsExtensions;
 using ModuleConfigurator.Interfaces.Configurations;
 using ModuleConfigurator.Interfaces.Plugins;
 using ModuleConfigurator.Properties;

@@ -1,5 +1,4 @@
 using System.Windows;
-using ModuleConfigurator.Interfaces.Configurations.Parameters.CustomTypeParameters.SpecialParameters;
 
 namespace ModuleConfigurator.View
 {

@@ -16,8 +16,6 @@ using ModuleConfigurator.Interfaces;
 using ModuleConfigurator.Interfaces.Communicators;
 using ModuleConfigurator.Interfaces.Configurations;
 using ModuleConfigurator.Interfaces.Plugins;
-using ModuleConfigurator.ModuleConfiguration;
-using ModuleConfigurator.ModuleConfiguration.Controls;
 using ModuleConfigurator.Properties;
 using ModuleConfigurator.XmlModuleConfigurationsProvider;
 using Timer = System.Threading.Timer;

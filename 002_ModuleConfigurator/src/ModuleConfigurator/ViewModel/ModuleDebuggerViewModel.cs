@@ -209,7 +209,7 @@ namespace ModuleConfigurator.ViewModel
 						csv.ExportToFile(save.FileName);
 						// Opens the exported file with the shell's default handler; a missing
 						// association surfaces as the caught exception.
-						Process.Start(save.FileName);
+						Process.Start(new ProcessStartInfo(save.FileName) { UseShellExecute = true });
 					}
 					catch (Exception ex)
 					{

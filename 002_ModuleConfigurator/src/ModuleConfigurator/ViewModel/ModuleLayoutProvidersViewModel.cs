@@ -65,7 +65,7 @@ namespace ModuleConfigurator.ViewModel
       // The layout is created on a worker thread behind a loading dialog. Errors become a message
       // box, and the dialog is closed whether loading succeeds or fails.
       OpenConfiguration = new RelayCommand<ModuleConfigurationInfoViewModel>(
-        configInfo => Locator.OpenConfigurationWithConfirmIfRequired(
+        configInfo => Locator.OpenConfigurationWithConfirmIfRequired(configInfo.ModuleConfigurationInfo,
        () =>
        {
                 var closeShowLoadingDialog = Locator.VisualController.ShowLoadingDialog();

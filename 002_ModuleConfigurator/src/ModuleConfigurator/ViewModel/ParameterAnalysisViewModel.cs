@@ -151,7 +151,7 @@ namespace ModuleConfigurator.ViewModel
                     csv.ExportToFile(dlg.FileName);
                     // Opens the file with its associated application; a failure there shows the
                     // same message box as a failed write.
-                    System.Diagnostics.Process.Start(dlg.FileName);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(dlg.FileName) { UseShellExecute = true });
                 }
                 catch (Exception ex)
                 {

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using Common.MVVM;
 using ModuleConfigurator.Common.MVVM;
 using ModuleConfigurator.Interfaces;
 using ModuleConfigurator.Interfaces.Configurations;
