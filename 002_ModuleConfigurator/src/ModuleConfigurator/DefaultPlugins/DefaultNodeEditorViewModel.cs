@@ -36,7 +36,7 @@ namespace ModuleConfigurator.DefaultPlugins
       public DefaultNodeEditorViewModel(IParameterGroup parameterGroup,
                                         Action<ISimpleCommand> addCommandAction,
                                         ModuleLayoutViewModel configurationViewModel,
-                                        DefaultNodeEditorViewModel parentParameterGroupViewModel)
+                                        DefaultNodeEditorViewModel parentParameterGroupViewModel = null)
       {
          isSelected = false;
          ParentParameterGroupViewModel = parentParameterGroupViewModel;

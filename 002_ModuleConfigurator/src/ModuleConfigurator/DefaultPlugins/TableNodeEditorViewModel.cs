@@ -186,10 +186,10 @@ namespace ModuleConfigurator.DefaultPlugins
                     else
                         BuildParametersAsColumnsView();
                     break;
-                case ETableView.Vertical:
+                case ETableView.ParamatersAsColumns:
                     BuildParametersAsColumnsView();
                     break;
-                case ETableView.Horizontal:
+                case ETableView.NodesAsColumns:
                     // With no split number, all groups appear as columns on a single page.
                     if (defaultNodeEditorViewModel.ParameterGroup.SplitColumnsNumber == null)
                     {
@@ -202,12 +202,12 @@ namespace ModuleConfigurator.DefaultPlugins
                             // Up to 32 groups fit on one page; more are split into combo-box
                             // pages.
                             if (defaultNodeEditorViewModel.ParameterGroupViewModels.Count <= 32)
-                                goto case ESplitColumnsView.AutoComboBox;
-                            goto case ESplitColumnsView.ComboBox;
-                        case ESplitColumnsView.AutoComboBox:
+                                goto case ESplitColumnsView.AsNodes;
+                            goto case ESplitColumnsView.AsComboBox;
+                        case ESplitColumnsView.AsNodes:
                             BuildParametersAsRowsView(defaultNodeEditorViewModel.ParameterGroupViewModels);
                             break;
-                        case ESplitColumnsView.ComboBox:
+                        case ESplitColumnsView.AsComboBox:
                             var parameterGroups = defaultNodeEditorViewModel.ParameterGroupViewModels;
                             splitColumnsNumber =
                                 defaultNodeEditorViewModel.ParameterGroup.SplitColumnsNumber.GetValueOrDefault();

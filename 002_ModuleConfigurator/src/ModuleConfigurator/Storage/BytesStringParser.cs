@@ -25,19 +25,19 @@ namespace ModuleConfigurator.Storage
                     // 0x1234 gives "3412".
                     bBytes = BitConverter.GetBytes(Convert.ToSingle(value));
                     break;
-                case EBaseType.UInt32:
+                case EBaseType.Ulong:
                     bBytes = BitConverter.GetBytes(Convert.ToUInt32(value));
                     break;
-                case EBaseType.Int32:
+                case EBaseType.Long:
                     bBytes = BitConverter.GetBytes(Convert.ToInt32(value));
                     break;
-                case EBaseType.UInt16:
+                case EBaseType.Ushort:
                     bBytes = BitConverter.GetBytes(Convert.ToUInt16(value));
                     break;
-                case EBaseType.Int16:
+                case EBaseType.Short:
                     bBytes = BitConverter.GetBytes(Convert.ToInt16(value));
                     break;
-                case EBaseType.UInt8:
+                case EBaseType.Byte:
                     // UInt8 takes either a whole byte array or a single convertible value.
                     var val = value as byte[];
                     if(val != null)
@@ -47,7 +47,7 @@ namespace ModuleConfigurator.Storage
                     else
                     bBytes = new[] { Convert.ToByte(value) };
                     break;
-                case EBaseType.String:
+                case EBaseType.Char:
                     // Code page 1251 is used in both directions so text round-trips. Characters it
                     // cannot represent do not.
                     bBytes = Encoding.GetEncoding(1251).GetBytes(value.ToString());
@@ -63,7 +63,7 @@ namespace ModuleConfigurator.Storage
         public static object GetValueFromString(EBaseType baseType, string stringBytes)
         {
             // Reverse of the null and empty handling on save.
-            if (stringBytes.Length == 0) return baseType == EBaseType.String ? "" : (object)null;
+            if (stringBytes.Length == 0) return baseType == EBaseType.Char ? "" : (object)null;
             // Integer division drops a trailing odd character, so "abc" yields one byte.
             var byteArray = new byte[stringBytes.Length / 2];
             for (int i = 0; i < (stringBytes.Length / 2); i++)
@@ -74,19 +74,19 @@ namespace ModuleConfigurator.Storage
                     // Reads from offset 0. Extra bytes are ignored, and too few bytes throw
                     // ArgumentException.
                     return BitConverter.ToSingle(byteArray, 0);
-                case EBaseType.UInt32:
+                case EBaseType.Ulong:
                     return BitConverter.ToUInt32(byteArray, 0);
-                case EBaseType.Int32:
+                case EBaseType.Long:
                     return BitConverter.ToInt32(byteArray, 0);
-                case EBaseType.UInt16:
+                case EBaseType.Ushort:
                     return BitConverter.ToUInt16(byteArray, 0);
-                case EBaseType.Int16:
+                case EBaseType.Short:
                     return BitConverter.ToInt16(byteArray, 0);
-                case EBaseType.UInt8:
+                case EBaseType.Byte:
                     // One byte comes back as a byte and more as a byte array, mirroring the two
                     // UInt8 forms accepted on save.
                     return byteArray.Length == 1 ? (object)byteArray[0] : byteArray;
-                case EBaseType.String:
+                case EBaseType.Char:
                     return Encoding.GetEncoding(1251).GetChars(byteArray)
                         .Aggregate<char, string>(null, (current, ch) => current + ch);
                 default:

@@ -455,9 +455,9 @@ namespace ModuleConfigurator.ViewModel
                 {
                     switch (feedBack.State)
                     {
-                        case ECommunicatorRequestState.InProgress:
+                        case ECommunicatorRequestState.InProcess:
                             return;
-                        case ECommunicatorRequestState.Completed:
+                        case ECommunicatorRequestState.CompletedWithSuccess:
                             // Success is reported only when messages are enabled and the command
                             // asks to notify. Errors are always shown. The lock and unlock
                             // commands pass false to stay quiet on success.
@@ -465,12 +465,12 @@ namespace ModuleConfigurator.ViewModel
                                 moduleCommand.Notify)
                                 Locator.VisualController.ShowInfoMessage(new InfoMessageData(string.Format(Resources.CommunicationViewModel_CommandSuccess, moduleCommand.Name), EInfoMessageType.Info));
                             break;
-                        case ECommunicatorRequestState.Error:
+                        case ECommunicatorRequestState.CompleteWithError:
                             Locator.VisualController.ShowMessageBox(
                                 string.Format(Resources.CommunicationViewModel_CommandError, moduleCommand.Name),
                                 MessageBoxButton.OK, MessageBoxIcon.Error, null);
                             return;
-                        case ECommunicatorRequestState.Cancelled:
+                        case ECommunicatorRequestState.Canceled:
                             return;
                         default:
                             throw new ArgumentOutOfRangeException();
@@ -551,17 +551,17 @@ namespace ModuleConfigurator.ViewModel
         {
             switch (callback.State)
             {
-                case ECommunicatorRequestState.InProgress:
+                case ECommunicatorRequestState.InProcess:
                     ConfigurationViewModel.ReadWriteProgressValue = callback.PercentageProgress;
                     break;
-                case ECommunicatorRequestState.Completed:
+                case ECommunicatorRequestState.CompletedWithSuccess:
                     Final();
                     break;
-                case ECommunicatorRequestState.Error:
+                case ECommunicatorRequestState.CompleteWithError:
                     Locator.VisualController.ShowInfoMessage(new InfoMessageData(callback.ErrorMessage, EInfoMessageType.Error, EDelayType.Short));
                     Final();
                     break;
-                case ECommunicatorRequestState.Cancelled:
+                case ECommunicatorRequestState.Canceled:
                     Final();
                     break;
                 default:
@@ -623,8 +623,8 @@ namespace ModuleConfigurator.ViewModel
                 // Progress is updated on every callback, but the panel and flags are restored only
                 // on Completed or Error. A Cancelled write leaves ReadOrWriteNow set and the tree
                 // view disabled.
-                if (feedBack.State != ECommunicatorRequestState.Completed &&
-                    feedBack.State != ECommunicatorRequestState.Error)
+                if (feedBack.State != ECommunicatorRequestState.CompletedWithSuccess &&
+                    feedBack.State != ECommunicatorRequestState.CompleteWithError)
                     return;
 
                 ConfigurationViewModel.ReadWritePanelVisibility = Visibility.Collapsed;
@@ -634,7 +634,7 @@ namespace ModuleConfigurator.ViewModel
                 ConfigurationViewModel.ParameterGroupEditor?.Refresh();
                 ConfigurationViewModel.TreeViewEnable = true;
 
-                if (feedBack.State != ECommunicatorRequestState.Error)
+                if (feedBack.State != ECommunicatorRequestState.CompleteWithError)
                     return;
 
                 foreach (var errRegInfo in feedBack.FinishedRegistersInfos)
@@ -790,8 +790,8 @@ namespace ModuleConfigurator.ViewModel
         {
             // Only final states are handled. InProgress and Cancelled are ignored, so a cancelled
             // read never updates the version display.
-            if (callback.State != ECommunicatorRequestState.Completed &&
-                callback.State != ECommunicatorRequestState.Error)
+            if (callback.State != ECommunicatorRequestState.CompletedWithSuccess &&
+                callback.State != ECommunicatorRequestState.CompleteWithError)
                 return;
 
             var values = new List<int>();

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Properties;
 using ModuleConfigurator.Styles;
 using NLog;
 using NMessageBoxIcon = System.Windows.Forms.MessageBoxIcon;

@@ -57,7 +57,7 @@ namespace ModuleConfigurator.ViewModel
 			else
 			{
 				this.communicators = PluginHost.GetNewPluginInstancesByType<CommunicatorWidgetBase>();
-				this.communicators.ForEach(x => x.DisplayMode = ECommunicatorWidgetMode.DebuggerMode);
+				this.communicators.ForEach(x => x.DisplayMode = ECommunicatorWidgetMode.Debug);
 				// Prefers the communicator used last time, matched by title; falls back to the
 				// first plugin when none matches.
 				if (!string.IsNullOrEmpty(Settings.Default.LastCommunicatorName))
@@ -456,7 +456,7 @@ namespace ModuleConfigurator.ViewModel
 						ReadWriteProgress = feedBack.PercentageProgress;
 						// Intermediate states only update progress; Success and Error both end the
 						// operation and release the busy flag.
-						if (feedBack.State != ECommunicatorRequestState.Success && feedBack.State != ECommunicatorRequestState.Error) return;
+						if (feedBack.State != ECommunicatorRequestState.CompletedWithSuccess && feedBack.State != ECommunicatorRequestState.CompleteWithError) return;
 						Locator.VisualController.Dispatcher.BeginInvoke((Action)(()=>
 						{
 							ReadWriteProgress = 0;
@@ -478,7 +478,7 @@ namespace ModuleConfigurator.ViewModel
 					.BeginWrite(registers, ECommunicatorRequestPriority.VeryHigh, isCommand, feedBack =>
 					{
 						ReadWriteProgress = feedBack.PercentageProgress;
-						if (feedBack.State != ECommunicatorRequestState.Success && feedBack.State != ECommunicatorRequestState.Error) return;
+						if (feedBack.State != ECommunicatorRequestState.CompletedWithSuccess && feedBack.State != ECommunicatorRequestState.CompleteWithError) return;
 						Locator.VisualController.Dispatcher.BeginInvoke((Action)(() =>
 						{
 							ReadWriteProgress = 0;
@@ -503,7 +503,7 @@ namespace ModuleConfigurator.ViewModel
 				{
 					// Failed cycles are skipped silently and the timer keeps firing; the graph is
 					// redrawn without default scaling so the user's zoom is kept.
-					if (feedBack.State != ECommunicatorRequestState.Success) return;
+					if (feedBack.State != ECommunicatorRequestState.CompletedWithSuccess) return;
 					BuildGraph();
 				});
 		}

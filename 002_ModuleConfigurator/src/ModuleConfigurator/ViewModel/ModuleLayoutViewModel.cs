@@ -796,7 +796,7 @@ namespace ModuleConfigurator.ViewModel
             });
 
             Locator.VisualController.ShowInfoMessage(new InfoMessageData(Resources.ModuleLayoutViewModel_SettingsSaved,
-                EInfoMessageType.Ok));
+                EInfoMessageType.Info));
         }
 
         /// <summary>

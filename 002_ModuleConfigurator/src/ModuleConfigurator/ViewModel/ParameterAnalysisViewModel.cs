@@ -364,19 +364,19 @@ namespace ModuleConfigurator.ViewModel
             debuggerViewModel.SelectedCommunicator.Communicator.BeginRead(Parameters.Select(x => x.Register), ECommunicatorRequestPriority.Normal, (s) =>
             {
                 // Only final states are handled; intermediate progress reports are ignored.
-                if (s.State == ECommunicatorRequestState.InProgress)
+                if (s.State == ECommunicatorRequestState.InProcess)
                     return;
                 Locator.VisualController.Dispatcher.Invoke(new Action(() =>
                 {
                     // Samples are added only on Success or Warning; Failed stops reading, but the
                     // plot is still refreshed.
-                    if (s.State == ECommunicatorRequestState.Success || s.State == ECommunicatorRequestState.Warning)
+                    if (s.State == ECommunicatorRequestState.CompletedWithSuccess || s.State == ECommunicatorRequestState.Warning)
                         foreach (var parameter in Parameters)
                         {
                             parameter.FillValueToSamples();
                             parameter.CalcResult();
                         }
-                    else if (s.State == ECommunicatorRequestState.Failed)
+                    else if (s.State == ECommunicatorRequestState.CompleteWithError)
                         StopReadCommand.Execute(null);
                     UpdateLinearGraph();
                     RaisePropertyChanged("SamplesVisibility");

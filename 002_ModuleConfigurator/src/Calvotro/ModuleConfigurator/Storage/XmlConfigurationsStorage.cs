@@ -143,7 +143,7 @@ namespace ModuleConfigurator.Storage
                 // Because of that, the success callback in SaveToFile still runs after the handler
                 // returns.
                 Locator.VisualController.ShowInfoMessage(new InfoMessageData(
-                    string.Format(Resources.XmlConfigurationsStorage_ErrorSaveSetting, fileName, ex.Message), EInfoMessageType.Error, EDelayType.Standart));
+                    string.Format(Resources.XmlConfigurationsStorage_ErrorSaveSetting, fileName, ex.Message), EInfoMessageType.Error, EDelayType.Medium));
             }
         }
 
@@ -229,7 +229,7 @@ namespace ModuleConfigurator.Storage
                                     else
                                     {
                                         string message = string.Format(Resources.XmlConfigurationsStorage_ParamWithTagNotExist, loadedParam.Tag);
-                                        Locator.VisualController.ShowInfoMessage(new InfoMessageData(message, EInfoMessageType.Error, EDelayType.Standart));
+                                        Locator.VisualController.ShowInfoMessage(new InfoMessageData(message, EInfoMessageType.Error, EDelayType.Medium));
                                     }
                                 }
                             }
@@ -314,7 +314,7 @@ namespace ModuleConfigurator.Storage
                             {
                                 var message = "Ошибка загрузки параметра с тэгом " + loadedParam.Tag + ". " + ex.Message;
                                 Locator.VisualController.ShowInfoMessage(new InfoMessageData(
-                                    message, EInfoMessageType.Error, EDelayType.Standart));
+                                    message, EInfoMessageType.Error, EDelayType.Medium));
                             }
                         }
                         loadedAction(foundConfig);
@@ -452,7 +452,7 @@ namespace ModuleConfigurator.Storage
                                         else
                                         {
                                             string message = "Параметр с тэгом " + loadedParam.Tag + " не найден в текущей конфигурации";
-                                            Locator.VisualController.ShowInfoMessage(new InfoMessageData(message, EInfoMessageType.Error, EDelayType.Standart));
+                                            Locator.VisualController.ShowInfoMessage(new InfoMessageData(message, EInfoMessageType.Error, EDelayType.Medium));
                                         }
                                     }
                                 }
