@@ -43,7 +43,7 @@ namespace ModuleConfigurator.Plugins.Common.LogicRules
         private EData operandType;
         /// <summary>
         /// Priority of the operator that produced the current Formula. A following operator with a
-        /// lower number wraps Formula in parentheses.
+        /// lower number, or a binary one with the same number, wraps Formula in parentheses.
         /// </summary>
         private int lastPriority;
 
@@ -176,7 +176,10 @@ namespace ModuleConfigurator.Plugins.Common.LogicRules
         /// </summary>
         private string WrapToParenthesis(Operation.ECode opCode)
         {
+            // The parser nests operators of one level on the right, so a binary operator wraps a
+            // left side of its own level too: "(a ^ b) | c" parses back as it was compiled.
             string result = lastPriority > CodeOperation[opCode].Priority
+                            || (lastPriority == CodeOperation[opCode].Priority && opCode != Operation.ECode.Negation)
                             ? (string.Format(ParenthesisTemplate, Formula) )
                             : Formula;
             return result;

@@ -55,6 +55,9 @@ namespace ModuleConfigurator.Plugins.Common.LogicRules
                 case Variable.EType.MemoryCycle:
                     Instructions[instrIndex] |= (ushort) (((int)EData.MemoryCycle << (int)EShift.Data) | variable.Index);
                     break;
+                case Variable.EType.MemoryLocal:
+                    Instructions[instrIndex] |= (ushort) (((int)EData.MemoryLocal << (int)EShift.Data) | variable.Index);
+                    break;
                 case Variable.EType.StatusFrequency:
                     Instructions[instrIndex] |= (ushort) (((int)EData.StatusFrequency << (int)EShift.Data) | variable.Index);
                     break;

@@ -55,10 +55,10 @@ namespace ModuleConfigurator.Plugins.Common.LogicRules
             RULE_STATEMENT_MINUSGT = 0,   //  <Statement> ::= <LValue> '->' <LValue>
             RULE_STATEMENT         = 1,   //  <Statement> ::= <LogicRule>
             RULE_LVALUE_GLOBALMEMORY_DOT_BITNUMBER = 2,   //  <LValue> ::= MemoryGlobal '.' BitNumber
-            RULE_LOGICRULE_PIPE    = 3,   //  <LogicRule> ::= <LValue> '|' <LogicRule>
-            RULE_LOGICRULE_CARET   = 4,   //  <LogicRule> ::= <LValue> '^' <LogicRule>
+            RULE_LOGICRULE_PIPE    = 3,   //  <LogicRule> ::= <ConjExpr> '|' <LogicRule>
+            RULE_LOGICRULE_CARET   = 4,   //  <LogicRule> ::= <ConjExpr> '^' <LogicRule>
             RULE_LOGICRULE         = 5,   //  <LogicRule> ::= <ConjExpr>
-            RULE_CONJEXPR_AMP      = 6,   //  <ConjExpr> ::= <LValue> '&' <ConjExpr>
+            RULE_CONJEXPR_AMP      = 6,   //  <ConjExpr> ::= <UnaryExpr> '&' <ConjExpr>
             RULE_CONJEXPR          = 7,   //  <ConjExpr> ::= <UnaryExpr>
             RULE_UNARYEXPR_EXCLAM  = 8,   //  <UnaryExpr> ::= '!' <UnaryExpr>
             RULE_UNARYEXPR         = 9,   //  <UnaryExpr> ::= <Operand>
@@ -203,6 +203,8 @@ namespace ModuleConfigurator.Plugins.Common.LogicRules
                     return Variable.EType.MemoryGlobal;
                 case (int)SymbolConstants.SYMBOL_MemoryCycle:
                     return Variable.EType.MemoryCycle;
+                case (int)SymbolConstants.SYMBOL_MemoryLocal:
+                    return Variable.EType.MemoryLocal;
                 case (int)SymbolConstants.SYMBOL_StatusFrequency:
                     return Variable.EType.StatusFrequency;
                 case (int)SymbolConstants.SYMBOL_StatusVariable:
@@ -260,12 +262,12 @@ namespace ModuleConfigurator.Plugins.Common.LogicRules
                     // <LValue> ::= MemoryGlobal '.' BitNumber
                     return new Variable(Variable.EType.MemoryGlobal, (byte)CreateObject(token.Tokens[2]));
                 case (int)RuleConstants.RULE_LOGICRULE_PIPE:
-                    // <LogicRule> ::= <LValue> '|' <LogicRule>
+                    // <LogicRule> ::= <ConjExpr> '|' <LogicRule>
                     return new BinaryExpression(BinaryExpression.EOperation.BitwiseOr,
                                                  CreateExpression(token.Tokens[0]),
                                                  CreateExpression(token.Tokens[2]));
                 case (int)RuleConstants.RULE_LOGICRULE_CARET:
-                    // <LogicRule> ::= <LValue> '^' <LogicRule>
+                    // <LogicRule> ::= <ConjExpr> '^' <LogicRule>
                     return new BinaryExpression(BinaryExpression.EOperation.BitwiseXor,
                                                  CreateExpression(token.Tokens[0]),
                                                  CreateExpression(token.Tokens[2]));
@@ -273,7 +275,7 @@ namespace ModuleConfigurator.Plugins.Common.LogicRules
                     // <LogicRule> ::= <ConjExpr>
                     return CreateExpression(token.Tokens[0]);
                 case (int)RuleConstants.RULE_CONJEXPR_AMP:
-                    // <ConjExpr> ::= <LValue> '&' <ConjExpr>
+                    // <ConjExpr> ::= <UnaryExpr> '&' <ConjExpr>
                     return new BinaryExpression(BinaryExpression.EOperation.BitwiseAnd,
                                                  CreateExpression(token.Tokens[0]),
                                                  CreateExpression(token.Tokens[2]));
@@ -308,6 +310,8 @@ namespace ModuleConfigurator.Plugins.Common.LogicRules
                 case (int)RuleConstants.RULE_IDENTIFIER_MemoryGlobal:
                     return CreateObject(token.Tokens[0]);
                 case (int)RuleConstants.RULE_IDENTIFIER_MemoryCycle:
+                    return CreateObject(token.Tokens[0]);
+                case (int)RuleConstants.RULE_IDENTIFIER_MemoryLocal:
                     return CreateObject(token.Tokens[0]);
                 case (int)RuleConstants.RULE_IDENTIFIER_StatusFrequency:
                     return CreateObject(token.Tokens[0]);

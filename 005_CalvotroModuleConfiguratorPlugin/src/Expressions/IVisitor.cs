@@ -1,4 +1,4 @@
-namespace ModuleConfigurator.Plugins.MK32.MK32CellLogicRuleEditor
+namespace ModuleConfigurator.Plugins.Common.LogicRules.Expressions
 {
     /// <summary>
     /// Double dispatch over the expression tree; each node's Accept calls the matching overload.
