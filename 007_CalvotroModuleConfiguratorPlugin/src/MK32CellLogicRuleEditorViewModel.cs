@@ -5,6 +5,8 @@ using System.Text;
 using System.Windows;
 using com.calitha.goldparser;
 using ModuleConfigurator.Interfaces.Plugins;
+using ModuleConfigurator.Plugins.Common.LogicRules;
+using Expression = ModuleConfigurator.Plugins.Common.LogicRules.Expressions.Expression;
 using ModuleConfigurator.Plugins.MK32.MK32CellLogicRuleEditor.Properties;
 
 namespace ModuleConfigurator.Plugins.MK32.MK32CellLogicRuleEditor

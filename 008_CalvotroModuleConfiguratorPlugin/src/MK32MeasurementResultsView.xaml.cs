@@ -56,10 +56,12 @@ namespace ModuleConfigurator.Plugins.MK32.MK32MeasurementResults
                 ParameterValueDict.Add($"ConstValueMin0{i:X}18", new DictValue<object>());
                 ParameterValueDict.Add($"ConstValueMax0{i:X}1C", new DictValue<object>());
                 ParameterValueDict.Add($"VariableValueMax0{j:X}20", new DictValue<object>());
-                // These keys match only the base GetOutCurrentParams. The 1.7 variant builds
-                // "OutCurrentMin0F14"-style keys, and this constructor adds none of them.
+                // The base GetOutCurrentParams reads the first two keys; the 1.7 variant reads the
+                // "OutCurrentMin0F14"-style ones, at odd k = 1, 3, 5, 7 for channels 1 to 4.
                 ParameterValueDict.Add($"OutCurrentMin0{k}50", new DictValue<object>());
                 ParameterValueDict.Add($"OutCurrentMax0{k}54", new DictValue<object>());
+                ParameterValueDict.Add($"OutCurrentMin0F{2 * channel_numb - 1}4", new DictValue<object>());
+                ParameterValueDict.Add($"OutCurrentMax0F{2 * channel_numb - 1}8", new DictValue<object>());
 
             }
 
@@ -150,9 +152,9 @@ namespace ModuleConfigurator.Plugins.MK32.MK32MeasurementResults
 
                 Host.Communicator.BeginRead(registers, ECommunicatorRequestPriority.Low, (f) =>
                 {
-                    // The view is updated only when the read reports Finished. In any other final
+                    // The view is updated only when the read succeeds. In any other final
                     // state the static values stay as they were.
-                    if (f.State == ECommunicatorRequestState.Finished)
+                    if (f.State == ECommunicatorRequestState.CompletedWithSuccess)
                         updateTestPointInView.Invoke();
                 });
             }
@@ -225,7 +227,7 @@ namespace ModuleConfigurator.Plugins.MK32.MK32MeasurementResults
 
                 // The current reading is formatted with two decimals, so 4.5 shows as "4.50".
                 ParameterValueDict[tagCurrent].Value = _convertParamValue(
-                    Parameters.Find(x => x.Tag == tagCurrent), "##.##");
+                    Parameters.Find(x => x.Tag == tagCurrent).CurrentValue, "##.##");
 
 
 
