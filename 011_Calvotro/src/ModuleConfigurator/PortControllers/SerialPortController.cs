@@ -159,12 +159,11 @@ namespace ModuleConfigurator.PortControllers
                         toRead = 1;
                     logger.Debug("Кол-во байт к прочтению: " + toRead);
 
-                    // When more bytes are waiting than the buffer has room for, they are
-                    // discarded, yet curPos still advances by that count.
+                    // Only what the buffer has room for is read; the rest is cleared before the
+                    // next request.
                     if (toRead + curPos > receiveBuffer.Length)
-                        _comPort.ReadExisting();
-                    else
-                        _comPort.Read(receiveBuffer, curPos, toRead);
+                        toRead = receiveBuffer.Length - curPos;
+                    _comPort.Read(receiveBuffer, curPos, toRead);
                     curPos += toRead;
 
                     logger.Debug("Байт прочитано: " + curPos);
@@ -193,7 +192,7 @@ namespace ModuleConfigurator.PortControllers
                             strBuild.Append(" " + b);
                         logger.Debug("Error response: " + strBuild);
                     }
-                } while (curPos > 0);
+                } while (curPos < receiveBuffer.Length);
                 logger.Debug("Ожидаемое количество байт принято");
             }
             catch (Exception ex)

@@ -146,17 +146,18 @@ namespace ModuleConfigurator.PortControllers
                 try
                 {
                     int actuallyReceivedSize;
+                    var receivedSize = 0;
                     do
                     {
                         logger.Trace(string.Format("Available bytes is socket: {0}", _socket.Available));
-                        // Each Receive writes from offset 0, so a reply split across packets
-                        // overwrites earlier bytes and only one call's count is compared with the
-                        // full length.
-                        actuallyReceivedSize = _socket.Receive(receiveBuffer, requestCommand.SuccessResponseSize, SocketFlags.None);
+                        // Each Receive appends after the bytes already received, so a reply split
+                        // across packets is put together.
+                        actuallyReceivedSize = _socket.Receive(receiveBuffer, receivedSize, receiveBuffer.Length - receivedSize, SocketFlags.None);
+                        receivedSize += actuallyReceivedSize;
                         logger.Trace(string.Format("Received {0} bytes", actuallyReceivedSize));
                         logger.Trace(string.Format("Response: " + BitConverter.ToString(receiveBuffer)));
-                        // A reply that comes in full in one Receive ends the loop at once.
-                        if (actuallyReceivedSize >= receiveBuffer.Length)
+                        // A reply that is complete ends the loop at once.
+                        if (receivedSize >= receiveBuffer.Length)
                         {
                             logger.Trace("Message accepted in full");
                             break;
@@ -170,7 +171,7 @@ namespace ModuleConfigurator.PortControllers
                             receiveBuffer = errResponse;
                             logger.Trace("Failed response: " + BitConverter.ToString(errResponse));
                         }
-                    } while (actuallyReceivedSize > 0);
+                    } while (actuallyReceivedSize > 0 && receivedSize < receiveBuffer.Length);
                 }
                 catch (Exception ex)
                 {

@@ -113,7 +113,8 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
                         // Intermediate changes such as progress also raise the callback, so only a
                         // final state ends the wait.
                         if (f.State != ECommunicatorRequestState.CompletedWithSuccess 
-                            && f.State != ECommunicatorRequestState.CompleteWithError)
+                            && f.State != ECommunicatorRequestState.CompleteWithError
+                            && f.State != ECommunicatorRequestState.Canceled)
                             return;
                         isCompleted = true;
                     });
@@ -135,7 +136,8 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
             BeginWrite(registers, ECommunicatorRequestPriority.Low, isCommand,
                 f =>
                     {
-                        if (f.State != ECommunicatorRequestState.CompletedWithSuccess &&  f.State != ECommunicatorRequestState.CompleteWithError)
+                        if (f.State != ECommunicatorRequestState.CompletedWithSuccess &&  f.State != ECommunicatorRequestState.CompleteWithError
+                            && f.State != ECommunicatorRequestState.Canceled)
                             return;
                         isCompleted = true;
                     });
@@ -276,7 +278,10 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
                                 (int) Math.Ceiling(100.0/requestsCount*++currentExecutedRequestNum);
                         }
 
-                        // A cancel set after the last packet still wins over errors or success.
+                        // A task cut short by a cancel or a disconnect stays Canceled; a cancel set
+                        // after the last packet still wins over errors or success.
+                        if (currentTask.StateInfo.State == ECommunicatorRequestState.Canceled)
+                            continue;
                         if (currentTask.StateInfo.IsCancellationRequest)
                             currentTask.StateInfo.State = ECommunicatorRequestState.Canceled;
                         else if (hasError)
@@ -468,8 +473,10 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
             // Set first so the queue thread cancels the current task before the next packet and
             // the timer stops.
             IsConnected = false;
-            // Pending tasks are dropped without a final state, so their callbacks never fire.
-            synchPriorityTaskQueue.Clear();
+            // Pending tasks are dropped as Canceled, so their callbacks see a final state.
+            CommunicatorQueueTask droppedTask;
+            while ((droppedTask = synchPriorityTaskQueue.Dequeue()) != null)
+                droppedTask.StateInfo.State = ECommunicatorRequestState.Canceled;
             if (connectingThread != null && connectingThread.IsAlive)
             {
                 try
