@@ -1,0 +1,265 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using ModuleConfigurator.Communicators.ModbusRtu;
+using ModuleConfigurator.Communicators.ModbusRtu.Properties;
+using ModuleConfigurator.Interfaces.Communicators;
+using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.Stubs;
+using Xunit;
+
+namespace ModuleConfigurator.Tests
+{
+    /// <summary>
+    /// The TCP communicator as the program drives it, through ICommunicator, against the device
+    /// stand-in. The collection keeps tests that change the communicators' statics apart.
+    /// </summary>
+    [Collection("Communicator statics")]
+    public class ModbusRtuCommunicatorTests : IDisposable
+    {
+        private const byte SlaveAddress = 17;
+        private const int WaitMs = 10000;
+        private readonly ModbusDevice device = new ModbusDevice(0, SlaveAddress, 64);
+        private readonly ModbusRtuOverTcpCommunicator communicator;
+
+        public ModbusRtuCommunicatorTests()
+        {
+            communicator = new ModbusRtuOverTcpCommunicator { IpAddress = "127.0.0.1", IpPort = device.Port, ModuleAddress = SlaveAddress };
+        }
+
+        public void Dispose()
+        {
+            communicator.Dispose();
+            device.Dispose();
+        }
+
+        [Fact]
+        public void ReadPutsTheDevicesWordsIntoContentLowByteFirst()
+        {
+            device.Registers[0] = 0x1234;
+            device.Registers[2] = 0x9ABC;
+            var word = new TestRegister(0, 2);
+            // Byte address 5 is the high byte of word 2.
+            var oddByte = new TestRegister(5, 1);
+            Connect();
+
+            communicator.Read(new[] { word, oddByte });
+
+            Assert.Equal(new byte[] { 0x34, 0x12 }, word.Content);
+            Assert.Equal(new byte[] { 0x9A }, oddByte.Content);
+        }
+
+        [Fact]
+        public void WriteFillsTheDeviceImageAndACommandGoesOutAs06()
+        {
+            var functions = new List<byte>();
+            device.RequestReceived += f => { lock (functions) functions.Add(f[1]); };
+            Connect();
+
+            // Byte address 9 is the high byte of word 4.
+            communicator.Write(new[] { new TestRegister(4, 4, 0x11, 0x22, 0x33, 0x44), new TestRegister(9, 1, 0x55) });
+            communicator.Write(new[] { new TestRegister(10, 2, 0x01, 0x02) }, true);
+
+            Assert.Equal(new ushort[] { 0x2211, 0x4433, 0x5500, 0x0201 }, device.Registers.Skip(2).Take(4));
+            lock (functions)
+                Assert.Equal(new byte[] { 0x10, 0x10, 0x06 }, functions.Where(f => f != 0x08));
+        }
+
+        [Fact]
+        public void AReadLongerThanMaxReadWriteByteLengthGoesOutAsSeveralRequests()
+        {
+            for (var i = 0; i < 7; i++)
+                device.Registers[i] = (ushort) (0x1110 * i + 1);
+            var reads = 0;
+            device.RequestReceived += f => { if (f[1] == 0x03) Interlocked.Increment(ref reads); };
+            communicator.MaxReadWriteByteLength = 4;
+            var large = new TestRegister(0, 10);
+            var next = new TestRegister(10, 4);
+            Connect();
+
+            communicator.Read(new[] { large, next });
+
+            Assert.Equal(new byte[] { 0x01, 0x00, 0x11, 0x11, 0x21, 0x22, 0x31, 0x33, 0x41, 0x44 }, large.Content);
+            Assert.Equal(new byte[] { 0x51, 0x55, 0x61, 0x66 }, next.Content);
+            Assert.Equal(4, reads);
+        }
+
+        [Fact]
+        public void AnAddressTheDeviceRefusesEndsTheRequestInErrorWithAMessage()
+        {
+            Connect();
+
+            var callback = Run(action => communicator.BeginRead(new[] { new TestRegister(200, 2) }, ECommunicatorRequestPriority.Normal, action));
+
+            Assert.Equal(ECommunicatorRequestState.CompleteWithError, callback.State);
+            Assert.Contains(string.Format(Resources.ExceptionResponse, 2), callback.ErrorMessage);
+        }
+
+        [Fact]
+        public void ADeviceThatStopsAnsweringDisconnectsTheCommunicator()
+        {
+            var period = ModbusRtuCommunicatorBase.TestConnectionPeriodMs;
+            ModbusRtuCommunicatorBase.TestConnectionPeriodMs = 50;
+            try
+            {
+                using (var disconnected = new ManualResetEventSlim())
+                {
+                    communicator.ConnectionChanged += (s, e) => { if (!e.IsConnected) disconnected.Set(); };
+                    Connect();
+
+                    device.Dispose();
+
+                    Assert.True(disconnected.Wait(WaitMs));
+                    Assert.False(communicator.IsConnected);
+                }
+            }
+            finally
+            {
+                ModbusRtuCommunicatorBase.TestConnectionPeriodMs = period;
+            }
+        }
+
+        [Fact]
+        public void ADisconnectCancelsTheRequestInFlightAndTheWaitingOnes()
+        {
+            communicator.MaxReadWriteByteLength = 2;
+            using (var pendingQueued = new ManualResetEventSlim())
+            using (var finished = new CountdownEvent(2))
+            {
+                device.RequestReceived += f =>
+                {
+                    if (f[1] == 0x03)
+                        pendingQueued.Wait(WaitMs);
+                };
+                Connect();
+
+                var cutShort = communicator.BeginRead(new[] { new TestRegister(0, 6) }, ECommunicatorRequestPriority.Normal, f =>
+                {
+                    // After the first of its three packets.
+                    if (f.State == ECommunicatorRequestState.InProcess && f.PercentageProgress > 0 && communicator.IsConnected)
+                        communicator.Disconnect();
+                    else if (f.State != ECommunicatorRequestState.InProcess)
+                        finished.Signal();
+                });
+                var pending = communicator.BeginRead(new[] { new TestRegister(8, 2) }, ECommunicatorRequestPriority.Low, f =>
+                {
+                    if (f.State != ECommunicatorRequestState.InProcess)
+                        finished.Signal();
+                });
+                pendingQueued.Set();
+
+                Assert.True(finished.Wait(WaitMs));
+                Assert.Equal(ECommunicatorRequestState.Canceled, cutShort.State);
+                Assert.Equal(ECommunicatorRequestState.Canceled, pending.State);
+            }
+        }
+
+        [Fact]
+        public void QueuedRequestsAreServedByPriorityAndInTurnWithinOne()
+        {
+            var served = new List<int>();
+            using (var holding = new ManualResetEventSlim())
+            using (var release = new ManualResetEventSlim())
+            {
+                device.RequestReceived += f =>
+                {
+                    if (f[1] != 0x03)
+                        return;
+                    // Word 40 holds the link while the others are queued.
+                    if (f[3] == 40)
+                    {
+                        holding.Set();
+                        release.Wait(WaitMs);
+                    }
+                    else
+                        lock (served)
+                            served.Add(f[3]);
+                };
+                Connect();
+                communicator.BeginRead(new[] { new TestRegister(80, 2) }, ECommunicatorRequestPriority.Normal);
+                Assert.True(holding.Wait(WaitMs));
+
+                var priorities = new[]
+                {
+                    ECommunicatorRequestPriority.Low, ECommunicatorRequestPriority.Normal, ECommunicatorRequestPriority.High,
+                    ECommunicatorRequestPriority.System, ECommunicatorRequestPriority.VeryHigh, ECommunicatorRequestPriority.Normal
+                };
+                using (var finished = new CountdownEvent(priorities.Length))
+                {
+                    // Request i reads word i.
+                    for (var i = 0; i < priorities.Length; i++)
+                        communicator.BeginRead(new[] { new TestRegister(2 * i, 2) }, priorities[i], f =>
+                        {
+                            if (f.State != ECommunicatorRequestState.InProcess)
+                                finished.Signal();
+                        });
+                    release.Set();
+
+                    Assert.True(finished.Wait(WaitMs));
+                }
+            }
+            Assert.Equal(new[] { 3, 4, 2, 1, 5, 0 }, served);
+        }
+
+        private void Connect()
+        {
+            using (var connected = new ManualResetEventSlim())
+            {
+                communicator.BeginConnect(connected.Set);
+                Assert.True(connected.Wait(WaitMs));
+            }
+            Assert.True(communicator.IsConnected);
+        }
+
+        private static CommunicatorRequestCallback Run(Func<Action<CommunicatorRequestCallback>, CommunicatorRequestCallback> begin)
+        {
+            using (var finished = new ManualResetEventSlim())
+            {
+                var callback = begin(f =>
+                {
+                    if (f.State != ECommunicatorRequestState.InProcess)
+                        finished.Set();
+                });
+                Assert.True(finished.Wait(WaitMs));
+                return callback;
+            }
+        }
+
+        /// <summary>
+        /// A plain IRegister: Content holds Size bytes, copied from the part of a packet's data
+        /// that covers them.
+        /// </summary>
+        private class TestRegister : IRegister
+        {
+            public TestRegister(int address, int size, params byte[] content)
+            {
+                Address = address;
+                Size = size;
+                Content = content.Length > 0 ? content : new byte[size];
+            }
+
+            public event Action<IRegister> ContentChanged;
+
+            public int Address { get; }
+
+            public bool AddressUseHex { get; set; }
+
+            public int Size { get; }
+
+            public byte[] Content { get; }
+
+            public ERegisterAccessMode AccessMode
+            {
+                get { return ERegisterAccessMode.ReadWrite; }
+            }
+
+            public void CopyToContent(int sourceAddress, byte[] sourceData, bool isFinalCopy)
+            {
+                for (var i = 0; i < Size; i++)
+                    if (Address + i - sourceAddress >= 0 && Address + i - sourceAddress < sourceData.Length)
+                        Content[i] = sourceData[Address + i - sourceAddress];
+            }
+        }
+    }
+}
