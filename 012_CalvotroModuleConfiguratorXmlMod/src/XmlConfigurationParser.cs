@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 using ModuleConfigurator.Interfaces;
 using ModuleConfigurator.Interfaces.Configurations;
 using ModuleConfigurator.XmlModuleConfigurationsProvider.Entities;
@@ -14,7 +13,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
     /// <summary>
     /// Парсинг конфигурационного файла.
     /// </summary>
-    class XmlConfigurationParser
+    public class XmlConfigurationParser
     {
         /// <summary>
         ///     Тег текущего столбца таблицы.
@@ -472,7 +471,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                     currentStruct.FirmWareAvailabilityChecker = new AvailabilityChecker(firmWareAvailabilityChecker);
                     // Parameter tags are prefixed with the column tag only in group view or when a
                     // GUI plug-in is named; otherwise they keep the template tag.
-                    if (currentGroup.DisplayMode == EDisplayMode.GroupView || guiPl != null)
+                    if (currentGroup.DisplayMode == EDisplayMode.PluginOnly || guiPl != null)
                     {
                         var parameters = GetAllParameters(currentStruct);
                         foreach (XmlParameter parameter in parameters)
@@ -587,7 +586,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                     throw new InvalidOperationException("Тип данных '" + typeName + "' не объявлен");
                 var valueType = configuration.InternalDataTypesDict[typeName];
                 // The register size in bytes comes from the data type, not from the XML.
-                uint registerSize = valueType.GetByteLength();
+                uint registerSize = (uint)valueType.GetByteLength();
 
                 string description = null;
                 string additionalDescription = null;
@@ -816,6 +815,31 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
         }
 
         /// <summary>
+        /// Same as ParseHexOrDecValue(string); isHex tells whether the value was written in hex.
+        /// </summary>
+        public static int ParseHexOrDecValue(string sourceValue, out bool isHex)
+        {
+            isHex = sourceValue.ToUpper().Contains("0X");
+            return ParseHexOrDecValue(sourceValue);
+        }
+
+        /// <summary>
+        /// The register's address as its AddressUseHex says.
+        /// </summary>
+        public static string GetAddressAsString(IRegister register)
+        {
+            return GetAddressAsString(register.Address, register.AddressUseHex);
+        }
+
+        /// <summary>
+        /// Hex as ParseHexOrDecValue reads it back, e.g. 26 gives "0x001A", or decimal "26".
+        /// </summary>
+        public static string GetAddressAsString(int address, bool useHex)
+        {
+            return useHex ? "0x" + address.ToString("X4") : address.ToString();
+        }
+
+        /// <summary>
         /// Парсит hex значение, может содержать 0х в начале(опционально).
         /// </summary>
         /// <param name="sourceValue">Входное значение.</param>
@@ -884,6 +908,9 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
             {
                 case "Item":
                     XmlParameter item = ParseParameter(reader, configuration, targetGroup);
+                    // An invisible item gives no elements.
+                    if (item == null)
+                        break;
                     // Here private write access is forced only when the program access level is
                     // protected, unlike in ParseStruct.
                     if (group.IsPrivateWriteAccess && ProgramAccessLevel.IsProtected)
@@ -892,7 +919,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                     }
                     // Single-item elements are packed back to back by data type size, e.g. base
                     // 0x10 and a 2-byte type give 0x10, 0x12, 0x14.
-                    uint vRegSize = item.DataType.GetByteLength();
+                    uint vRegSize = (uint)item.DataType.GetByteLength();
                     for (int i = 0; i < uLength; i++)
                     {
                         XmlParameter temp = new XmlParameter
@@ -1059,7 +1086,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                 // The command Type must be a declared data type; an unknown name throws
                 // KeyNotFoundException.
                 var commandType = configuration.InternalDataTypesDict[reader.GetAttribute("Type")];
-                uint uRegSize = configuration.InternalDataTypesDict[reader.GetAttribute("Type")].GetByteLength();
+                uint uRegSize = (uint)configuration.InternalDataTypesDict[reader.GetAttribute("Type")].GetByteLength();
 
                 reader.ReadToFollowing("Code");
 

@@ -21,7 +21,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 	/// Lists XML module layouts from FullDir and builds full layouts from them. The list is read
 	/// once and cached, so files added later are not seen by this instance.
 	/// </summary>
-	public class XmlConfigurationsProvider : IModuleLayoutsProvider
+	public partial class XmlConfigurationsProvider : IModuleLayoutsProvider
 	{
 		public const int BuildTableAsNodesMaxGroupsLength = 32;
 		private readonly Logger logger = LogManager.GetCurrentClassLogger();
@@ -120,9 +120,10 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 								configurationResult.InternalModuleInfo.IconName = reader.GetAttribute("Icon");
 								configurationResult.InternalModuleInfo.EquipmentName = reader.GetAttribute("EquipmentName");
 
-								// A missing RefreshPeriod gives 0, because Convert.ToInt32 returns
-								// 0 for null.
-								configurationResult.InternalRefreshPeriod = Convert.ToInt32(reader.GetAttribute("RefreshPeriod"));
+								// A missing RefreshPeriod keeps the default period.
+								var refreshPeriod = reader.GetAttribute("RefreshPeriod");
+								if (refreshPeriod != null)
+									configurationResult.InternalRefreshPeriod = Convert.ToInt32(refreshPeriod);
 								configurationResult.InternalFirmwareTagName = reader.GetAttribute("FirmWareTagName");
 								configurationResult.InternalModuleNumberTagName = reader.GetAttribute("ModuleNumberTagName");
 
@@ -225,7 +226,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 				SetParents(configurationResult.InternalParameterGroup);
 				SplitColumnTableGuiNodeIfRequired(configurationResult.InternalParameterGroup);
 				SetRefreshingForParameters(configurationResult.InternalParameterGroup);
-				SetPathForAllObjectsParametersGroup(configurationResult.InternalParameterGroup, configurationResult.InternalParameterGroup.Tag);
+				SetPathForAllObjectsParametersGroup(configurationResult.InternalParameterGroup, null);
 
 				// CountCharacters starts from the root's LevelNumber, which is left at its default
 				// value.
@@ -394,28 +395,6 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 			return xmlModuleConfigurationInfos;
 		}
 
-		/// <summary>
-		/// Sets RowNumber to the number of reporting parameters in each group, and sets each
-		/// child's LevelNumber to its parent's LevelNumber plus 1.
-		/// </summary>
-		public static void CountCharacters(XmlParameterGroup parametersGroup)
-		{
-			parametersGroup.RowNumber = 0;
-			foreach (var param in parametersGroup.Parameters)
-			{
-				// The cast assumes that every parameter is an XmlParameter.
-				var xmlParam = (XmlParameter)param;
-				if (xmlParam.IsReporting)
-					parametersGroup.RowNumber++;
-			}
-
-			foreach (var parameterGroup in parametersGroup.InternalChildGroups)
-			{
-				parameterGroup.LevelNumber = parametersGroup.LevelNumber + 1;
-				CountCharacters(parameterGroup);
-			}
-		}
-
 		private static void SetParents(XmlParameterGroup group)
 		{
 			group.InternalParameters.ForEach(x => x.ParameterGroup = @group);
@@ -506,8 +485,8 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 		/// Нужно ли отображать таблицу в виде комбобоксов
 		/// </summary>
 		public static bool EnableTableAsCombobox(IParameterGroup parameterGroup) =>
-			parameterGroup.SplitColumnsView == ESplitColumnsView.ToComboBox
-			|| (parameterGroup.SplitColumnsView == ESplitColumnsView.Default
+			parameterGroup.SplitColumnsView == ESplitColumnsView.AsComboBox
+			|| (parameterGroup.SplitColumnsView == ESplitColumnsView.Auto
 				&& parameterGroup.ChildGroups.Count() > BuildTableAsNodesMaxGroupsLength);
 
 
@@ -520,7 +499,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 				&& parameterGroups.GuiPluginName.ToLower() == "table" && parameterGroups.SplitColumnsNumber != null
 				&& parameterGroups.IsEnableTable())
 			{
-				if (parameterGroups.TableView != ETableView.Horizontal)
+				if (parameterGroups.TableView != ETableView.NodesAsColumns)
 				{
 					return;
 				}

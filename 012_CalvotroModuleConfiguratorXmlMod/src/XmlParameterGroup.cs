@@ -22,6 +22,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 		public string Tag { get; set; }
 		public string GuiPluginName { get; set; }
 		public int? Address { get; set; }
+		public bool AddressUseHex { get; set; } = true;
 		public int? Length { get; set; }
 		public ETableView TableView { get; set; }
 		public int? SplitColumnsNumber { get; set; }

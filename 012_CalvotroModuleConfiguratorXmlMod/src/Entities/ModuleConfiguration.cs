@@ -135,6 +135,11 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider.Entities
         public int RefreshPeriod => InternalRefreshPeriod;
 
         /// <summary>
+        /// Период теста связи с устройством, мсек.
+        /// </summary>
+        public int TestConnectionPeriod { get; set; } = 2000;
+
+        /// <summary>
         /// Filter by firmware version.
         /// </summary>
         /// <param name="version">Версия прошивки</param>
@@ -154,6 +159,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider.Entities
                 InternalDataTypesDict = InternalDataTypesDict,
                 InternalFormatMeasuresDict = InternalFormatMeasuresDict,
                 InternalRefreshPeriod = InternalRefreshPeriod,
+                TestConnectionPeriod = TestConnectionPeriod,
                 InternalModuleInfo = InternalModuleInfo
             };
 
@@ -163,9 +169,9 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider.Entities
             ret.InternalFirmwareVersions = InternalFirmwareVersions;
             ret.InternalCommunications = InternalCommunications;
             ret.InternalFirmwareParameter = InternalFirmwareParameter;
-            // Filtered parameters and commands are the same objects as in the source, and
-            // FilterByVersion runs on their data types in place, so filtering also changes this
-            // instance's objects.
+            // Filtered parameters and commands are the same objects as in the source; FilterByVersion
+            // narrows what their data types show and keeps all their values, so filtering again by
+            // another version restores them.
             ret.InternalAlarmLogicParameter = FilterParameter(version, InternalAlarmLogicParameter);
             ret.InternalModuleNumberParameter = FilterParameter(version, InternalModuleNumberParameter);
             // When the root group has no availability checker or is not available in this version,
