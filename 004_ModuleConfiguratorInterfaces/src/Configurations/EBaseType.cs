@@ -16,6 +16,10 @@ namespace ModuleConfigurator.Interfaces.Configurations
         Short,
         Byte,
         Char,
-        Byte64
+        Byte64,
+        // Kinds the parameter analysis (002) tests for; no layout base type and no data type list uses them.
+        Bit,
+        Empty,
+        Enum
     }
 }
