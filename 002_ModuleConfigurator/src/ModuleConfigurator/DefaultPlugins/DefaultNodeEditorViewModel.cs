@@ -100,12 +100,11 @@ namespace ModuleConfigurator.DefaultPlugins
                                                            // and all its subgroups, depth first. For example,
                                                            // copying three values onto a group with five
                                                            // parameters fills the first three and leaves the
-                                                           // other two unchanged.
-                                                           List<ParameterViewModel> parameterListViewModels = GetAllParameterViewModels();
+                                                           // other two unchanged. Refreshing and read-only
+                                                           // parameters are skipped, as Copy skips them, so the
+                                                           // positions line up.
+                                                           List<ParameterViewModel> parameterListViewModels = GetAllParameterViewModels().FindAll(x => !x.Parameter.IsRefreshing && x.Parameter.Register.AccessMode != ERegisterAccessMode.ReadOnly);
 
-                                                           // Copy skips refreshing and read-only parameters but
-                                                           // paste walks every parameter, so positions line up
-                                                           // only when both sides skip the same ones.
                                                            for (int i = 0; i < parameterListViewModels.Count; i++)
                                                            {
                                                               if (parameterData != null)

@@ -3,7 +3,7 @@ using ModuleConfigurator.ViewModel;
 namespace ModuleConfigurator.DefaultPlugins
 {
     /// <summary>
-    /// Header content for a group; the view's typed data template renders its Name.
+    /// Header content for a group; the view's typed data template renders its group's Name.
     /// </summary>
     public class TableGroupHeaderViewModel
     {

@@ -227,8 +227,8 @@ namespace ModuleConfigurator.DefaultPlugins
                                 // The last page is clipped to the group count.
                                 if (parameterGroups.Count < end) end = parameterGroups.Count;
                                 var name = start == end ?
-                                    $"{parameterGroups[i].Name} {start}" :
-                                    $"{parameterGroups[i].Name} {start}-{end}";
+                                    $"{parameterGroups[i].ParameterGroup.Name} {start}" :
+                                    $"{parameterGroups[i].ParameterGroup.Name} {start}-{end}";
                                 var parameterGroupList = new List<DefaultNodeEditorViewModel>();
                                 for (int j = i; j < i + splitColumnsNumber; j++)
                                 {

@@ -570,12 +570,10 @@ namespace ModuleConfigurator.ViewModel
 
             void Final()
             {
-                // Registers that failed to read are walked here, but the Find predicate is always
-                // false, so param is always null and no parameter is reset.
+                // Every parameter whose register belongs to a batch that failed to read is reset.
                 foreach (var reg in callback.FinishedRegistersInfos.Where(x => !x.IsSuccess).Select(x => x.Registers))
                 {
-                    var param = parameterViewModels.Find(x => false);
-                    param?.ResetToNullValue();
+                    parameterViewModels.FindAll(x => reg.Contains(x.Parameter.Register)).ForEach(x => x.ResetToNullValue());
                 }
 
                 // The panel is hidden and ReadOrWriteNow cleared before values are compared or
@@ -829,12 +827,12 @@ namespace ModuleConfigurator.ViewModel
 
             var version = sb.ToString();
 
-            // Matches in either direction by prefix, so a configured version of 205 matches the
-            // key "20513", and a key of "205" matches a configured version of 20513. The first
-            // match in source order wins.
-            var fitmwareVersion = ConfigurationViewModel.FirmWareVersionsSource.FirstOrDefault(x =>
-                x.Version.ToString(CultureInfo.InvariantCulture).StartsWith(version) ||
-                version.StartsWith(x.Version.ToString(CultureInfo.InvariantCulture)));
+            // A configured version matches when the key starts with it, so 205 matches the key
+            // "20513"; of several matches the longest (the largest number) wins, so with 2 and
+            // 205 configured the key "20513" picks 205, and an exact match always wins.
+            var fitmwareVersion = ConfigurationViewModel.FirmWareVersionsSource.Where(x =>
+                version.StartsWith(x.Version.ToString(CultureInfo.InvariantCulture)))
+                .OrderByDescending(x => x.Version).FirstOrDefault();
 
             if (fitmwareVersion != null)
             {

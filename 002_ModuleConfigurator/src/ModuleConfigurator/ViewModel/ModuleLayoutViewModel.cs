@@ -487,7 +487,7 @@ namespace ModuleConfigurator.ViewModel
             {
                 // When the parent is shown as a table, the parent is selected so the whole table
                 // appears instead of a single row group.
-                if (parameterGroup.ParentParameterGroupViewModel.IsEnableTable)
+                if (parameterGroup.ParentParameterGroupViewModel?.IsEnableTable == true)
                     parameterGroup.ParentParameterGroupViewModel.IsSelected = true;
                 else
                     parameterGroup.IsSelected = true;
