@@ -52,6 +52,9 @@ namespace ModuleConfigurator.Storage
                     // cannot represent do not.
                     bBytes = Encoding.GetEncoding(1251).GetBytes(value.ToString());
                     break;
+                case EBaseType.Byte64:
+                    bBytes = BitConverter.GetBytes(Convert.ToUInt64(value));
+                    break;
                 default:
                     throw new ArgumentOutOfRangeException("baseType", baseType, null);
             }
@@ -60,7 +63,7 @@ namespace ModuleConfigurator.Storage
             return sBytes.ToString();
         }
 
-        public static object GetValueFromString(EBaseType baseType, string stringBytes)
+        public static object GetValueFromString(EBaseType baseType, string stringBytes, bool isArray = false)
         {
             // Reverse of the null and empty handling on save.
             if (stringBytes.Length == 0) return baseType == EBaseType.Char ? "" : (object)null;
@@ -83,12 +86,14 @@ namespace ModuleConfigurator.Storage
                 case EBaseType.Short:
                     return BitConverter.ToInt16(byteArray, 0);
                 case EBaseType.Byte:
-                    // One byte comes back as a byte and more as a byte array, mirroring the two
-                    // UInt8 forms accepted on save.
-                    return byteArray.Length == 1 ? (object)byteArray[0] : byteArray;
+                    // A byte array comes back as an array, even of one byte; a single byte as a
+                    // byte, mirroring the two UInt8 forms accepted on save.
+                    return byteArray.Length == 1 && !isArray ? (object)byteArray[0] : byteArray;
                 case EBaseType.Char:
                     return Encoding.GetEncoding(1251).GetChars(byteArray)
                         .Aggregate<char, string>(null, (current, ch) => current + ch);
+                case EBaseType.Byte64:
+                    return BitConverter.ToUInt64(byteArray, 0);
                 default:
                     throw new ArgumentOutOfRangeException("baseType", baseType, null);
             }

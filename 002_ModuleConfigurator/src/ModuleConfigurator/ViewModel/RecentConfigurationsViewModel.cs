@@ -51,21 +51,16 @@ namespace ModuleConfigurator.ViewModel
                     List<string> history = RecentConfigHistory;
                     if (history != null && history.Count > 0)
                     {
-                        // Only the head entry is compared. If the head cannot be read, the whole
-                        // history is replaced by the new entry. Older entries for the same file
-                        // further down are kept, and Reload shows only the newest one per file.
+                        // If the head cannot be read, the whole history is replaced by the new
+                        // entry. Otherwise every older entry for the same file is removed and the
+                        // new one goes to the head, so each file is listed once.
                         RecentConfigurationInfo lastItem = ParseItem(history[0]);
                         if (lastItem == null)
                             RecentConfigHistory = new List<string> { newRecentConfigPath };
                         else
                         {
-                            if (lastItem.FileName == configurationDirectory.FileName)
-                            {
-                                history.RemoveAt(0);
-                                history.Insert(0, newRecentConfigPath);
-                            }
-                            else
-                                history.Insert(0, newRecentConfigPath);
+                            history.RemoveAll(x => ParseItem(x)?.FileName == configurationDirectory.FileName);
+                            history.Insert(0, newRecentConfigPath);
                             RecentConfigHistory = history;
                         }
                     }
@@ -120,17 +115,20 @@ namespace ModuleConfigurator.ViewModel
             }
             listNotExistsInfos.ForEach(RemoveItem);
 
-
+            // Older entries for the same file are removed from the stored history, not only from
+            // the list shown.
+            List<string> history = RecentConfigHistory;
             foreach (IGrouping<string, RecentConfigurationInfo> infos in listInfos.GroupBy(x => x.FileName))
             {
                 DateTime max = infos.Max(x => x.DateTime);
                 foreach (RecentConfigurationInfo info in infos)
                 {
                     if (max == info.DateTime) continue;
-                    RecentConfigHistory.Remove(ConcatString(info));
+                    history.Remove(ConcatString(info));
                     listInfos.Remove(info);
                 }
             }
+            RecentConfigHistory = history;
 
             // Sorts newest first.
             listInfos.Sort((x1, x2) =>

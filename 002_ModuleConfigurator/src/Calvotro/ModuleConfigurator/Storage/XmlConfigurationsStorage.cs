@@ -9,6 +9,7 @@ using ModuleConfigurator.Interfaces;
 using ModuleConfigurator.Interfaces.Configurations;
 using ModuleConfigurator.Properties;
 using ModuleConfigurator.XmlModuleConfigurationsProvider;
+using ModuleConfigurator.XmlModuleConfigurationsProviderDataTypes.DataTypes;
 using ModuleConfigurator.ViewModel;
 using NLog;
 
@@ -28,10 +29,9 @@ namespace ModuleConfigurator.Storage
             // last argument, false, is passed where the load dialogs pass true.
             var dsavingGroups = new DialogSavingGroupsViewModel(configuration.SavingGroups, r =>
             {
-                DialogSavingGroupsResultHandler(r, fileName, configuration);
-                // This runs after the handler whether or not the write succeeded, because the
-                // handler catches its own errors.
-                if (successSavedAction != null) successSavedAction(new SuccessSettingsSavedInfo(fileName, r.SelectedGroupInfos));
+                // Success is reported only when the handler has written the file; after a failed
+                // write the changes stay unsaved.
+                if (DialogSavingGroupsResultHandler(r, fileName, configuration) && successSavedAction != null) successSavedAction(new SuccessSettingsSavedInfo(fileName, r.SelectedGroupInfos));
             }, Resources.XmlConfigurationsStorage_SaveParameters + " " + configuration.ModuleInfo.Name, false);
             Locator.VisualController.ShowDialog(dsavingGroups);
         }
@@ -71,11 +71,11 @@ namespace ModuleConfigurator.Storage
             SaveToFile(fileSaveDialog.FileName, configuration, successSavedAction);
         }
 
-        private static void DialogSavingGroupsResultHandler(DialogSavingGroupsViewModel dialogSavingGroupsResult, string fileName, IModuleLayout configuration)
+        private static bool DialogSavingGroupsResultHandler(DialogSavingGroupsViewModel dialogSavingGroupsResult, string fileName, IModuleLayout configuration)
         {
             // Nothing is written when the user picks no groups, so the existing file stays as it
             // is.
-            if (dialogSavingGroupsResult.SelectedGroupInfos.Count <= 0) { return; }
+            if (dialogSavingGroupsResult.SelectedGroupInfos.Count <= 0) { return false; }
             try
             {
                 var savingContainer = new SavingContainerForAddress(configuration.ModuleInfo.Name)
@@ -136,14 +136,15 @@ namespace ModuleConfigurator.Storage
                 // prefill the dialog next time.
                 Settings.Default.LastSaveFileFullName = fileName;
                 Settings.Default.Save();
+                return true;
             }
             catch (Exception ex)
             {
-                // Any failure while collecting or writing the values is only reported to the user.
-                // Because of that, the success callback in SaveToFile still runs after the handler
-                // returns.
+                // Any failure while collecting or writing the values is reported to the user, and
+                // SaveToFile then reports no success.
                 Locator.VisualController.ShowInfoMessage(new InfoMessageData(
                     string.Format(Resources.XmlConfigurationsStorage_ErrorSaveSetting, fileName, ex.Message), EInfoMessageType.Error, EDelayType.Medium));
+                return false;
             }
         }
 
@@ -159,10 +160,10 @@ namespace ModuleConfigurator.Storage
             ISavingContainer savingContainer = null;
             using (Stream stream = File.OpenRead(fileName))
             {
-                // The format is chosen by extension only. ".modcfg" holds the older tag-based
-                // container and ".modbcf" holds the address-based one. Any other extension shows a
-                // message and returns null.
-                switch (fileInfo.Extension)
+                // The format is chosen by extension only, in any case. ".modcfg" holds the older
+                // tag-based container and ".modbcf" holds the address-based one. Any other
+                // extension shows a message and returns null.
+                switch (fileInfo.Extension.ToLowerInvariant())
                 {
                     case ".modcfg":
                         var serOld = new XmlSerializer(typeof(SavingContainer));
@@ -294,7 +295,7 @@ namespace ModuleConfigurator.Storage
                                         // type, the value is cleared to null and the error is
                                         // rethrown. The outer catch then reports it with the tag,
                                         // and the loop goes on to the next saved parameter.
-                                        p.CurrentValue = BytesStringParser.GetValueFromString(p.DataType.BaseType, loadedParam.Value);
+                                        p.CurrentValue = BytesStringParser.GetValueFromString(p.DataType.BaseType, loadedParam.Value, p.DataType is ArrayDataType);
                                     }
                                     catch
                                     {
@@ -354,7 +355,6 @@ namespace ModuleConfigurator.Storage
         /// </summary>
         public static void Load(IModuleLayoutsProvider provider, Action<IModuleLayout, string> loadedAction)
         {
-            var @openedConfigs = new List<IModuleLayout>();
             var openFileDialog = new OpenFileDialog()
                 {
                     Title = Resources.XmlConfigurationsStorage_OpeningFilesSetting,
@@ -383,7 +383,13 @@ namespace ModuleConfigurator.Storage
                     {
                         // fileName is a fresh variable on each foreach iteration in C# 5 and
                         // later. With older compilers, every callback would capture the last name.
-                        LoadConfig(provider, fileName, c => loadedAction(c, fileName));
+                        // The values are loaded when the groups dialog is answered, after Load has
+                        // returned, so the folder is remembered there.
+                        LoadConfig(provider, fileName, c =>
+                        {
+                            Settings.Default.LastLoadDir = new FileInfo(openFileDialog.FileNames[0]).Directory.FullName;
+                            loadedAction(c, fileName);
+                        });
                     }
                     catch (Exception ex)
                     {
@@ -395,11 +401,6 @@ namespace ModuleConfigurator.Storage
                                 MessageBoxButton.OK, System.Windows.Forms.MessageBoxIcon.Hand, null);
                     }
                 }
-            }
-
-            if (@openedConfigs.Count > 0)
-            {
-                Settings.Default.LastLoadDir = new FileInfo(openFileDialog.FileNames[0]).Directory.FullName;
             }
         }
 
@@ -442,9 +443,9 @@ namespace ModuleConfigurator.Storage
                                     if (savedGroup == null) { continue; }
                                     foreach (var loadedParam in savedGroup.Parameters)
                                     {
-                                        // Here the match is on the full Tag, whereas the
-                                        // old-format load path matches on TagsPath.
-                                        var param = allConfigParameters.Find(x => x.Tag == loadedParam.Tag);
+                                        // Old files are matched on the full TagsPath, as the
+                                        // old-format load path does.
+                                        var param = allConfigParameters.Find(x => x.TagsPath == loadedParam.Tag);
                                         if (param != null)
                                         {
                                             param.CurrentValue = loadedParam.Value;
@@ -495,7 +496,7 @@ namespace ModuleConfigurator.Storage
                                         var param = tagsSplit.configParam;
                                         try
                                         {
-                                            param.CurrentValue = BytesStringParser.GetValueFromString(param.DataType.BaseType, loadedParam.Value);
+                                            param.CurrentValue = BytesStringParser.GetValueFromString(param.DataType.BaseType, loadedParam.Value, param.DataType is ArrayDataType);
                                         }
                                         catch
                                         {
