@@ -97,13 +97,13 @@ namespace ModuleConfigurator.ViewModel
 				// The callback only handles failure: a successful connect is reported through the
 				// ConnectionChanged event instead, so here only the not-connected case resets the
 				// buttons.
-				selectedCommunicator.Communicator.BeginConnect(() =>
+				SelectedCommunicator.Communicator.BeginConnect(() =>
 				{
-					if (selectedCommunicator.Communicator.IsConnected) return;
+					if (SelectedCommunicator.Communicator.IsConnected) return;
 					Communicator_ConnectionChanged(null, new CommunicatorConnectionChangedEventArgs(false));
 				});
 			}, () => this.SelectedCommunicator != null);
-			DisconnectCommand = new RelayCommand(() =>selectedCommunicator.Communicator.Disconnect());
+			DisconnectCommand = new RelayCommand(() =>SelectedCommunicator.Communicator.Disconnect());
 			AddDataCommand = new RelayCommand(() =>
 			{
 
@@ -145,7 +145,7 @@ namespace ModuleConfigurator.ViewModel
 					else
 						BeginReadOrWriteWithProgress(true);
 				},
-				() => selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
+				() => SelectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
 
 			StopCyclicReadCommand = new RelayCommand(() =>
 			{
@@ -165,14 +165,14 @@ namespace ModuleConfigurator.ViewModel
 					isReadOrWriteNow = true;
 					BeginReadOrWriteWithProgress(false);
 				},
-				() => selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
+				() => SelectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
 
 			WriteCommandDataCommand = new RelayCommand(() =>
 				{
 					isReadOrWriteNow = true;
 					BeginReadOrWriteWithProgress(false, true);
 				},
-				() => selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
+				() => SelectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
 
 			ExportToCSVCommand = new RelayCommand(() =>
 				{
@@ -454,9 +454,9 @@ namespace ModuleConfigurator.ViewModel
 						// Progress is set from the communicator's callback thread; only the final
 						// cleanup is marshalled to the UI dispatcher.
 						ReadWriteProgress = feedBack.PercentageProgress;
-						// Intermediate states only update progress; Success and Error both end the
-						// operation and release the busy flag.
-						if (feedBack.State != ECommunicatorRequestState.CompletedWithSuccess && feedBack.State != ECommunicatorRequestState.CompleteWithError) return;
+						// Intermediate states only update progress; every final state (Success, Error,
+						// Canceled) ends the operation and releases the busy flag.
+						if (feedBack.State == ECommunicatorRequestState.InProcess) return;
 						Locator.VisualController.Dispatcher.BeginInvoke((Action)(()=>
 						{
 							ReadWriteProgress = 0;
@@ -478,7 +478,7 @@ namespace ModuleConfigurator.ViewModel
 					.BeginWrite(registers, ECommunicatorRequestPriority.VeryHigh, isCommand, feedBack =>
 					{
 						ReadWriteProgress = feedBack.PercentageProgress;
-						if (feedBack.State != ECommunicatorRequestState.CompletedWithSuccess && feedBack.State != ECommunicatorRequestState.CompleteWithError) return;
+						if (feedBack.State == ECommunicatorRequestState.InProcess) return;
 						Locator.VisualController.Dispatcher.BeginInvoke((Action)(() =>
 						{
 							ReadWriteProgress = 0;
@@ -522,7 +522,7 @@ namespace ModuleConfigurator.ViewModel
 
 		/// <summary>
 		/// Also invoked directly with a null sender to sync the buttons without a real event. On
-		/// disconnect the Read button is restored, but the cyclic timer keeps running.
+		/// disconnect the cyclic read is stopped and the busy flag cleared, as Stop does.
 		/// </summary>
 		private void Communicator_ConnectionChanged(object sender, CommunicatorConnectionChangedEventArgs e)
 		{
@@ -539,6 +539,7 @@ namespace ModuleConfigurator.ViewModel
 				// communicator.
 				if (!isPartialDebuggerMode)
 					CommunicatorSettingsEnable = true;
+				StopCyclicReadCommand.Execute(null);
 				DisconnectVisibility = Visibility.Collapsed;
 				ConnectVisibility = Visibility.Visible;
 				ConnectingProcessVisibility = Visibility.Collapsed;
@@ -567,7 +568,7 @@ namespace ModuleConfigurator.ViewModel
 				// not the row index.
 				if (reg.Value == null)
 					continue;
-				listBarItemBases.Add(new ColumnItem(Convert.ToDouble(reg.Value)));
+				listBarItemBases.Add(new ColumnItem(Convert.ToDouble(reg.Value), listBarItemBases.Count));
 			}
 
 			var barL = new ColumnSeries();

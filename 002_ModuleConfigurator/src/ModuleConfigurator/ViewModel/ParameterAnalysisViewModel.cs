@@ -163,11 +163,13 @@ namespace ModuleConfigurator.ViewModel
 
             AddDataCommand = new RelayCommand(() =>
             {
-                var address = XmlConfigurationParser.ParseHexOrDecValue(DataAddress, out var useHex);
+                // The entered address is scaled by XmlConstants.AddressMultiplicator, as in the
+                // debugger, so the same text means the same register in both.
+                var address = XmlConfigurationParser.ParseHexOrDecValue(DataAddress, out var useHex) * XmlConstants.AddressMultiplicator;
                 var amount = DataAmount;
                 var size = new DataType(SelectedDataType.Item2).GetByteLength();
                 // Consecutive parameters are laid out back to back, e.g. address 0x10, a 2-byte
-                // type and amount 3 give 0x10, 0x12, 0x14.
+                // type and amount 3 give 0x20, 0x22, 0x24.
                 for (var i = 0; i < amount; i++)
                 {
                     Parameters.Add(new AnalyzeParameterViewModel(this, address + size * i, useHex, SelectedDataType.Item2));
@@ -221,7 +223,7 @@ namespace ModuleConfigurator.ViewModel
 
         public PlotModel PlotModel { get; }
 
-        public Visibility SamplesVisibility => Parameters.FirstOrDefault(x => x.Samples.Count >= 0) == null ? Visibility.Collapsed : Visibility.Visible;
+        public Visibility SamplesVisibility => Parameters.FirstOrDefault(x => x.Samples.Count > 0) == null ? Visibility.Collapsed : Visibility.Visible;
 
         public ObservableCollection<AnalyzeParameterViewModel> Parameters { get; set; }
 
