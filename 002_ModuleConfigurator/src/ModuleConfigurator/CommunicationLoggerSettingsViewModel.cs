@@ -56,10 +56,9 @@ namespace ModuleConfigurator
                 {
                     var color = (stateEventArgs.IsSuccess ? Brushes.Green : Brushes.Red);
                     // Each byte is printed as two hex digits with spaces between, e.g. {1, 255}
-                    // gives "01 FF". Request and Response must not be null, or Select throws
-                    // inside the dispatcher callback.
+                    // gives "01 FF". A timed-out exchange has no response and shows empty brackets.
                     var message = "Запрос: [" + string.Join(" ", stateEventArgs.Request.Select(x => x.ToString("X2")))
-                                        + "]\nОтвет:   [" + string.Join(" ", stateEventArgs.Response.Select(x => x.ToString("X2")))
+                                        + "]\nОтвет:   [" + string.Join(" ", (stateEventArgs.Response ?? new byte[0]).Select(x => x.ToString("X2")))
                                         + "]\nСостояние: [" + (stateEventArgs.IsSuccess ? "Успешно" : "Ошибка") + "]";
 
 
