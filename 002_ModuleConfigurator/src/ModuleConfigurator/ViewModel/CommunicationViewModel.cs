@@ -166,6 +166,26 @@ namespace ModuleConfigurator.ViewModel
                 }
             }, () => CheckCommandCanExecute());
 
+            // Writes the module's record-to-EEPROM command (found below) once the user agrees;
+            // like Reset it has a button of its own, since commands with an icon stay out of the
+            // command list.
+            SaveToEepromCommand = new RelayCommand(() =>
+            {
+                if (recordToEepromModuleCommand != null)
+                {
+                    Locator.VisualController.ShowMessageBox(Resources.CommunicationViewModel_SaveToEEPROMQuestion,
+                        MessageBoxButton.YesNo, MessageBoxIcon.Question, r =>
+                        {
+                            if (r == DialogResult.Yes) ExecuteCommand(recordToEepromModuleCommand);
+                        });
+                }
+                else
+                {
+                    Locator.VisualController.ShowMessageBox(Resources.CommunicationViewModel_CommandSaveToEEPORMNotFound,
+                        MessageBoxButton.OK, MessageBoxIcon.Error, null);
+                }
+            }, () => CheckCommandCanExecute());
+
             OpenInDebuggerCommand = new RelayCommand(() =>
             {
 
