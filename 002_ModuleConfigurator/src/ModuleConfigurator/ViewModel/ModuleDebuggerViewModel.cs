@@ -400,6 +400,7 @@ namespace ModuleConfigurator.ViewModel
 				isGraphView = value;
 				GraphViewVisibility = isGraphView ? Visibility.Visible : Visibility.Collapsed;
 				RaisePropertyChanged("GraphViewVisibility");
+				RaisePropertyChanged("IsGraphView");
 			}
 		}
 
