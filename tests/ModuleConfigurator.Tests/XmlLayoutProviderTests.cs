@@ -138,6 +138,16 @@ namespace ModuleConfigurator.Tests
         }
 
         [Fact]
+        public void TypesOfOtherValuesTellThemselvesApart()
+        {
+            // Paste compares the texts before it writes a copied value into a parameter.
+            var types = ReadSample().DataTypes;
+            Assert.NotEqual(types["Word"].ToString(), types["Real"].ToString());
+            Assert.NotEqual(types["LogicRule"].ToString(), new ArrayDataType(EBaseType.Byte, 16, null).ToString());
+            Assert.Equal(types["Word"].ToString(), new DataType(EBaseType.Ushort).ToString());
+        }
+
+        [Fact]
         public void EnumBitFieldIsSetInsideTheWordWithoutTouchingOtherBits()
         {
             var type = Parameter(ReadSample(), "AlarmOnOverheat").DataType;

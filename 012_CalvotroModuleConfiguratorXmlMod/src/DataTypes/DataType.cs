@@ -180,6 +180,15 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProviderDataTypes.DataTypes
         }
 
         /// <summary>
+        /// The kind of values the type holds, e.g. "DataType Ushort 2"; paste writes a copied value
+        /// only into a parameter whose type gives the same text.
+        /// </summary>
+        public override string ToString()
+        {
+            return GetType().Name + " " + BaseType + " " + GetByteLength();
+        }
+
+        /// <summary>
         /// The value's bits as an unsigned number; signed values are sign-extended.
         /// </summary>
         protected static ulong ToBits(object value)
