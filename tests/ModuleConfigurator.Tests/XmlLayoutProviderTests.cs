@@ -138,13 +138,17 @@ namespace ModuleConfigurator.Tests
         }
 
         [Fact]
-        public void TypesOfOtherValuesTellThemselvesApart()
+        public void TypesOfOtherValuesTellThemselvesApartAndA64BitNumberReadsWhole()
         {
             // Paste compares the texts before it writes a copied value into a parameter.
             var types = ReadSample().DataTypes;
             Assert.NotEqual(types["Word"].ToString(), types["Real"].ToString());
             Assert.NotEqual(types["LogicRule"].ToString(), new ArrayDataType(EBaseType.Byte, 16, null).ToString());
             Assert.Equal(types["Word"].ToString(), new DataType(EBaseType.Ushort).ToString());
+
+            var wide = new DataType(EBaseType.Byte64);
+            foreach (var value in new[] { ulong.MaxValue, (1UL << 53) + 1 })
+                Assert.Equal(value, wide.Parse(wide.ConvertToString(value, null), null));
         }
 
         [Fact]

@@ -159,6 +159,8 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProviderDataTypes.DataTypes
         {
             if (BaseType == EBaseType.Char) return strValue;
             var text = strValue.Trim();
+            // A 64-bit number is read whole: a double keeps only 53 bits of it.
+            if (BaseType == EBaseType.Byte64 && formatMeasure == null && ulong.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out var whole)) return whole;
             if (!double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out var number) &&
                 !double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
                 throw new FormatException("'" + strValue + "' is not a number.");
