@@ -112,7 +112,10 @@ namespace ModuleConfigurator.Tests
             var voltage = root.FindParameterByTagAndAddress("Ch2.Voltage0092");
             Assert.True(voltage.IsRefreshing);
 
-            var command = layout.ModuleCommands.Single();
+            Assert.Equal(new[] { "LockAlarm:40", "SaveToFlash:70", "UnlockAlarm:40" },
+                layout.ModuleCommands.Select(x => x.Tag + ":" + x.Register.Address.ToString("X")));
+            Assert.Equal(0x40, layout.AlarmLogicParameter.Register.Address);
+            var command = layout.ModuleCommands.Single(x => x.Tag == "SaveToFlash");
             Assert.Equal(("SaveToFlash", 0x70, (object)(ushort)10), (command.Tag, command.Register.Address, command.Code));
             Assert.Equal(new byte[] { 0x0A, 0 }, command.Register.Content);
             Assert.Same(command, root.FindParameterGroupByTagPath(new[] { "Root", "Settings" }, 0).Commands.Single());
@@ -221,7 +224,7 @@ namespace ModuleConfigurator.Tests
             Assert.Equal(new[] { "FaultMask", "LogicOffUser", "LogicRule" }, result.NewParameters.Select(x => x.Tag));
             Assert.Equal(new[] { "Hysteresis" }, result.OldParameters.Select(x => x.Tag));
             Assert.Equal(new[] { "Mode" }, result.ChangedParameters.Select(x => x.Tag));
-            Assert.Empty(result.NewCommands);
+            Assert.Equal(new[] { "UnlockAlarm", "LockAlarm" }, result.NewCommands.Select(x => x.Tag));
         }
 
         [Fact]
@@ -273,7 +276,7 @@ namespace ModuleConfigurator.Tests
                 "<Item Visible=\"false\" Refresh=\"false\" ImmediateWrite=\"false\" PrivateWriteAccess=\"false\">\n          <Name>Threshold"), errors);
             Assert.Empty(errors);
             Assert.Null(Parameter(layout, "Threshold1"));
-            Assert.Single(layout.ModuleCommands);
+            Assert.Equal(3, layout.ModuleCommands.Count());
             Assert.Equal(2, layout.ReportGroups.Count());
         }
     }
