@@ -3,8 +3,8 @@
 // at a time per connection, and answers 0x03 read, 0x10 write, 0x06 write single and 0x08 echo, each
 // reply in one write; an address out of the image gets an exception reply (addr, fc|0x80, 2, crc);
 // another slave address, a bad CRC or another function gets no answer. Tests start it in-process
-// on a free port; `dotnet run --project stubs/ModbusDevice -- <port> <slave address>` starts it for
-// the program's TCP communicator.
+// on a free port; `dotnet run --project stubs/ModbusDevice -- <port> <slave address> [<register>=<value> ...]`
+// starts it for the program's TCP communicator, with the given registers preset.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -51,6 +51,13 @@ namespace ModuleConfigurator.Stubs
         {
             using (var device = new ModbusDevice(int.Parse(args[0]), byte.Parse(args[1]), 0x10000))
             {
+                // Optional presets after the slave address: <register>=<value>, register n being
+                // the layout's byte address n * 2.
+                for (int i = 2; i < args.Length; i++)
+                {
+                    var preset = args[i].Split('=');
+                    device.Registers[int.Parse(preset[0])] = ushort.Parse(preset[1]);
+                }
                 Console.WriteLine("Modbus RTU device, slave address {0}, on 127.0.0.1:{1}. Enter stops it.", args[1], device.Port);
                 Console.ReadLine();
             }
