@@ -17,14 +17,16 @@ namespace ModuleConfigurator.View
   public class AddressHexValidation : ValidationRule
   {
     /// <summary>
-    /// Non-string values pass. Text must be bare hex digits from 0 to FFFF, with no "0x" and no
-    /// spaces: "1A2B" passes, while "10000" and empty text fail.
+    /// Non-string values pass. Text must be an address from 0 to FFFF as ParseHexOrDecValue reads
+    /// it, hex after "0x" or else decimal, with no spaces: "0x1A2B" and "6699" pass, while "1A2B",
+    /// "0x10000" and empty text fail.
     /// </summary>
     public override ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo)
     {
       var str = value as string;
       UInt16 temp;
-      return str == null || UInt16.TryParse(str, System.Globalization.NumberStyles.AllowHexSpecifier, null, out temp) ? ValidationResult.ValidResult : new ValidationResult(false, Properties.Resources.AddressHexValidation_PleaseEnterAddressInHex);
+      var isHex = str != null && str.StartsWith("0x", StringComparison.OrdinalIgnoreCase);
+      return str == null || UInt16.TryParse(isHex ? str.Substring(2) : str, isHex ? System.Globalization.NumberStyles.AllowHexSpecifier : System.Globalization.NumberStyles.None, null, out temp) ? ValidationResult.ValidResult : new ValidationResult(false, Properties.Resources.AddressHexValidation_PleaseEnterAddressInHex);
     }
   }
 }
