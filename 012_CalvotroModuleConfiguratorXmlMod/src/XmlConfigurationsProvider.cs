@@ -19,7 +19,8 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 {
 	/// <summary>
 	/// Lists XML module layouts from FullDir and builds full layouts from them. The list is read
-	/// once and cached, so files added later are not seen by this instance.
+	/// once per folder and cached, so files added later to that folder are not seen; setting
+	/// FullDir drops it.
 	/// </summary>
 	public partial class XmlConfigurationsProvider : IModuleLayoutsProvider
 	{
@@ -27,6 +28,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 		private readonly Logger logger = LogManager.GetCurrentClassLogger();
 		private IVisualController visualController;
 		private List<XmlModuleConfigurationInfo> xmlModuleConfigurationInfos;
+		private string fullDir;
 		/// <summary>
 		/// If the executing assembly's directory cannot be resolved, XsdSchemaPath stays null and
 		/// must be set before GetModuleLayout is called.
@@ -49,7 +51,11 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 		/// </summary>
 		public string XsdSchemaPath { get; set; }
 
-		public string FullDir { get; set; }
+		public string FullDir
+		{
+			get => fullDir;
+			set { fullDir = value; xmlModuleConfigurationInfos = null; }
+		}
 
 		public string Name => "XML-provider";
 
