@@ -638,11 +638,11 @@ namespace ModuleConfigurator.ViewModel
             {
                 ConfigurationViewModel.ReadWriteProgressValue = feedBack.PercentageProgress;
 
-                // Progress is updated on every callback, but the panel and flags are restored only
-                // on Completed or Error. A Cancelled write leaves ReadOrWriteNow set and the tree
-                // view disabled.
+                // Progress is updated on every callback; the panel and flags are restored once the
+                // write ends: Completed, Error or Cancelled (by a disconnect or a lost link).
                 if (feedBack.State != ECommunicatorRequestState.CompletedWithSuccess &&
-                    feedBack.State != ECommunicatorRequestState.CompleteWithError)
+                    feedBack.State != ECommunicatorRequestState.CompleteWithError &&
+                    feedBack.State != ECommunicatorRequestState.Canceled)
                     return;
 
                 ConfigurationViewModel.ReadWritePanelVisibility = Visibility.Collapsed;
