@@ -24,14 +24,19 @@ namespace ModuleConfigurator.DefaultPlugins
                     && Parameter.Format.StringFormat.Length > 0 
                     && Parameter.Format.StringFormat.ToUpper()[0] == 'X') ?
                         long.Parse(value, NumberStyles.AllowHexSpecifier).ToString() : value;
+                // Parsed as the value changed handler parses it, before the handler rewrites the
+                // text.
+                var isParsed = Parameter.DataType.TryParse(_stringValue, Parameter.Format, out var parsedValue);
                 OnValueChanged(_stringValue);
                 RaisePropertyChanged("StringValue");
-                // Immediate write sends the register at once; a failure is shown to the user
-                // rather than thrown.
-                if (Parameter.ImmediateWrite)
+                // Immediate write commits the parsed value into the register and sends it at once;
+                // text that did not parse is not written. A failure is shown to the user rather
+                // than thrown.
+                if (Parameter.ImmediateWrite && isParsed)
                 {
                     try
                     {
+                        Parameter.DataType.CommitValue(parsedValue, Parameter.Register.Content, 0);
                         HostSupervisor.Communicator.Write(new IRegister[] { Parameter.Register }, false);
                     }
                     catch (Exception e)
