@@ -167,10 +167,10 @@ namespace ModuleConfigurator.Tests
         public void UnionFieldsKeepTheirOrderAndReplaceOnlyTheirBits()
         {
             var union = (UnionDataType)ReadSample().DataTypes["FaultMask"];
-            Assert.Equal(new[] { "Overheat", "Short circuit", "Sensor" }, union.Keys);
+            Assert.Equal(new[] { "Overheat", "Short circuit", "Sensor open", "Sensor shorted" }, union.Keys);
             var sensor = union.Values.Last();
-            var word = sensor.IntroduceValue((ushort)2, (ushort)0x0013);
-            Assert.Equal((ushort)0x0023, word);
+            var word = sensor.IntroduceValue((ushort)1, (ushort)0x0013);
+            Assert.Equal((ushort)0x0033, word);
             Assert.Equal("Sensor shorted", sensor.ConvertToString(sensor.ExtractValue(word), null));
             Assert.Equal((ushort)1, union.Values.First().ExtractValue(word));
         }
