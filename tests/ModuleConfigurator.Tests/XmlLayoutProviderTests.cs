@@ -26,7 +26,7 @@ namespace ModuleConfigurator.Tests
         /// Reads a layout with the schema and the parser calls of XmlConfigurationsProvider.GetModuleLayout's loop
         /// (the provider itself is windows only); schema messages and the exception go to errors.
         /// </summary>
-        private static ModuleConfiguration Read(string text, List<string> errors)
+        internal static ModuleConfiguration Read(string text, List<string> errors)
         {
             var settings = new XmlReaderSettings { IgnoreWhitespace = true, IgnoreComments = true, ValidationType = ValidationType.Schema };
             settings.Schemas.Add("http://tempuri.org/ModuleTuningLayout.xsd", Path.Combine(AppContext.BaseDirectory, XmlConstants.XsdSchemaFilePath));
