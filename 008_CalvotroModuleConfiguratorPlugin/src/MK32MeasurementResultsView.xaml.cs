@@ -227,7 +227,7 @@ namespace ModuleConfigurator.Plugins.MK32.MK32MeasurementResults
 
                 // The current reading is formatted with two decimals, so 4.5 shows as "4.50".
                 ParameterValueDict[tagCurrent].Value = _convertParamValue(
-                    Parameters.Find(x => x.Tag == tagCurrent).CurrentValue, "##.##");
+                    Parameters.Find(x => x.Tag == tagCurrent), "##.##");
 
 
 

@@ -106,11 +106,11 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
         }
 
         /// <summary>
-        /// The value as text: the current value, or the module value while none is entered.
+        /// The current value as text.
         /// </summary>
         public override string ToString()
         {
-            return DataType.ConvertToString(currentValue ?? moduleValue, Format);
+            return DataType.ConvertToString(currentValue, Format);
         }
 
         private void RegisterContentChanged(IRegister changedRegister)
