@@ -152,11 +152,11 @@ namespace ModuleConfigurator.Plugins.MK32.MK32CellFaultMaskEditor
 
         /// <summary>
         /// This starts from the current value and writes 1 or 0 into each member in turn, so bits
-        /// outside the members are kept. A parameter with no value yet starts from zero.
+        /// outside the members are kept.
         /// </summary>
         private void ParseValue()
         {
-            object cv = Parameter.CurrentValue ?? System.Convert.ChangeType(0, ((DataType)_union_data_type).GetBaseType());
+            object cv = Parameter.CurrentValue;
             int ind = 0;
             foreach (EnumDataType item in _union_data_type.Values)
             {
