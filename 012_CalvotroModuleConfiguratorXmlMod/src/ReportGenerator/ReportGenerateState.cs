@@ -14,6 +14,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider.ReportGenerator
         private readonly string fileName;
         private readonly SynchronizationContext context = SynchronizationContext.Current;
         private volatile bool cancelRequested;
+        private EReportGeneratingState? result;
 
         public ReportGenerateState(string fileName)
         {
@@ -21,10 +22,10 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider.ReportGenerator
         }
 
         public int PercentageProgress { get; private set; }
-        public bool IsCanceled { get; private set; }
-        public bool IsError { get; private set; }
+        public bool IsCanceled => result == EReportGeneratingState.Cancel;
+        public bool IsError => result == EReportGeneratingState.Error;
         public string ErrorMessage { get; private set; }
-        public bool IsSuccess { get; private set; }
+        public bool IsSuccess => result == EReportGeneratingState.Success;
 
         internal bool IsCancelRequested => cancelRequested;
 
@@ -51,21 +52,21 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider.ReportGenerator
 
         internal void SetCanceled()
         {
-            IsCanceled = true;
+            result = EReportGeneratingState.Cancel;
             RaiseStateChanged();
         }
 
         internal void SetError(string message)
         {
             ErrorMessage = message;
-            IsError = true;
+            result = EReportGeneratingState.Error;
             RaiseStateChanged();
         }
 
         internal void SetSuccess()
         {
             PercentageProgress = 100;
-            IsSuccess = true;
+            result = EReportGeneratingState.Success;
             RaiseStateChanged();
         }
 

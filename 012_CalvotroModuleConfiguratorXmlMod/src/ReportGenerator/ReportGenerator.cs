@@ -86,6 +86,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider.ReportGenerator
 
                 void WriteGroup(IParameterGroup group, int level)
                 {
+                    if (state.IsCancelRequested) return;
                     NextLine(LineHeight * 2);
                     y += LineHeight / 2;
                     DrawText(group.Name, groupFont, Margin + level * Indent, XStringFormats.TopLeft);
