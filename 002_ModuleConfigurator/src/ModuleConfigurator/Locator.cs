@@ -27,14 +27,6 @@ namespace ModuleConfigurator
         public static RecentConfigurationsViewModel RecentConfigurationsStorage { get; internal set; }
 
         /// <summary>
-        /// This simply runs openConfig; no confirmation is asked.
-        /// </summary>
-        public static void OpenConfigurationWithConfirmIfRequired(Action openConfig)
-        {
-            openConfig();
-        }
-
-        /// <summary>
         /// A layout whose signature is not valid opens only after the user answers Yes; a signed
         /// layout, or one from a provider without signatures, opens at once.
         /// </summary>
