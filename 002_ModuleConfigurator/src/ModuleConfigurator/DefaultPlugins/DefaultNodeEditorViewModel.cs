@@ -103,7 +103,7 @@ namespace ModuleConfigurator.DefaultPlugins
                                                            // other two unchanged. Refreshing and read-only
                                                            // parameters are skipped, as Copy skips them, so the
                                                            // positions line up.
-                                                           List<ParameterViewModel> parameterListViewModels = GetAllParameterViewModels().FindAll(x => !x.Parameter.IsRefreshing && x.Parameter.Register.AccessMode != ERegisterAccessMode.ReadOnly);
+                                                           List<ParameterViewModel> parameterListViewModels = GetAllParameterViewModels().FindAll(x => IsCopied(x.Parameter));
 
                                                            for (int i = 0; i < parameterListViewModels.Count; i++)
                                                            {
@@ -285,6 +285,12 @@ namespace ModuleConfigurator.DefaultPlugins
       }
 
       /// <summary>
+      /// Copy and paste take only parameters that are neither refreshing nor read-only.
+      /// </summary>
+      private static bool IsCopied(IParameter parameter) =>
+         !parameter.IsRefreshing && parameter.Register.AccessMode != ERegisterAccessMode.ReadOnly;
+
+      /// <summary>
       /// Copies only parameters that are neither refreshing nor read-only, in group order; with
       /// withChild the values of all subgroups are included.
       /// </summary>
@@ -293,11 +299,11 @@ namespace ModuleConfigurator.DefaultPlugins
          IEnumerable<IParameter> parameterViewModels;
          if (withChild)
          {
-            List<IParameter> parameters = ParameterGroup.GetAllParametersFromParameterGroup().FindAll(x => !x.IsRefreshing && x.Register.AccessMode != ERegisterAccessMode.ReadOnly);
+            List<IParameter> parameters = ParameterGroup.GetAllParametersFromParameterGroup().FindAll(IsCopied);
             parameterViewModels = parameters;
          }
          else
-            parameterViewModels = ParameterGroup.Parameters.Where(x => !x.IsRefreshing && x.Register.AccessMode != ERegisterAccessMode.ReadOnly);
+            parameterViewModels = ParameterGroup.Parameters.Where(IsCopied);
 
          var data = parameterViewModels.Select(param => new ClipboardParameterGroupData
                                                         {
