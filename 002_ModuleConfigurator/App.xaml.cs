@@ -1,5 +1,4 @@
 using System.Globalization;
-using System.IO;
 using System.Text;
 using System.Threading;
 using System.Windows;
@@ -16,8 +15,6 @@ namespace ModuleConfigurator
         {
             // BytesStringParser reads and writes strings in code page 1251.
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-            // The plug-in catalogs of PluginHost throw on a missing folder.
-            Directory.CreateDirectory(Path.Combine(PluginHost.AssemblyDirectory, "plugins", "communicators"));
         }
 
         /// <summary>

@@ -61,6 +61,8 @@ namespace ModuleConfigurator
         {
             var pluginDirectory =Path.Combine(AssemblyDirectory, "plugins", "communicators");
             var pluginDirectory2 = Path.Combine(AssemblyDirectory, "plugins");
+            // A DirectoryCatalog throws on a missing folder.
+            Directory.CreateDirectory(pluginDirectory);
 
             // Both the "plugins\communicators" folder and the "plugins" folder are scanned.
             // DirectoryCatalog reads only the top level of each folder, so the two catalogs do not
