@@ -9,7 +9,7 @@ namespace ModuleConfigurator.ViewModel
     /// A button for one module command; pressing it hands the command to execute. EnableUpdate
     /// turns the button on or off as the module's alarm logic is unlocked or locked.
     /// </summary>
-    public class ModuleCommandViewModel : ViewModelBase
+    public class ModuleCommandViewModel
     {
         private bool isEnabled = true;
 
@@ -25,12 +25,9 @@ namespace ModuleConfigurator.ViewModel
 
         public ICommand ExecuteCommand { get; }
 
-        public bool IsEnabled => isEnabled;
-
         public void EnableUpdate(bool enable)
         {
             isEnabled = enable;
-            RaisePropertyChanged("IsEnabled");
         }
     }
 }
