@@ -7,15 +7,15 @@ using ModuleConfigurator.Communicators.ModbusRtu.Properties;
 using ModuleConfigurator.Interfaces.Communicators;
 using ModuleConfigurator.Interfaces.Configurations;
 using ModuleConfigurator.Stubs;
+using ModuleConfigurator.XmlModuleConfigurationsProvider;
 using Xunit;
 
 namespace ModuleConfigurator.Tests
 {
     /// <summary>
     /// The TCP communicator as the program drives it, through ICommunicator, against the device
-    /// stand-in. The collection keeps tests that change the communicators' statics apart.
+    /// stand-in.
     /// </summary>
-    [Collection("Communicator statics")]
     public class ModbusRtuCommunicatorTests : IDisposable
     {
         private const byte SlaveAddress = 17;
@@ -39,9 +39,9 @@ namespace ModuleConfigurator.Tests
         {
             device.Registers[0] = 0x1234;
             device.Registers[2] = 0x9ABC;
-            var word = new TestRegister(0, 2);
+            var word = Reg(0, 2);
             // Byte address 5 is the high byte of word 2.
-            var oddByte = new TestRegister(5, 1);
+            var oddByte = Reg(5, 1);
             Connect();
 
             communicator.Read(new[] { word, oddByte });
@@ -58,8 +58,8 @@ namespace ModuleConfigurator.Tests
             Connect();
 
             // Byte address 9 is the high byte of word 4.
-            communicator.Write(new[] { new TestRegister(4, 4, 0x11, 0x22, 0x33, 0x44), new TestRegister(9, 1, 0x55) });
-            communicator.Write(new[] { new TestRegister(10, 2, 0x01, 0x02) }, true);
+            communicator.Write(new[] { Reg(4, 4, 0x11, 0x22, 0x33, 0x44), Reg(9, 1, 0x55) });
+            communicator.Write(new[] { Reg(10, 2, 0x01, 0x02) }, true);
 
             Assert.Equal(new ushort[] { 0x2211, 0x4433, 0x5500, 0x0201 }, device.Registers.Skip(2).Take(4));
             lock (functions)
@@ -74,8 +74,8 @@ namespace ModuleConfigurator.Tests
             var reads = 0;
             device.RequestReceived += f => { if (f[1] == 0x03) Interlocked.Increment(ref reads); };
             communicator.MaxReadWriteByteLength = 4;
-            var large = new TestRegister(0, 10);
-            var next = new TestRegister(10, 4);
+            var large = Reg(0, 10);
+            var next = Reg(10, 4);
             Connect();
 
             communicator.Read(new[] { large, next });
@@ -90,7 +90,7 @@ namespace ModuleConfigurator.Tests
         {
             Connect();
 
-            var callback = Run(action => communicator.BeginRead(new[] { new TestRegister(200, 2) }, ECommunicatorRequestPriority.Normal, action));
+            var callback = Run(action => communicator.BeginRead(new[] { Reg(200, 2) }, ECommunicatorRequestPriority.Normal, action));
 
             Assert.Equal(ECommunicatorRequestState.CompleteWithError, callback.State);
             Assert.Contains(string.Format(Resources.ExceptionResponse, 2), callback.ErrorMessage);
@@ -134,7 +134,7 @@ namespace ModuleConfigurator.Tests
                 };
                 Connect();
 
-                var cutShort = communicator.BeginRead(new[] { new TestRegister(0, 6) }, ECommunicatorRequestPriority.Normal, f =>
+                var cutShort = communicator.BeginRead(new[] { Reg(0, 6) }, ECommunicatorRequestPriority.Normal, f =>
                 {
                     // After the first of its three packets.
                     if (f.State == ECommunicatorRequestState.InProcess && f.PercentageProgress > 0 && communicator.IsConnected)
@@ -142,7 +142,7 @@ namespace ModuleConfigurator.Tests
                     else if (f.State != ECommunicatorRequestState.InProcess)
                         finished.Signal();
                 });
-                var pending = communicator.BeginRead(new[] { new TestRegister(8, 2) }, ECommunicatorRequestPriority.Low, f =>
+                var pending = communicator.BeginRead(new[] { Reg(8, 2) }, ECommunicatorRequestPriority.Low, f =>
                 {
                     if (f.State != ECommunicatorRequestState.InProcess)
                         finished.Signal();
@@ -177,7 +177,7 @@ namespace ModuleConfigurator.Tests
                             served.Add(f[3]);
                 };
                 Connect();
-                communicator.BeginRead(new[] { new TestRegister(80, 2) }, ECommunicatorRequestPriority.Normal);
+                communicator.BeginRead(new[] { Reg(80, 2) }, ECommunicatorRequestPriority.Normal);
                 Assert.True(holding.Wait(WaitMs));
 
                 var priorities = new[]
@@ -189,7 +189,7 @@ namespace ModuleConfigurator.Tests
                 {
                     // Request i reads word i.
                     for (var i = 0; i < priorities.Length; i++)
-                        communicator.BeginRead(new[] { new TestRegister(2 * i, 2) }, priorities[i], f =>
+                        communicator.BeginRead(new[] { Reg(2 * i, 2) }, priorities[i], f =>
                         {
                             if (f.State != ECommunicatorRequestState.InProcess)
                                 finished.Signal();
@@ -227,39 +227,13 @@ namespace ModuleConfigurator.Tests
         }
 
         /// <summary>
-        /// A plain IRegister: Content holds Size bytes, copied from the part of a packet's data
-        /// that covers them.
+        /// A register of the layout, as the XML provider makes it, holding content.
         /// </summary>
-        private class TestRegister : IRegister
+        private static XmlRegister Reg(int address, int size, params byte[] content)
         {
-            public TestRegister(int address, int size, params byte[] content)
-            {
-                Address = address;
-                Size = size;
-                Content = content.Length > 0 ? content : new byte[size];
-            }
-
-            public event Action<IRegister> ContentChanged;
-
-            public int Address { get; }
-
-            public bool AddressUseHex { get; set; }
-
-            public int Size { get; }
-
-            public byte[] Content { get; }
-
-            public ERegisterAccessMode AccessMode
-            {
-                get { return ERegisterAccessMode.ReadWrite; }
-            }
-
-            public void CopyToContent(int sourceAddress, byte[] sourceData, bool isFinalCopy)
-            {
-                for (var i = 0; i < Size; i++)
-                    if (Address + i - sourceAddress >= 0 && Address + i - sourceAddress < sourceData.Length)
-                        Content[i] = sourceData[Address + i - sourceAddress];
-            }
+            var register = new XmlRegister(address, size, ERegisterAccessMode.ReadWrite);
+            content.CopyTo(register.Content, 0);
+            return register;
         }
     }
 }

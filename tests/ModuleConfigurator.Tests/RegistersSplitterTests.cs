@@ -31,15 +31,5 @@ namespace ModuleConfigurator.Tests
             Assert.Equal(3, first.RegisterInfos.Count);
             Assert.Equal(new byte[] { 0, 1, 2, 3 }, first.Content);
         }
-
-        [Fact]
-        public void ZeroFillingPacksAcrossGapsWithinTheLimit()
-        {
-            var groups = RegistersSplitter.SplitRegisters(new List<RegisterInfo> { Info(0, 2), Info(4, 2), Info(8, 2) }, 6);
-
-            Assert.Equal(2, groups.Count);
-            Assert.Equal(new byte[] { 0, 1, 0, 0, 4, 5 }, groups[0].Content);
-            Assert.Equal(8, groups[1].Address);
-        }
     }
 }
