@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using ModuleConfigurator.Communicators.CommunicatorBase;
 using ModuleConfigurator.Communicators.ModbusRtu;
 using ModuleConfigurator.Communicators.ModbusRtu.Properties;
 using ModuleConfigurator.Interfaces.Communicators;
@@ -202,14 +203,38 @@ namespace ModuleConfigurator.Tests
             Assert.Equal(new[] { 3, 4, 2, 1, 5, 0 }, served);
         }
 
-        private void Connect()
+        [Fact]
+        public void ARequestWhoseTransportThrowsEndsInErrorAndTheQueueGoesOn()
         {
+            using (var throwing = new ThrowingCommunicator { IpAddress = "127.0.0.1", IpPort = device.Port, ModuleAddress = SlaveAddress })
+            using (var finished = new CountdownEvent(2))
+            {
+                Connect(throwing);
+                Action<CommunicatorRequestCallback> signal = f =>
+                {
+                    if (f.State != ECommunicatorRequestState.InProcess)
+                        finished.Signal();
+                };
+
+                var failed = throwing.BeginRead(new[] { Reg(ThrowingCommunicator.LostWord * 2, 2) }, ECommunicatorRequestPriority.Normal, signal);
+                var next = throwing.BeginRead(new[] { Reg(0, 2) }, ECommunicatorRequestPriority.Low, signal);
+
+                Assert.True(finished.Wait(WaitMs));
+                Assert.Equal(ECommunicatorRequestState.CompleteWithError, failed.State);
+                Assert.Contains(ThrowingCommunicator.Message, failed.ErrorMessage);
+                Assert.Equal(ECommunicatorRequestState.CompletedWithSuccess, next.State);
+            }
+        }
+
+        private void Connect(ModbusRtuOverTcpCommunicator target = null)
+        {
+            target = target ?? communicator;
             using (var connected = new ManualResetEventSlim())
             {
-                communicator.BeginConnect(connected.Set);
+                target.BeginConnect(connected.Set);
                 Assert.True(connected.Wait(WaitMs));
             }
-            Assert.True(communicator.IsConnected);
+            Assert.True(target.IsConnected);
         }
 
         private static CommunicatorRequestCallback Run(Func<Action<CommunicatorRequestCallback>, CommunicatorRequestCallback> begin)
@@ -223,6 +248,23 @@ namespace ModuleConfigurator.Tests
                 });
                 Assert.True(finished.Wait(WaitMs));
                 return callback;
+            }
+        }
+
+        /// <summary>
+        /// Its transport throws on a read of one word, as a serial port does when its adapter is
+        /// pulled.
+        /// </summary>
+        private class ThrowingCommunicator : ModbusRtuOverTcpCommunicator
+        {
+            public const int LostWord = 20;
+            public const string Message = "The port is closed.";
+
+            protected override byte[] ExecuteSimpleRequest(ICommunicatorRequest request)
+            {
+                if (request.Data[1] == 0x03 && request.Data[3] == LostWord)
+                    throw new InvalidOperationException(Message);
+                return base.ExecuteSimpleRequest(request);
             }
         }
 

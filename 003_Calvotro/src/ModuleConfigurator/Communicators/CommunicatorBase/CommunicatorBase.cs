@@ -308,10 +308,21 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
             // attempts are made.
             do
             {
-                byte[] response = ExecuteSimpleRequest(request);
-                // The derived parser sets the state and error message on the same ParseResult,
-                // reused across attempts.
-                ParseResponseData(response, request.Data, feedBack);
+                byte[] response = null;
+                try
+                {
+                    response = ExecuteSimpleRequest(request);
+                    // The derived parser sets the state and error message on the same ParseResult,
+                    // reused across attempts.
+                    ParseResponseData(response, request.Data, feedBack);
+                }
+                catch (Exception ex)
+                {
+                    // A transport that throws, e.g. on a lost port, fails the attempt as a bad
+                    // reply does, so the task still gets its final state.
+                    feedBack.ErrorMessage = ex.Message;
+                    feedBack.State = ParseResult.EParseResultState.IsErrorAndRequiredRepeat;
+                }
                 feedBack.RequestData = request.Data;
                 feedBack.ResponseData = response;
                 currentRequestNum++;

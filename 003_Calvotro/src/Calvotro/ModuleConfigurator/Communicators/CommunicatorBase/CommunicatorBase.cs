@@ -620,8 +620,19 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
     {
       while (true)
       {
-        var responseData = ExecuteSimpleRequest(request);
-        ParseResponseData(responseData, request.Data, feedBack);
+        byte[] responseData = null;
+        try
+        {
+          responseData = ExecuteSimpleRequest(request);
+          ParseResponseData(responseData, request.Data, feedBack);
+        }
+        catch (Exception exception)
+        {
+          // A transport that throws, e.g. on a lost port, fails the attempt as a bad reply does,
+          // so the task still gets its final state.
+          feedBack.ErrorMessage = exception.Message;
+          feedBack.State = ParseResult.EParseResultState.IsErrorAndRequiredRepeat;
+        }
         feedBack.RequestData = request.Data;
         feedBack.ResponseData = responseData;
         currentRequestNum++;
