@@ -114,8 +114,8 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
     #region Interface implementation
 
     /// <summary>
-    /// Blocks until the read ends in Completed or Error, or until 15 seconds pass. The timeout
-    /// returns silently, with no error raised.
+    /// Blocks until the read ends in Completed, Error or Cancelled, or until 15 seconds pass. The
+    /// timeout returns silently, with no error raised.
     /// </summary>
     public void Read(IEnumerable<IRegister> registers)
     {
@@ -127,7 +127,8 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
         BeginRead(registers, ECommunicatorRequestPriority.Immediately,
                                 feedBack =>
                                 {
-                                  if (feedBack.State == ECommunicatorRequestState.Completed || feedBack.State == ECommunicatorRequestState.Error)
+                                  if (feedBack.State == ECommunicatorRequestState.Completed || feedBack.State == ECommunicatorRequestState.Error
+                                      || feedBack.State == ECommunicatorRequestState.Cancelled)
                                   {
                                     isCompleted = true;
                                   }
@@ -154,7 +155,8 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
       var isCompleted = false;
       BeginWrite(registers, ECommunicatorRequestPriority.High, isCommand, feedBack =>
                                                                           {
-                                                                            if (feedBack.State == ECommunicatorRequestState.Completed || feedBack.State == ECommunicatorRequestState.Error)
+                                                                            if (feedBack.State == ECommunicatorRequestState.Completed || feedBack.State == ECommunicatorRequestState.Error
+                                                                                || feedBack.State == ECommunicatorRequestState.Cancelled)
                                                                             {
                                                                               isCompleted = true;
                                                                             }
@@ -239,9 +241,10 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
       // The flag is cleared first so that the queue thread cancels the task it is running at its
       // next operation boundary.
       IsConnected = false;
-      // Queued tasks are dropped without a state change, so their callbacks never see Completed or
-      // Error.
-      synchPriorityTaskQueue.Clear();
+      // Queued tasks are dropped as Cancelled, so their callbacks see a final state.
+      CommunicatorQueueTask droppedTask;
+      while ((droppedTask = synchPriorityTaskQueue.Dequeue()) != null)
+        droppedTask.StateInfo.State = ECommunicatorRequestState.Cancelled;
       if (connectingThread != null && connectingThread.IsAlive)
       {
         try
@@ -587,8 +590,10 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
                   (int)Math.Ceiling(100.0 / operationsCount * ++operationsCompletedCount);
             }
 
-            // A state of Cancelled set because of a disconnect does not match this check, so such
-            // a task falls through. It may then be overwritten with Error or Completed.
+            // A task cut short by a cancel or a disconnect stays Cancelled; a cancel asked for after
+            // the last operation still wins over Error or Completed.
+            if (task.StateInfo.State == ECommunicatorRequestState.Cancelled)
+              continue;
             if (task.StateInfo.IsCancellationRequest)
             {
               task.StateInfo.State = ECommunicatorRequestState.Cancelled;
