@@ -139,12 +139,11 @@ namespace ModuleConfigurator.PortControllers
           if (length <= 0)
             length = 1;
           this.log.Debug("Кол-во байт к прочтению: " + length);
-          // If the buffered bytes would overrun the reply buffer, they are drained and discarded,
-          // yet still counted toward the total.
+          // Only what the reply buffer has room for is read; the rest is cleared before the next
+          // request.
           if (length + index1 > numArray1.Length)
-            this.comPort.ReadExisting();
-          else
-            this.comPort.Read(numArray1, index1, length);
+            length = numArray1.Length - index1;
+          this.comPort.Read(numArray1, index1, length);
           index1 += length;
           this.log.Debug("Байт прочитано: " + index1);
           StringBuilder stringBuilder2 = new StringBuilder();

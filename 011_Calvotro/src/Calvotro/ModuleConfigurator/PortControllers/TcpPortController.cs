@@ -124,24 +124,25 @@ namespace ModuleConfigurator.PortControllers
         try
         {
           int length;
+          int receivedSize = 0;
           do
           {
             this.logger.Trace(string.Format("Available bytes is socket: {0}", this.socket.Available));
-            // Each Receive writes from offset zero, so a second chunk overwrites the first rather
-            // than following it.
-            length = this.socket.Receive(response, requestCommand.SuccessResponseSize, SocketFlags.None);
+            // Each Receive appends after the bytes already received, so a reply split across
+            // packets is put together.
+            length = this.socket.Receive(response, receivedSize, response.Length - receivedSize, SocketFlags.None);
+            receivedSize += length;
             this.logger.Trace(string.Format("Received {0} bytes", length));
             this.logger.Trace("Response: " + BitConverter.ToString(response));
 
-            // Only a single Receive returning the full length counts as complete; a zero-length
-            // Receive ends the loop.
-            if (length >= response.Length)
+            // A reply that is complete ends the loop at once; a zero-length Receive ends it too.
+            if (receivedSize >= response.Length)
             {
               this.logger.Trace("Message accepted in full");
               break;
             }
             // An error reply is truncated to ErrorResponseSize and the loop keeps receiving until
-            // a zero-length read or an exception.
+            // that many bytes are in, a zero-length read or an exception.
             if (requestCommand.IsResponseError(response))
             {
               byte[] destinationArray = new byte[requestCommand.ErrorResponseSize];
@@ -150,7 +151,7 @@ namespace ModuleConfigurator.PortControllers
               this.logger.Trace("Failed response: " + BitConverter.ToString(destinationArray));
             }
           }
-          while (length > 0);
+          while (length > 0 && receivedSize < response.Length);
         }
         catch (Exception ex)
         {
