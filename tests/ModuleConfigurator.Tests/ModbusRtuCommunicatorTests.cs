@@ -7,6 +7,7 @@ using ModuleConfigurator.Communicators.ModbusRtu;
 using ModuleConfigurator.Communicators.ModbusRtu.Properties;
 using ModuleConfigurator.Interfaces.Communicators;
 using ModuleConfigurator.Interfaces.Configurations;
+using ModuleConfigurator.PortControllers;
 using ModuleConfigurator.Stubs;
 using ModuleConfigurator.XmlModuleConfigurationsProvider;
 using Xunit;
@@ -223,6 +224,18 @@ namespace ModuleConfigurator.Tests
                 Assert.Equal(ECommunicatorRequestState.CompleteWithError, failed.State);
                 Assert.Contains(ThrowingCommunicator.Message, failed.ErrorMessage);
                 Assert.Equal(ECommunicatorRequestState.CompletedWithSuccess, next.State);
+            }
+        }
+
+        [Fact]
+        public void OpeningASerialPortWithNoNameLeavesItClosedInsteadOfThrowing()
+        {
+            // As when a scan starts with no port chosen.
+            using (var controller = new SerialPortController(null, 19200, 1000))
+            {
+                controller.InitOrReconnect();
+
+                Assert.False(controller.IsConnected);
             }
         }
 

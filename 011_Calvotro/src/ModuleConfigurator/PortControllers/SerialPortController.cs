@@ -60,6 +60,10 @@ namespace ModuleConfigurator.PortControllers
             // закрытие старого подключения
             CloseComPort();
 
+            // With no port chosen there is nothing to open; IsConnected stays false.
+            if (string.IsNullOrEmpty(PortName))
+                return;
+
             _comPort = new SerialPort
                        {
                            Handshake = Handshake.None,

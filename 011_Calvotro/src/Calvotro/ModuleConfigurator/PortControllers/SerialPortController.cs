@@ -51,6 +51,9 @@ namespace ModuleConfigurator.PortControllers
     public void InitOrReconnect()
     {
       this.CloseComPort();
+      // With no port chosen there is nothing to open; IsConnected stays false.
+      if (string.IsNullOrEmpty(this.PortName))
+        return;
       this.comPort = new SerialPort()
       {
         WriteTimeout = this.portWriteTimeOut,
