@@ -286,11 +286,11 @@ namespace ModuleConfigurator.PortControllers
                         continue;
                     var name = managementObject.GetPropertyValue("Caption").ToString();
                     // Registry.GetValue returns the empty-string default when the value is
-                    // missing, so such a device gets an empty Name.
+                    // missing and null when the key is, so such a device gets an empty Name.
                     var port = Registry.GetValue(
                         @"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Enum\" +
                         managementObject.GetPropertyValue("PnpDeviceID") + @"\Device Parameters", "PortName", "")
-                                .ToString();
+                                ?.ToString() ?? "";
                     var endIndex = name.IndexOf(" (COM", StringComparison.Ordinal);
                     // A caption like "USB Serial (COM3)" becomes "USB Serial"; captions that start
                     // with " (COM" are kept whole.

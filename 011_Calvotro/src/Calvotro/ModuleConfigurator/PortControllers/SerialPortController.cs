@@ -265,9 +265,9 @@ namespace ModuleConfigurator.PortControllers
             string str = managementObject.GetPropertyValue("Caption").ToString();
             string pnpDeviceId = managementObject.GetPropertyValue("PnpDeviceID").ToString();
             string name = "HKEY_LOCAL_MACHINE\\System\\CurrentControlSet\\Enum\\" + pnpDeviceId + "\\Device Parameters";
-            // The port name is read from the device's registry parameters; a missing value gives
-            // an empty string.
-            string portName = Microsoft.Win32.Registry.GetValue(name, "PortName", "").ToString();
+            // The port name is read from the device's registry parameters; a missing value or key
+            // gives an empty string.
+            string portName = Microsoft.Win32.Registry.GetValue(name, "PortName", "")?.ToString() ?? "";
             // Strips the trailing " (COMn)" from the caption, so "USB Serial Port (COM3)" becomes
             // "USB Serial Port".
             int num = str.IndexOf(" (COM", StringComparison.Ordinal);
