@@ -17,7 +17,8 @@ namespace ModuleConfigurator.Interfaces.Plugins
 
 		protected virtual ResourceDictionary GetResourceDictionary()
 		{
-			return null;
+			// Merged dictionaries take no null, so an editor without resources gets an empty one.
+			return new ResourceDictionary();
 		}
 
 		public void SetParameter(IParameter parameter)
@@ -39,8 +40,8 @@ namespace ModuleConfigurator.Interfaces.Plugins
 				// A new ContentControl is built on each access, so every read gives a separate
 				// visual.
 				var cc = new ContentControl { Focusable = false, Content = this };
-				// The base GetResourceDictionary returns null, so derived editors must override it
-				// to supply their templates.
+				// The base GetResourceDictionary returns an empty dictionary, so derived editors
+				// must override it to supply their templates.
 				cc.Resources.MergedDictionaries.Add(GetResourceDictionary());
 				return cc;
 			}

@@ -81,7 +81,7 @@ namespace ModuleConfigurator.Interfaces.Plugins
 				{
 					contentControl = new ContentControl() {Focusable = true, Content = this};
 					// Derived editors are expected to override GetResourceDictionary, since the
-					// base returns null.
+					// base returns an empty dictionary.
 					contentControl.Resources.MergedDictionaries.Add(GetResourceDictionary());
 				}
 				return contentControl;
@@ -98,7 +98,8 @@ namespace ModuleConfigurator.Interfaces.Plugins
 
 		protected virtual ResourceDictionary GetResourceDictionary()
 		{
-			return null;
+			// Merged dictionaries take no null, so an editor without resources gets an empty one.
+			return new ResourceDictionary();
 		}
 	}
 }
