@@ -51,6 +51,9 @@ namespace ModuleConfigurator.PortControllers
     public void InitOrReconnect()
     {
       this.CloseComPort();
+      // With no port chosen there is nothing to open; IsConnected stays false.
+      if (string.IsNullOrEmpty(this.PortName))
+        return;
       this.comPort = new SerialPort()
       {
         WriteTimeout = this.portWriteTimeOut,
@@ -139,12 +142,11 @@ namespace ModuleConfigurator.PortControllers
           if (length <= 0)
             length = 1;
           this.log.Debug("Кол-во байт к прочтению: " + length);
-          // If the buffered bytes would overrun the reply buffer, they are drained and discarded,
-          // yet still counted toward the total.
+          // Only what the reply buffer has room for is read; the rest is cleared before the next
+          // request.
           if (length + index1 > numArray1.Length)
-            this.comPort.ReadExisting();
-          else
-            this.comPort.Read(numArray1, index1, length);
+            length = numArray1.Length - index1;
+          this.comPort.Read(numArray1, index1, length);
           index1 += length;
           this.log.Debug("Байт прочитано: " + index1);
           StringBuilder stringBuilder2 = new StringBuilder();
@@ -263,9 +265,9 @@ namespace ModuleConfigurator.PortControllers
             string str = managementObject.GetPropertyValue("Caption").ToString();
             string pnpDeviceId = managementObject.GetPropertyValue("PnpDeviceID").ToString();
             string name = "HKEY_LOCAL_MACHINE\\System\\CurrentControlSet\\Enum\\" + pnpDeviceId + "\\Device Parameters";
-            // The port name is read from the device's registry parameters; a missing value gives
-            // an empty string.
-            string portName = Microsoft.Win32.Registry.GetValue(name, "PortName", "").ToString();
+            // The port name is read from the device's registry parameters; a missing value or key
+            // gives an empty string.
+            string portName = Microsoft.Win32.Registry.GetValue(name, "PortName", "")?.ToString() ?? "";
             // Strips the trailing " (COMn)" from the caption, so "USB Serial Port (COM3)" becomes
             // "USB Serial Port".
             int num = str.IndexOf(" (COM", StringComparison.Ordinal);
