@@ -226,11 +226,10 @@ namespace ModuleConfigurator.ModuleScanners.MC01
                         //Проверка адреса модуля в шине.
                         MC01Request testConRequest = MC01Requests.GetTestConnectionRequest(moduleInfo.BusAddress);
                         byte[] rspTestConBytes = serialPortController.ExecuteCommand(testConRequest);
-                        // Any null reply here is also taken as a found module, and so is a first
-                        // byte equal to the request's first byte. A reply whose first byte differs
-                        // means nobody answered at this address, and the next protocol/address
-                        // pair is tried.
-                        if (rspTestConBytes == null || rspTestConBytes[0] == testConRequest.Data[0])
+                        // Only a reply whose first byte equals the request's first byte is taken
+                        // as a found module. No reply, or a first byte that differs, means nobody
+                        // answered at this address, and the next protocol/address pair is tried.
+                        if (rspTestConBytes != null && rspTestConBytes[0] == testConRequest.Data[0])
                         {
                             //Проверка модуля из сканирования в конфигурации.
                             List<IModuleLayoutInfo> moduleLayoutInfosForSave = moduleInfo.ModuleNames.Select(moduleName => moduleLayoutInfos.FirstOrDefault(x => x.Name == moduleName)).Where(moduleLayoutInfo => moduleLayoutInfo != null).ToList();
