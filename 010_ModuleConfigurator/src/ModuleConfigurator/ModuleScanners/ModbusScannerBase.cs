@@ -125,7 +125,13 @@ namespace ModuleConfigurator.ModuleScanners
 		public void BeginScan(Action<ScanningState> callbackState)
 		{
 			var state = new ScanningState(callbackState) { State = EScanState.InProcess };
-			Task.Factory.StartNew(() => Scanning(state));
+			// An exception out of Scanning, such as a port failing inside ExecuteCommand, ends the
+			// scan as IsError.
+			Task.Factory.StartNew(() => Scanning(state)).ContinueWith(t =>
+			{
+				state.ErrorMessage = t.Exception.InnerException.Message;
+				state.State = EScanState.IsError;
+			}, TaskContinuationOptions.OnlyOnFaulted);
 		}
 
 		public Visual ScanSettingsWidget

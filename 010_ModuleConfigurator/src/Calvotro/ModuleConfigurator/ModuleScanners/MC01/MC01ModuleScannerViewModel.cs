@@ -78,8 +78,14 @@ namespace ModuleConfigurator.ModuleScanners.MC01
 
             ScanningTaskArgs scanningTaskArgs = new ScanningTaskArgs() { ScanningState = scanningState };
             // The task is started without being awaited. All results and errors are reported only
-            // through scanningState.
+            // through scanningState; an exception out of Scanning, such as a port failing inside
+            // ExecuteCommand, ends the scan as Error.
             this.scanningTask = new Task(this.Scanning, scanningTaskArgs);
+            this.scanningTask.ContinueWith(t =>
+            {
+                scanningState.ErrorMessage = t.Exception.InnerException.Message;
+                scanningState.State = EScanState.Error;
+            }, TaskContinuationOptions.OnlyOnFaulted);
             this.scanningTask.Start();
         }
 
