@@ -165,8 +165,8 @@ namespace ModuleConfigurator.ModuleScanners.MC01
                     catch (Exception ex)
                     {
                         // A port error does not stop the scan. State is set to Error and the next
-                        // port is tried. If a later port finishes without cancellation, the state
-                        // is overwritten with Successful, and ErrorMessage keeps only the last
+                        // port is tried. A scan that finishes without cancellation then ends in
+                        // Error rather than Successful, and ErrorMessage keeps only the last
                         // message.
                         scanningState.ErrorMessage = ex.Message;
                         scanningState.State = EScanState.Error;
@@ -266,7 +266,7 @@ namespace ModuleConfigurator.ModuleScanners.MC01
                 // progress is therefore never added.
                 scanningState.Progress = (int)Math.Ceiling((100.0 / allPortNames.Count()) * (++scannedComCount));
             }
-            scanningState.State = EScanState.Successful;
+            scanningState.State = scanningState.State == EScanState.Error ? EScanState.Error : EScanState.Successful;
         }
 
         List<MC01ScanModuleInfo> GetModuleInfos()
