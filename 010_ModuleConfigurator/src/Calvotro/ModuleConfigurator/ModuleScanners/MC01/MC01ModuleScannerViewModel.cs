@@ -78,8 +78,14 @@ namespace ModuleConfigurator.ModuleScanners.MC01
 
             ScanningTaskArgs scanningTaskArgs = new ScanningTaskArgs() { ScanningState = scanningState };
             // The task is started without being awaited. All results and errors are reported only
-            // through scanningState.
+            // through scanningState; an exception out of Scanning, such as a port failing inside
+            // ExecuteCommand, ends the scan as Error.
             this.scanningTask = new Task(this.Scanning, scanningTaskArgs);
+            this.scanningTask.ContinueWith(t =>
+            {
+                scanningState.ErrorMessage = t.Exception.InnerException.Message;
+                scanningState.State = EScanState.Error;
+            }, TaskContinuationOptions.OnlyOnFaulted);
             this.scanningTask.Start();
         }
 
@@ -159,8 +165,8 @@ namespace ModuleConfigurator.ModuleScanners.MC01
                     catch (Exception ex)
                     {
                         // A port error does not stop the scan. State is set to Error and the next
-                        // port is tried. If a later port finishes without cancellation, the state
-                        // is overwritten with Successful, and ErrorMessage keeps only the last
+                        // port is tried. A scan that finishes without cancellation then ends in
+                        // Error rather than Successful, and ErrorMessage keeps only the last
                         // message.
                         scanningState.ErrorMessage = ex.Message;
                         scanningState.State = EScanState.Error;
@@ -226,11 +232,10 @@ namespace ModuleConfigurator.ModuleScanners.MC01
                         //Проверка адреса модуля в шине.
                         MC01Request testConRequest = MC01Requests.GetTestConnectionRequest(moduleInfo.BusAddress);
                         byte[] rspTestConBytes = serialPortController.ExecuteCommand(testConRequest);
-                        // Any null reply here is also taken as a found module, and so is a first
-                        // byte equal to the request's first byte. A reply whose first byte differs
-                        // means nobody answered at this address, and the next protocol/address
-                        // pair is tried.
-                        if (rspTestConBytes == null || rspTestConBytes[0] == testConRequest.Data[0])
+                        // Only a reply whose first byte equals the request's first byte is taken
+                        // as a found module. No reply, or a first byte that differs, means nobody
+                        // answered at this address, and the next protocol/address pair is tried.
+                        if (rspTestConBytes != null && rspTestConBytes[0] == testConRequest.Data[0])
                         {
                             //Проверка модуля из сканирования в конфигурации.
                             List<IModuleLayoutInfo> moduleLayoutInfosForSave = moduleInfo.ModuleNames.Select(moduleName => moduleLayoutInfos.FirstOrDefault(x => x.Name == moduleName)).Where(moduleLayoutInfo => moduleLayoutInfo != null).ToList();
@@ -261,7 +266,7 @@ namespace ModuleConfigurator.ModuleScanners.MC01
                 // progress is therefore never added.
                 scanningState.Progress = (int)Math.Ceiling((100.0 / allPortNames.Count()) * (++scannedComCount));
             }
-            scanningState.State = EScanState.Successful;
+            scanningState.State = scanningState.State == EScanState.Error ? EScanState.Error : EScanState.Successful;
         }
 
         List<MC01ScanModuleInfo> GetModuleInfos()
