@@ -215,6 +215,17 @@ namespace ModuleConfigurator.Tests
         }
 
         [Fact]
+        public void RootUnavailableInTheVersionFiltersToAnEmptyLayout()
+        {
+            var errors = new List<string>();
+            var layout = Read(File.ReadAllText(SamplePath).Replace("Tag=\"Root\" TableView", "Tag=\"Root\" FirmWareVisibility=\"110-\" TableView"), errors);
+            Assert.Empty(errors);
+
+            var old = layout.FilterByFirmwareVersion(layout.FirmwareVersions.First());
+            Assert.Empty(old.ParametersGroup.GetAllParametersFromParameterGroup());
+        }
+
+        [Fact]
         public void ComparerListsNewOldAndChangedParameters()
         {
             var layout = ReadSample();
@@ -279,5 +290,6 @@ namespace ModuleConfigurator.Tests
             Assert.Equal(3, layout.ModuleCommands.Count());
             Assert.Equal(2, layout.ReportGroups.Count());
         }
+
     }
 }

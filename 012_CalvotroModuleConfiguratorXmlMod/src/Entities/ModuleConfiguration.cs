@@ -175,11 +175,10 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider.Entities
             ret.InternalAlarmLogicParameter = FilterParameter(version, InternalAlarmLogicParameter);
             ret.InternalModuleNumberParameter = FilterParameter(version, InternalModuleNumberParameter);
             // When the root group has no availability checker or is not available in this version,
-            // ParametersGroup becomes null, and the command and report group queries below would
-            // then throw on it.
+            // ParametersGroup becomes an empty group, so no command or report group is kept below.
             if (!FilterByVersionParametersGroup(version, InternalParameterGroup, ret.InternalParameterGroup))
             {
-                ret.InternalParameterGroup = null;
+                ret.InternalParameterGroup = new XmlParameterGroup();
             }
 
             // A command is kept only if it is available in the version and its tag path is found
