@@ -578,7 +578,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 			}
 			else
 			{
-				parameterGroups.InternalChildGroups.ForEach(SplitColumnTableGuiNodeIfRequired);
+				parameterGroups.InternalChildGroups.ToList().ForEach(SplitColumnTableGuiNodeIfRequired);
 			}
 		}
 		/// <summary>
