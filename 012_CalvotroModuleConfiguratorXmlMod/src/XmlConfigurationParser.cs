@@ -674,7 +674,8 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                 FirmWareAvailabilityChecker = groupTemplate.InternalParameters[k].FirmWareAvailabilityChecker,
                 Format = groupTemplate.InternalParameters[k].Format,
                 SeparatorGroupName = groupTemplate.InternalParameters[k].SeparatorGroupName,
-                ImmediateWrite = groupTemplate.InternalParameters[k].ImmediateWrite
+                ImmediateWrite = groupTemplate.InternalParameters[k].ImmediateWrite,
+                IsPrivateWriteAccess = groupTemplate.InternalParameters[k].IsPrivateWriteAccess
             };
 
             group.InternalParameters.Add(parameter);
@@ -872,7 +873,8 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 
             string firmWareAvailabilityChecker = reader.GetAttribute("FirmWareVisibility");
             // An array without a Title puts its elements straight into the parent group; with a
-            // Title it gets a child group that takes the parent's address and refresh flag.
+            // Title it gets a child group that takes the parent's address, refresh and private
+            // write flags.
             if (string.IsNullOrEmpty(currentGroupName))
             {
                 targetGroup = group;
@@ -891,6 +893,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                     targetGroup.Address = group.Address;
                 }
                 targetGroup.IsRefreshing = group.IsRefreshing;
+                targetGroup.IsPrivateWriteAccess = group.IsPrivateWriteAccess;
                 targetList = targetGroup.InternalParameters;
                 group.InternalChildGroups.Add(targetGroup);
             }
@@ -934,7 +937,8 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                             Description = item.Description,
                             IsRefreshing = item.IsRefreshing,
                             SeparatorGroupName = item.SeparatorGroupName,
-                            ImmediateWrite = item.ImmediateWrite
+                            ImmediateWrite = item.ImmediateWrite,
+                            IsPrivateWriteAccess = item.IsPrivateWriteAccess
                         };
                         temp.AdditionalInfo = item.AdditionalInfo;
                         targetList.Add(temp);
@@ -962,7 +966,8 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                                 AdditionalInfo = paramTemplate.AdditionalInfo,
                                 IsRefreshing = paramTemplate.IsRefreshing,
                                 SeparatorGroupName = paramTemplate.SeparatorGroupName,
-                                ImmediateWrite = paramTemplate.ImmediateWrite
+                                ImmediateWrite = paramTemplate.ImmediateWrite,
+                                IsPrivateWriteAccess = paramTemplate.IsPrivateWriteAccess
                             }));
 
                             // The next element starts Length bytes further on, e.g. Length 8 gives
@@ -1019,6 +1024,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                                     temp.IsRefreshing = parameter.IsRefreshing;
                                     temp.SeparatorGroupName = parameter.SeparatorGroupName;
                                     temp.ImmediateWrite = parameter.ImmediateWrite;
+                                    temp.IsPrivateWriteAccess = parameter.IsPrivateWriteAccess;
                                     newGroup.InternalParameters.Add(temp);
                             }
 

@@ -291,5 +291,32 @@ namespace ModuleConfigurator.Tests
             Assert.Equal(2, layout.ReportGroups.Count());
         }
 
+        [Fact]
+        public void CopiesOfArrayItemsTableColumnsAndStructsKeepWhatTheTemplateSays()
+        {
+            const string item = "<Item Visible=\"true\" Refresh=\"false\" ImmediateWrite=\"false\" PrivateWriteAccess=\"{0}\"><Name>{1}</Name><Tag>{1}</Tag>"
+                                + "<Register Address=\"00\" AccessMode=\"ReadWrite\" Type=\"Word\" /><Description>Text</Description></Item>";
+            string Item(string tag, bool isPrivate = false) => string.Format(item, isPrivate ? "true" : "false", tag);
+            var text = "<ModuleLayout xmlns=\"http://tempuri.org/ModuleTuningLayout.xsd\" Model=\"M\" ModuleNumberTagName=\"N\" Address=\"01\">"
+                + "<Version>1</Version><Description>D</Description><DataTypes><DataType Name=\"Word\" BaseType=\"Ushort\" /></DataTypes>"
+                + "<PropertyCategory Tag=\"Root\" TableView=\"Auto\" SplitColumnsView=\"Auto\">"
+                + "<PropertyCategory Title=\"Service\" Tag=\"Service\" SkipGlobalCommands=\"false\" DisplayMode=\"All\" TableView=\"Auto\" SplitColumnsView=\"Auto\""
+                + " PCVisible=\"true\" PrivateWriteAccess=\"true\" PrivateVisibleOnly=\"false\" Refresh=\"false\">"
+                + "<PropertyArray Length=\"2\" StartIndex=\"1\" Step=\"1\">" + Item("A{0}", true) + "</PropertyArray>"
+                + "<PropertyTable Title=\"T\" Tag=\"T\" TableView=\"Auto\" SplitColumnsView=\"Auto\" Refresh=\"false\">"
+                + "<Column ColumnName=\"1\" Tag=\"C1\" Address=\"10\" /><Column ColumnName=\"2\" Tag=\"C2\" Address=\"12\" />"
+                + "<StructItem TableView=\"Auto\">" + Item("Cell") + "</StructItem></PropertyTable>"
+                + "<PropertyArray Title=\"S\" Tag=\"S\" Length=\"2\" StartIndex=\"1\" Step=\"1\">"
+                + "<StructItem Title=\"S{0}\" Tag=\"S{0}\" Address=\"20\" Length=\"2\" TableView=\"Auto\">" + Item("B") + "</StructItem></PropertyArray>"
+                + "<PropertyArray Length=\"2\" StartIndex=\"1\" Step=\"1\">"
+                + "<StructItem Address=\"30\" Length=\"2\" TableView=\"Auto\">" + Item("U{0}") + "</StructItem></PropertyArray>"
+                + "</PropertyCategory></PropertyCategory></ModuleLayout>";
+            var errors = new List<string>();
+            var parameters = Read(text, errors).ParametersGroup.GetAllParametersFromParameterGroup();
+            Assert.Empty(errors);
+
+            Assert.Equal(8, parameters.Count);
+            Assert.Empty(parameters.Where(x => !x.IsPrivateWriteAccess).Select(x => x.Tag));
+        }
     }
 }
