@@ -1018,7 +1018,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                                     Format = parameter.Format,
                                     FirmWareAvailabilityChecker = parameter.FirmWareAvailabilityChecker,
                                     DataType = parameter.DataType,
-                                    AdditionalInfo = parameter.Description,
+                                    Description = parameter.Description,
                                 };
                                     temp.AdditionalInfo = parameter.AdditionalInfo;
                                     temp.IsRefreshing = parameter.IsRefreshing;

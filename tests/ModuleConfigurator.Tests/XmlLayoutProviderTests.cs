@@ -317,6 +317,7 @@ namespace ModuleConfigurator.Tests
 
             Assert.Equal(8, parameters.Count);
             Assert.Empty(parameters.Where(x => !x.IsPrivateWriteAccess).Select(x => x.Tag));
+            Assert.Empty(parameters.Where(x => x.Description != "Text").Select(x => x.Tag));
         }
     }
 }
