@@ -104,8 +104,8 @@ namespace ModuleConfigurator
 						}
 
 						// With the window closed, the tab stays only in Items and is added on
-						// Loaded.
-						if (_instance == null)
+						// Loaded; a reused tab is already in an open window.
+						if (_instance == null || Instance.TabControl.Items.Contains(tabItem))
 							return;
 						Instance.TabControl.Items.Add(tabItem);
 						tabItem.IsSelected=true;

@@ -80,6 +80,13 @@ namespace ModuleConfigurator
             // elements need the UI thread.
             Locator.VisualController.Dispatcher.BeginInvoke(new Action(() =>
             {
+                // Two registrations queued before either runs both miss the key above; the second
+                // only renames the tab the first made.
+                if (Items.ContainsKey(communicator))
+                {
+                    Items[communicator].Header = headerLog;
+                    return;
+                }
                 TabItem tab = new TabItem
                 {
                     Header = headerLog
