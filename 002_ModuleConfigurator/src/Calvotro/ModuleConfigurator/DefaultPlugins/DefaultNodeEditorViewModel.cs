@@ -109,9 +109,9 @@ namespace ModuleConfigurator.DefaultPlugins
 
 					// The paste pairs entries by position: item i of the clipboard list goes to
 					// parameter i in the depth-first order of this group and its children. Copy
-					// skips read-only and refreshing parameters, so the positions can differ from
-					// the copy source.
-					List<ParameterViewModel> parameters = GetAllParameterViewModels();
+					// skips read-only and refreshing parameters, and so does paste, so the
+					// positions line up with the copy source.
+					List<ParameterViewModel> parameters = GetAllParameterViewModels().FindAll( x => !x.Parameter.IsRefreshing && x.Parameter.Register.AccessMode != ERegisterAccessMode.ReadOnly );
 					for( var i = 0; i < parameters.Count; i++ )
 					{
 						if( dataList == null )
