@@ -116,15 +116,17 @@ namespace ModuleConfigurator.ViewModel
                        !ReadOrWriteNow;
             });
 
+            // The tree is locked only while a read runs: ReadGroup starts none for a group with
+            // nothing to read, and only the end of a read unlocks it.
             DownloadAllCommand = new RelayCommand(() =>
             {
                 ReadGroup(configurationViewModel.ParameterGroupViewModel, false, false, true, true);
-                ConfigurationViewModel.TreeViewEnable = false;
+                if (ReadOrWriteNow) ConfigurationViewModel.TreeViewEnable = false;
             }, () => CheckCommandCanExecute());
             DownloadCurrentGroupCommand = new RelayCommand(() =>
             {
                 ReadGroup(configurationViewModel.SelectedGroup, false, false, true, false);
-                ConfigurationViewModel.TreeViewEnable = false;
+                if (ReadOrWriteNow) ConfigurationViewModel.TreeViewEnable = false;
             }, () => CheckCommandCanExecute());
 
             UnLockAlarmLogicCommand = new RelayCommand(() =>
