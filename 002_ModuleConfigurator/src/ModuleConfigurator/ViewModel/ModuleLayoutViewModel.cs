@@ -35,7 +35,7 @@ namespace ModuleConfigurator.ViewModel
     public class ModuleLayoutViewModel : ViewModelBase, IHostSupervisor
     {
         private readonly bool enableSaveCommand = true;
-        private readonly List<NodeEditorBase> existEditors = new List<NodeEditorBase>();
+        private readonly Dictionary<DefaultNodeEditorViewModel, NodeEditorBase> existEditors = new Dictionary<DefaultNodeEditorViewModel, NodeEditorBase>();
         private readonly IModuleLayout baseModuleConfiguration;
         private readonly object ob = new object();
         private readonly Action _close;
@@ -919,9 +919,9 @@ namespace ModuleConfigurator.ViewModel
             Task.Factory.StartNew(() =>
             {
                 var editorPluginName = defaultEditor.ParameterGroup.GuiPluginName;
-                // Editors are cached by reference, so selecting the same group again reuses its
-                // editor and does not create a new plugin instance.
-                NodeEditorBase foundNodeEditor = existEditors.Find(x => ReferenceEquals(x, defaultEditor));
+                // Editors are cached by the group's default editor, so selecting the same group
+                // again reuses its editor (default, table or plugin) and does not create a new one.
+                existEditors.TryGetValue(defaultEditor, out NodeEditorBase foundNodeEditor);
 
                 if (foundNodeEditor != null)
                     ParameterGroupEditor = foundNodeEditor;
@@ -949,7 +949,7 @@ namespace ModuleConfigurator.ViewModel
                     ParameterGroupEditor.SetHost(this);
                     ParameterGroupEditor.SetParameters(defaultEditor.ParameterGroup.Parameters);
 
-                    if (!existEditors.Contains(ParameterGroupEditor)) existEditors.Add(ParameterGroupEditor);
+                    existEditors[defaultEditor] = ParameterGroupEditor;
                 }
 
 
