@@ -36,6 +36,7 @@ namespace ModuleConfigurator.ViewModel
     {
         private readonly bool enableSaveCommand = true;
         private readonly Dictionary<DefaultNodeEditorViewModel, NodeEditorBase> existEditors = new Dictionary<DefaultNodeEditorViewModel, NodeEditorBase>();
+        private Task setEditorTask = Task.CompletedTask;
         private readonly IModuleLayout baseModuleConfiguration;
         private readonly object ob = new object();
         private readonly Action _close;
@@ -916,7 +917,9 @@ namespace ModuleConfigurator.ViewModel
 
         internal void SetEditor(DefaultNodeEditorViewModel defaultEditor)
         {
-            Task.Factory.StartNew(() =>
+            // Each selection's editor is set up after the previous one's, so quick selections
+            // neither share the cache at once nor leave an earlier group's editor shown last.
+            setEditorTask = setEditorTask.ContinueWith(t =>
             {
                 var editorPluginName = defaultEditor.ParameterGroup.GuiPluginName;
                 // Editors are cached by the group's default editor, so selecting the same group
