@@ -13,7 +13,6 @@ namespace ModuleConfigurator.DefaultPlugins
 {
     public partial class DefaultNodeEditorView : UserControl, INotifyPropertyChanged
     {
-        private bool _lostFocusHandlersInstalled;
         private DefaultNodeEditorViewModel _viewModel;
 
         #region Constructors
@@ -43,24 +42,13 @@ namespace ModuleConfigurator.DefaultPlugins
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private void GridParameters_OnLoaded(object sender, RoutedEventArgs e)
-        {
-            // Handlers go on once, since Loaded can fire again when the control is reattached.
-            if (_lostFocusHandlersInstalled) return;
-            foreach (object parameter in ((DataGrid)sender).Items)
-            {
-                // Column 1 holds the value editors; the name column needs no handler. Rows not yet
-                // rendered return null and get none.
-                var cellContent = ((DataGrid)sender).Columns[1].GetCellContent(parameter);
-                if (cellContent != null)
-                    cellContent.LostFocus += cellEditor_LostFocus;
-            }
-            _lostFocusHandlersInstalled = true;
-        }
-
+        /// <summary>
+        /// Set on the value column's cell template, so every row gets it when it is realized,
+        /// including rows scrolled into view or shown for another view model later.
+        /// </summary>
         private void cellEditor_LostFocus(object sender, RoutedEventArgs e)
         {
-            ((ParameterViewModel)((sender as System.Windows.Controls.ContentPresenter)?.Content)).UpdateValueEditor();
+            ((ParameterViewModel)((sender as System.Windows.Controls.ContentControl)?.Content)).UpdateValueEditor();
         }
 
         private void GridParameters_OnCurrentCellChanged(object sender, EventArgs e)
