@@ -22,8 +22,8 @@ namespace ModuleConfigurator.Storage
         #region savingconfig
         /// <summary>
         /// Writing happens only after the user picks groups in the dialog. The success callback
-        /// runs after the save handler returns, even when nothing was selected or writing failed,
-        /// because those cases are handled inside the handler.
+        /// runs only when the save handler has written the file, not when nothing was selected or
+        /// writing failed.
         /// </summary>
         public static void SaveToFile(string fileName, IModuleLayout configuration, Action<SuccessSettingsSavedInfo> successSavedAction)
         {
@@ -35,7 +35,8 @@ namespace ModuleConfigurator.Storage
             Locator.VisualController.ShowDialog(new DialogSavingGroupsViewModel(configuration.SavingGroups,
                 (x) =>
                 {
-                    DialogSavingGroupsResultHandler(x, fileName, configuration);
+                    if (!DialogSavingGroupsResultHandler(x, fileName, configuration))
+                        return;
                     // The callback is copied to a local before the null check, and it is invoked
                     // only when not null.
                     var handler = successSavedAction;
@@ -84,14 +85,14 @@ namespace ModuleConfigurator.Storage
 
         /// <summary>
         /// Builds an address-keyed container from the selected groups and writes it to fileName.
-        /// Any failure is shown as a red message instead of being thrown.
+        /// Any failure is shown as a red message instead of being thrown, and false is returned.
         /// </summary>
-        private static void DialogSavingGroupsResultHandler(DialogSavingGroupsViewModel dialogSavingGroupsResult, string fileName, IModuleLayout configuration)
+        private static bool DialogSavingGroupsResultHandler(DialogSavingGroupsViewModel dialogSavingGroupsResult, string fileName, IModuleLayout configuration)
         {
             // With no group selected, nothing is written and the last-save setting stays
             // unchanged.
             if (dialogSavingGroupsResult.SelectedGroupInfos.Count <= 0)
-                return;
+                return false;
 
             try
             {
@@ -161,12 +162,14 @@ namespace ModuleConfigurator.Storage
                 {
                     Properties.Settings.Default.Save();
                 }
+                return true;
             }
             catch (Exception ex)
             {
                 Locator.VisualController.ShowInfoMessage(new InfoMessageData(
                     string.Format(ModuleConfigurator.Properties.Resources.XmlConfigurationsStorage_ErrorSaveSetting, fileName, ex.Message), 
                     EInfoMessageType.Red, EDelayType.NoDelay));
+                return false;
             }
         }
 #endregion
