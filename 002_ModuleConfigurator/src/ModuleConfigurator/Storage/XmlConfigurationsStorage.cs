@@ -391,9 +391,6 @@ namespace ModuleConfigurator.Storage
         /// </summary>
         public static void Load(IModuleLayoutsProvider provider, Action<IModuleLayout, string> loadedAction)
         {
-            // Nothing is ever added to this list, so the check near the end never passes as
-            // written here.
-            var loadedObjects = new List<IModuleLayout>();
             var ofd = new OpenFileDialog
             {
                 Title = ModuleConfigurator.Properties.Resources.XmlConfigurationsStorage_OpeningFilesSetting,
@@ -419,8 +416,14 @@ namespace ModuleConfigurator.Storage
                     try
                     {
                         // Each file name is passed along with its layout to tell the results
-                        // apart.
-                        LoadConfig(provider, fileName, (c) => loadedAction(c, fileName));
+                        // apart. The values are loaded when the groups dialog is answered, after
+                        // Load has returned, so the folder is remembered there; only the first
+                        // selected file's directory is remembered.
+                        LoadConfig(provider, fileName, (c) =>
+                        {
+                            Properties.Settings.Default.LastLoadDir = (new FileInfo(ofd.FileNames[0])).Directory.FullName;
+                            loadedAction(c, fileName);
+                        });
                     }
                     catch (Exception e)
                     {
@@ -431,12 +434,6 @@ namespace ModuleConfigurator.Storage
                             System.Windows.Forms.MessageBoxIcon.Error, null);
                     }
                 }
-            }
-
-            if (loadedObjects.Count > 0) //Загружено хоть что-то нормальное
-            {
-                // Only the first selected file's directory is remembered.
-                Properties.Settings.Default.LastLoadDir = (new FileInfo(ofd.FileNames[0])).Directory.FullName;
             }
         }
 
