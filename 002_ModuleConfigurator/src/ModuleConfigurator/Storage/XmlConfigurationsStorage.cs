@@ -246,11 +246,9 @@ namespace ModuleConfigurator.Storage
                 var groups = new List<ISavingGroupInfo>();
                 deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
                 // The dialog variable is declared before it is assigned so the callback can read
-                // the dialog's own selection and comment.
+                // the dialog's own selection.
                 samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
                 {
-                    samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
-
                     // Для всех выбранных групп
                     foreach (var selectedGroup in samplingSavingGroupsViewModel.SelectedGroupInfos)
                     {
@@ -273,6 +271,7 @@ namespace ModuleConfigurator.Storage
                     // miss was reported separately.
                     loadedAction(layout);
                 }, ModuleConfigurator.Properties.Resources.XmlConfigurationsStorage_LoadParameters + " " + layout.ModuleInfo.Name, true);
+                samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                 Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
             }
             else if (deserializedSavingObject is SavingContainerForAddress)
@@ -298,8 +297,6 @@ namespace ModuleConfigurator.Storage
                 deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
                 samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
                 {
-                    samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
-
                     // Для всех выбранных групп
                     foreach (var selectedGroupInfo in samplingSavingGroupsViewModel.SelectedGroupInfos)
                     {
@@ -362,6 +359,7 @@ namespace ModuleConfigurator.Storage
                     loadedAction(layout);
 
                 }, ModuleConfigurator.Properties.Resources.XmlConfigurationsStorage_LoadParameters + " " + layout.ModuleInfo.Name, true);
+                samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                 Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
             }
         }
@@ -474,8 +472,6 @@ namespace ModuleConfigurator.Storage
                 deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
                 samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
                 {
-                    samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
-
                     // Для всех выбранных групп
                     foreach (var selectedGroup in samplingSavingGroupsViewModel.SelectedGroupInfos)
                     {
@@ -496,6 +492,7 @@ namespace ModuleConfigurator.Storage
 
                     importCompleted();
                 }, ModuleConfigurator.Properties.Resources.XmlConfigurationsStorage_LoadParameters + " " + configuration.ModuleInfo.Name, true);
+                samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                 Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
             }
             else if (deserializedSavingObject is SavingContainerForAddress)
@@ -508,8 +505,6 @@ namespace ModuleConfigurator.Storage
                 deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
                 samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
                 {
-                    samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
-
                     // Для всех выбранных групп
                     foreach (var selectedGroupInfo in samplingSavingGroupsViewModel.SelectedGroupInfos)
                     {
@@ -569,6 +564,7 @@ namespace ModuleConfigurator.Storage
                     }
                     importCompleted();
                 }, ModuleConfigurator.Properties.Resources.XmlConfigurationsStorage_LoadParameters + " " + configuration.ModuleInfo.Name, true);
+                samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                 Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
             }
         }

@@ -209,7 +209,6 @@ namespace ModuleConfigurator.Storage
                     deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
                     samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
                         {
-                            samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                             foreach (var selectedGroup in samplingSavingGroupsViewModel.SelectedGroupInfos)
                             {
                                 var savedGroup = savingContainer.SavingGroups.Find(x => x.GroupName == selectedGroup.Name);
@@ -238,6 +237,7 @@ namespace ModuleConfigurator.Storage
                             // dialog produces no layout.
                             loadedAction(foundConfig);
                         }, Resources.XmlConfigurationsStorage_LoadParameters + " " + foundConfig.ModuleInfo.Name, true);
+                    samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                     Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
                 }
             }
@@ -266,7 +266,6 @@ namespace ModuleConfigurator.Storage
                     deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
                     samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
                     {
-                        samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                         // Selected group names that are not in the file are dropped, and the
                         // parameters of the remaining groups are flattened into one sequence.
                         var savedParams = samplingSavingGroupsViewModel.SelectedGroupInfos.Select(selectedGroup => 
@@ -320,6 +319,7 @@ namespace ModuleConfigurator.Storage
                         }
                         loadedAction(foundConfig);
                     }, Resources.XmlConfigurationsStorage_LoadParameters + " " + foundConfig.ModuleInfo.Name, true);
+                    samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                     Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
                 }
             }
@@ -436,7 +436,6 @@ namespace ModuleConfigurator.Storage
                         deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
                         samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
                             {
-                                samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                                 foreach (var selectedGroup in samplingSavingGroupsViewModel.SelectedGroupInfos)
                                 {
                                     var savedGroup = savingContainer.SavingGroups.Find(x => x.GroupName == selectedGroup.Name);
@@ -459,6 +458,7 @@ namespace ModuleConfigurator.Storage
                                 }
                                 importCompleted();
                             }, Resources.XmlConfigurationsStorage_LoadParameters + " " + configuration.ModuleInfo.Name, true);
+                        samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                         Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
                     }
                     else
@@ -475,7 +475,6 @@ namespace ModuleConfigurator.Storage
                     deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
                     samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
                     {
-                        samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                         foreach (var selectedGroup in samplingSavingGroupsViewModel.SelectedGroupInfos)
                         {
                             var savedGroup = ((SavingContainerForAddress)deserializedSavingObject).SavingGroups.Find(x => x.GroupName == selectedGroup.Name);
@@ -532,6 +531,7 @@ namespace ModuleConfigurator.Storage
                         // parameters failed.
                         importCompleted();
                     }, Resources.XmlConfigurationsStorage_LoadParameters + " " + configuration.ModuleInfo.Name, true);
+                    samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                     Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
                 }
             }
