@@ -23,13 +23,14 @@ namespace ModuleConfigurator.DefaultPlugins
         
         /// <summary>
         /// A click on an unfocused box only moves focus here. Focusing raises GotKeyboardFocus,
-        /// which runs SelectText.
+        /// which runs SelectText; the click is marked handled so it places no caret.
         /// </summary>
         private void SelectivelyIgnoreMouseButton(object sender, MouseButtonEventArgs e)
         {
             var textBox = sender as TextBox;
             if (textBox == null || textBox.IsKeyboardFocusWithin) return;
             textBox.Focus();
+            e.Handled = true;
         }
 
         private void FocusElement_MouseDoubleClick(object sender, MouseButtonEventArgs e)

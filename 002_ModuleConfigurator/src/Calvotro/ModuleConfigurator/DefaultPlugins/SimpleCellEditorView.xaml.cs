@@ -30,6 +30,7 @@ namespace ModuleConfigurator.DefaultPlugins {
             if (tb != null) {
                 if (!tb.IsKeyboardFocusWithin) {
                     tb.Focus();
+                    e.Handled = true;
                 }
             }
         }
