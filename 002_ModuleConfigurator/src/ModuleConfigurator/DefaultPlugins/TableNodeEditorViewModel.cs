@@ -27,8 +27,9 @@ namespace ModuleConfigurator.DefaultPlugins
         private SplitColumnGroupItem selectedSplitColumnGroupItem;
         private int splitColumnsNumber;
         /// <summary>
-        /// Cells that already carry a LostFocus handler, so reselecting a cell never attaches a
-        /// second one.
+        /// Cells with the element that carries their LostFocus handler, so reselecting a cell
+        /// never attaches a second one; a cell whose element was regenerated gets one on the new
+        /// element. Emptied with the grid when another page is built.
         /// </summary>
         private readonly Dictionary<DataGridCellInfo, FrameworkElement> dataGridCellsWithLostFocus =
             new Dictionary<DataGridCellInfo, FrameworkElement>();
@@ -80,6 +81,7 @@ namespace ModuleConfigurator.DefaultPlugins
                     DataGrid.Columns.Clear();
                     DataGrid.ItemsSource = null;
                     DataGrid.Items.Clear();
+                    dataGridCellsWithLostFocus.Clear();
                     BuildParametersAsRowsView(selectedSplitColumnGroupItem.ParameterGroupViewModels);
                 }
             }
@@ -263,26 +265,28 @@ namespace ModuleConfigurator.DefaultPlugins
         private void DataGridSelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
         {
             // LostFocus refreshes the edited parameter's editor; the handler finds it by the
-            // column's display index, so reordered columns would hit another parameter.
+            // column's place in Columns, which is its binding index even after the user drags
+            // columns into another display order.
             if (e.AddedCells == null) return;
             foreach (DataGridCellInfo cellInfo in e.AddedCells)
             {
-                if (dataGridCellsWithLostFocus.ContainsKey(cellInfo))
+                if (dataGridCellsWithLostFocus.ContainsKey(cellInfo) && dataGridCellsWithLostFocus[cellInfo] == cellInfo.Column.GetCellContent(cellInfo.Item))
                 {
                     continue;
                 }
                 var contentPresenter = cellInfo.Column.GetCellContent(cellInfo.Item) as FrameworkElement;
                 if (contentPresenter != null)
                 {
+                    var columnIndex = DataGrid.Columns.IndexOf(cellInfo.Column);
                     contentPresenter.LostFocus += (se, ev) =>
                     {
                         var parameterRow = cellInfo.Item as ParameterRowItem;
                         if (parameterRow != null)
-                            parameterRow.Parameters[cellInfo.Column.DisplayIndex].UpdateValueEditor();
+                            parameterRow.Parameters[columnIndex].UpdateValueEditor();
                         else
-                            ((GroupRowItem)cellInfo.Item).Parameters[cellInfo.Column.DisplayIndex].UpdateValueEditor();
+                            ((GroupRowItem)cellInfo.Item).Parameters[columnIndex].UpdateValueEditor();
                     };
-                    dataGridCellsWithLostFocus.Add(cellInfo, contentPresenter);
+                    dataGridCellsWithLostFocus[cellInfo] = contentPresenter;
                 }
             }
         }

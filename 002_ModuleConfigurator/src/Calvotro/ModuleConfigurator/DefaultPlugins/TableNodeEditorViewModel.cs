@@ -23,8 +23,9 @@ namespace ModuleConfigurator.DefaultPlugins {
     /// </summary>
     public class TableNodeEditorViewModel : NodeEditorBase, IDefaultNodeEditor {
         /// <summary>
-        /// Remembers cells whose editor already has a LostFocus handler, so reselecting a cell does
-        /// not attach a second one.
+        /// Remembers each cell's editor element that has its LostFocus handler, so reselecting a
+        /// cell does not attach a second one; a regenerated element gets its own. Emptied with the
+        /// grid when another page is built.
         /// </summary>
         private readonly Dictionary<DataGridCellInfo, FrameworkElement> dataGridCellsWithLostFocus = new Dictionary<DataGridCellInfo, FrameworkElement>();
         private readonly DefaultNodeEditorViewModel defaultNodeEditorViewModel;
@@ -77,6 +78,7 @@ namespace ModuleConfigurator.DefaultPlugins {
                     DataGrid.Columns.Clear();
                     DataGrid.ItemsSource = null;
                     DataGrid.Items.Clear();
+                    dataGridCellsWithLostFocus.Clear();
                     BuildParametersAsRowsView(selectedSplitColumnGroupItem.ParameterGroupViewModels);
                 }
             }
@@ -262,7 +264,7 @@ namespace ModuleConfigurator.DefaultPlugins {
             if (e.AddedCells == null)
                 return;
             foreach (DataGridCellInfo cellInfo in e.AddedCells) {
-                if (dataGridCellsWithLostFocus.ContainsKey(cellInfo))
+                if (dataGridCellsWithLostFocus.ContainsKey(cellInfo) && dataGridCellsWithLostFocus[cellInfo] == cellInfo.Column.GetCellContent(cellInfo.Item))
                     continue;
                 // Cells that are not realized return null and are skipped; they get a handler when
                 // selected again.
@@ -271,19 +273,20 @@ namespace ModuleConfigurator.DefaultPlugins {
                 if (element == null)
                     continue;
 
+                var columnIndex = DataGrid.Columns.IndexOf(cellInfo.Column);
                 element.LostFocus += (se, ev) => {
                     var param = cellInfo.Item as ParameterRowItem;
                     if (param != null) {
                         var parameterRowItem = param;
-                        // The column's display index picks the parameter in the row, so reordering
-                        // columns would change which parameter is refreshed.
-                        parameterRowItem.Parameters[cellInfo.Column.DisplayIndex].UpdateValueEditor();
+                        // The column's place in Columns picks the parameter in the row; it is the
+                        // binding index, which dragging columns into another order leaves alone.
+                        parameterRowItem.Parameters[columnIndex].UpdateValueEditor();
                     } else {
                         var parameterRowItem = ((GroupRowItem)cellInfo.Item);
-                        parameterRowItem.Parameters[cellInfo.Column.DisplayIndex].UpdateValueEditor();
+                        parameterRowItem.Parameters[columnIndex].UpdateValueEditor();
                     }
                 };
-                dataGridCellsWithLostFocus.Add(cellInfo, element);
+                dataGridCellsWithLostFocus[cellInfo] = element;
             }
         }
         /// <summary>
