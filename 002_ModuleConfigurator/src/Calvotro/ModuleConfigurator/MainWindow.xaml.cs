@@ -88,6 +88,8 @@ namespace ModuleConfigurator
             try
             {
                 var fileNames = (Array)e.Data.GetData(DataFormats.FileDrop);
+                // Data that is not a file list is ignored.
+                if (fileNames == null) return;
                 var model = (MainViewModel)((Window)sender).DataContext;
                 foreach (var dataItem in fileNames)
                 {
