@@ -346,9 +346,9 @@ namespace ModuleConfigurator.ViewModel
                     var oldValue = Parameter.CurrentValue;
                     Parameter.CurrentValue = value;
                     UpdateValueEditor();
-                    // Reference comparison: boxed values compare unequal even when numerically
-                    // equal, so retyping the same number still adds an entry.
-                    if (oldValue != Parameter.CurrentValue)
+                    // Compared by value through the data type, so retyping the same number adds
+                    // no entry.
+                    if (!Parameter.DataType.IsEqualsValues(oldValue, Parameter.CurrentValue))
                         addCommandAction(new ParameterUndoCommand(this, oldValue, Parameter.CurrentValue));
                 }
                 else

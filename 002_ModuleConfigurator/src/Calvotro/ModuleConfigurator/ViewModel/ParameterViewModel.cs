@@ -347,9 +347,9 @@ namespace ModuleConfigurator.ViewModel
 					object oldValue = this.Parameter.CurrentValue;
 					this.Parameter.CurrentValue = newValue;
 					this.UpdateValueEditor();
-					// Reference comparison: boxed values parsed anew are distinct objects, so an
-					// equal number typed again still records a step.
-					if (oldValue != this.Parameter.CurrentValue)
+					// Compared by value through the data type, so an equal number typed again
+					// records no step.
+					if (!this.Parameter.DataType.IsEqualsValues(oldValue, this.Parameter.CurrentValue))
 					{
 						this.addCommandAction(new ParameterUndoCommand(this, oldValue, this.Parameter.CurrentValue));
 					}
