@@ -59,6 +59,8 @@ namespace ModuleConfigurator
 
 			var item = Items[communicator];
 			Items.Remove(communicator);
+			// The tab's Tag holds the handler that feeds it, so the communicator lets go of the tab.
+			communicator.CommunicationStateEvent -= (EventHandler<CommunicationStateEventArgs>)item.Tag;
 
 			// Tested on _instance so that unregistering never creates a window through Instance.
 			if (_instance != null)
@@ -93,14 +95,16 @@ namespace ModuleConfigurator
 							Items.Add(communicator, tabItem);
 							dataContext = new CommunicationLoggerSettingsViewModel();
 
-							communicator.CommunicationStateEvent += (s, e) =>
+							EventHandler<CommunicationStateEventArgs> handler = (s, e) =>
 							{
 								if (_instance == null)
 									return;
 								dataContext.SendTheMessageToRichTextBox(e);
 							};
+							communicator.CommunicationStateEvent += handler;
 
 							tabItem.Content = dataContext;
+							tabItem.Tag = handler;
 						}
 
 						// With the window closed, the tab stays only in Items and is added on

@@ -55,6 +55,8 @@ namespace ModuleConfigurator
 
             TabItem item = Items[communicator];
             Items.Remove(communicator);
+            // The tab's Tag holds the handler that feeds it, so the communicator lets go of the tab.
+            communicator.CommunicationStateEvent -= (EventHandler<CommunicationStateEventArgs>)item.Tag;
 
             // With no window open only the registry changes; the tab simply won't reappear on the
             // next open.
@@ -94,7 +96,7 @@ namespace ModuleConfigurator
                 Items.Add(communicator, tab);
 
                 CommunicationLoggerSettingsViewModel content = new CommunicationLoggerSettingsViewModel();
-                communicator.CommunicationStateEvent += (s, e) =>
+                EventHandler<CommunicationStateEventArgs> handler = (s, e) =>
                 {
                     // Traffic that arrives while no log window is open is not logged.
                     if (_instance == null)
@@ -104,8 +106,10 @@ namespace ModuleConfigurator
                     // sees it.
                     ClearingLog = false;
                 };
+                communicator.CommunicationStateEvent += handler;
 
                 tab.Content = content;
+                tab.Tag = handler;
 
                 // The tab stays registered and is added when the window next loads.
                 if (_instance == null) 
