@@ -80,12 +80,13 @@ namespace ModuleConfigurator
 
             try
             {
-                // If composition fails, the error is only shown and Plugins stays null. Later
-                // lookups through Instance would then throw.
+                // If composition fails, the error is shown and the host holds no plugins, so
+                // later lookups find none instead of throwing.
                 container.ComposeParts(this);
             }
             catch (Exception e)
             {
+                Plugins = Enumerable.Empty<IPlugin>();
                 MessageBox.Show(e.Message);
             }
         }
