@@ -22,8 +22,8 @@ namespace ModuleConfigurator.Storage
         #region savingconfig
         /// <summary>
         /// Writing happens only after the user picks groups in the dialog. The success callback
-        /// runs after the save handler returns, even when nothing was selected or writing failed,
-        /// because those cases are handled inside the handler.
+        /// runs only when the save handler has written the file, not when nothing was selected or
+        /// writing failed.
         /// </summary>
         public static void SaveToFile(string fileName, IModuleLayout configuration, Action<SuccessSettingsSavedInfo> successSavedAction)
         {
@@ -35,7 +35,8 @@ namespace ModuleConfigurator.Storage
             Locator.VisualController.ShowDialog(new DialogSavingGroupsViewModel(configuration.SavingGroups,
                 (x) =>
                 {
-                    DialogSavingGroupsResultHandler(x, fileName, configuration);
+                    if (!DialogSavingGroupsResultHandler(x, fileName, configuration))
+                        return;
                     // The callback is copied to a local before the null check, and it is invoked
                     // only when not null.
                     var handler = successSavedAction;
@@ -84,14 +85,14 @@ namespace ModuleConfigurator.Storage
 
         /// <summary>
         /// Builds an address-keyed container from the selected groups and writes it to fileName.
-        /// Any failure is shown as a red message instead of being thrown.
+        /// Any failure is shown as a red message instead of being thrown, and false is returned.
         /// </summary>
-        private static void DialogSavingGroupsResultHandler(DialogSavingGroupsViewModel dialogSavingGroupsResult, string fileName, IModuleLayout configuration)
+        private static bool DialogSavingGroupsResultHandler(DialogSavingGroupsViewModel dialogSavingGroupsResult, string fileName, IModuleLayout configuration)
         {
             // With no group selected, nothing is written and the last-save setting stays
             // unchanged.
             if (dialogSavingGroupsResult.SelectedGroupInfos.Count <= 0)
-                return;
+                return false;
 
             try
             {
@@ -161,12 +162,14 @@ namespace ModuleConfigurator.Storage
                 {
                     Properties.Settings.Default.Save();
                 }
+                return true;
             }
             catch (Exception ex)
             {
                 Locator.VisualController.ShowInfoMessage(new InfoMessageData(
                     string.Format(ModuleConfigurator.Properties.Resources.XmlConfigurationsStorage_ErrorSaveSetting, fileName, ex.Message), 
                     EInfoMessageType.Red, EDelayType.NoDelay));
+                return false;
             }
         }
 #endregion
@@ -243,11 +246,9 @@ namespace ModuleConfigurator.Storage
                 var groups = new List<ISavingGroupInfo>();
                 deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
                 // The dialog variable is declared before it is assigned so the callback can read
-                // the dialog's own selection and comment.
+                // the dialog's own selection.
                 samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
                 {
-                    samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
-
                     // Для всех выбранных групп
                     foreach (var selectedGroup in samplingSavingGroupsViewModel.SelectedGroupInfos)
                     {
@@ -270,6 +271,7 @@ namespace ModuleConfigurator.Storage
                     // miss was reported separately.
                     loadedAction(layout);
                 }, ModuleConfigurator.Properties.Resources.XmlConfigurationsStorage_LoadParameters + " " + layout.ModuleInfo.Name, true);
+                samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                 Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
             }
             else if (deserializedSavingObject is SavingContainerForAddress)
@@ -295,8 +297,6 @@ namespace ModuleConfigurator.Storage
                 deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
                 samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
                 {
-                    samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
-
                     // Для всех выбранных групп
                     foreach (var selectedGroupInfo in samplingSavingGroupsViewModel.SelectedGroupInfos)
                     {
@@ -359,6 +359,7 @@ namespace ModuleConfigurator.Storage
                     loadedAction(layout);
 
                 }, ModuleConfigurator.Properties.Resources.XmlConfigurationsStorage_LoadParameters + " " + layout.ModuleInfo.Name, true);
+                samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                 Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
             }
         }
@@ -388,9 +389,6 @@ namespace ModuleConfigurator.Storage
         /// </summary>
         public static void Load(IModuleLayoutsProvider provider, Action<IModuleLayout, string> loadedAction)
         {
-            // Nothing is ever added to this list, so the check near the end never passes as
-            // written here.
-            var loadedObjects = new List<IModuleLayout>();
             var ofd = new OpenFileDialog
             {
                 Title = ModuleConfigurator.Properties.Resources.XmlConfigurationsStorage_OpeningFilesSetting,
@@ -416,8 +414,14 @@ namespace ModuleConfigurator.Storage
                     try
                     {
                         // Each file name is passed along with its layout to tell the results
-                        // apart.
-                        LoadConfig(provider, fileName, (c) => loadedAction(c, fileName));
+                        // apart. The values are loaded when the groups dialog is answered, after
+                        // Load has returned, so the folder is remembered there; only the first
+                        // selected file's directory is remembered.
+                        LoadConfig(provider, fileName, (c) =>
+                        {
+                            Properties.Settings.Default.LastLoadDir = (new FileInfo(ofd.FileNames[0])).Directory.FullName;
+                            loadedAction(c, fileName);
+                        });
                     }
                     catch (Exception e)
                     {
@@ -428,12 +432,6 @@ namespace ModuleConfigurator.Storage
                             System.Windows.Forms.MessageBoxIcon.Error, null);
                     }
                 }
-            }
-
-            if (loadedObjects.Count > 0) //Загружено хоть что-то нормальное
-            {
-                // Only the first selected file's directory is remembered.
-                Properties.Settings.Default.LastLoadDir = (new FileInfo(ofd.FileNames[0])).Directory.FullName;
             }
         }
 
@@ -474,8 +472,6 @@ namespace ModuleConfigurator.Storage
                 deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
                 samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
                 {
-                    samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
-
                     // Для всех выбранных групп
                     foreach (var selectedGroup in samplingSavingGroupsViewModel.SelectedGroupInfos)
                     {
@@ -496,6 +492,7 @@ namespace ModuleConfigurator.Storage
 
                     importCompleted();
                 }, ModuleConfigurator.Properties.Resources.XmlConfigurationsStorage_LoadParameters + " " + configuration.ModuleInfo.Name, true);
+                samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                 Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
             }
             else if (deserializedSavingObject is SavingContainerForAddress)
@@ -508,8 +505,6 @@ namespace ModuleConfigurator.Storage
                 deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
                 samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
                 {
-                    samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
-
                     // Для всех выбранных групп
                     foreach (var selectedGroupInfo in samplingSavingGroupsViewModel.SelectedGroupInfos)
                     {
@@ -569,6 +564,7 @@ namespace ModuleConfigurator.Storage
                     }
                     importCompleted();
                 }, ModuleConfigurator.Properties.Resources.XmlConfigurationsStorage_LoadParameters + " " + configuration.ModuleInfo.Name, true);
+                samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
                 Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
             }
         }

@@ -35,7 +35,8 @@ namespace ModuleConfigurator.ViewModel
     public class ModuleLayoutViewModel : ViewModelBase, IHostSupervisor
     {
         private readonly bool enableSaveCommand = true;
-        private readonly List<NodeEditorBase> existEditors = new List<NodeEditorBase>();
+        private readonly Dictionary<DefaultNodeEditorViewModel, NodeEditorBase> existEditors = new Dictionary<DefaultNodeEditorViewModel, NodeEditorBase>();
+        private Task setEditorTask = Task.CompletedTask;
         private readonly IModuleLayout baseModuleConfiguration;
         private readonly object ob = new object();
         private readonly Action _close;
@@ -916,12 +917,14 @@ namespace ModuleConfigurator.ViewModel
 
         internal void SetEditor(DefaultNodeEditorViewModel defaultEditor)
         {
-            Task.Factory.StartNew(() =>
+            // Each selection's editor is set up after the previous one's, so quick selections
+            // neither share the cache at once nor leave an earlier group's editor shown last.
+            setEditorTask = setEditorTask.ContinueWith(t =>
             {
                 var editorPluginName = defaultEditor.ParameterGroup.GuiPluginName;
-                // Editors are cached by reference, so selecting the same group again reuses its
-                // editor and does not create a new plugin instance.
-                NodeEditorBase foundNodeEditor = existEditors.Find(x => ReferenceEquals(x, defaultEditor));
+                // Editors are cached by the group's default editor, so selecting the same group
+                // again reuses its editor (default, table or plugin) and does not create a new one.
+                existEditors.TryGetValue(defaultEditor, out NodeEditorBase foundNodeEditor);
 
                 if (foundNodeEditor != null)
                     ParameterGroupEditor = foundNodeEditor;
@@ -949,7 +952,7 @@ namespace ModuleConfigurator.ViewModel
                     ParameterGroupEditor.SetHost(this);
                     ParameterGroupEditor.SetParameters(defaultEditor.ParameterGroup.Parameters);
 
-                    if (!existEditors.Contains(ParameterGroupEditor)) existEditors.Add(ParameterGroupEditor);
+                    existEditors[defaultEditor] = ParameterGroupEditor;
                 }
 
 
