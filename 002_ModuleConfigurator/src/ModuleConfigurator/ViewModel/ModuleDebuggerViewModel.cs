@@ -469,10 +469,10 @@ namespace ModuleConfigurator.ViewModel
 							CommandManager.InvalidateRequerySuggested();
 						}));	
 
-						// Runs on the callback thread right after queuing the cleanup, so the
-						// graph may be redrawn before the busy flag is cleared.
+						// Queued to the UI thread after the cleanup: the plot and the rows it reads
+						// belong to that thread.
 						if (isRead)
-							BuildGraph(true);
+							Locator.VisualController.Dispatcher.BeginInvoke(() => BuildGraph(true));
 					});
 			else
 				selectedCommunicator.Communicator
@@ -490,22 +490,29 @@ namespace ModuleConfigurator.ViewModel
 						}));
 
 						if (isRead)
-							BuildGraph(true);
+							Locator.VisualController.Dispatcher.BeginInvoke(() => BuildGraph(true));
 					});
 		}
 
+		/// <summary>
+		/// Runs on a timer thread; the rows are listed and the graph redrawn on the UI thread,
+		/// where the user adds and removes rows.
+		/// </summary>
 		private void CyclicRead(Object o)
 		{
 			var registers = new List<IRegister>();
-			foreach (var debugRegisterViewModel in Data)
-				registers.Add(debugRegisterViewModel.Register);
+			Locator.VisualController.Dispatcher.Invoke(() =>
+			{
+				foreach (var debugRegisterViewModel in Data)
+					registers.Add(debugRegisterViewModel.Register);
+			});
 			selectedCommunicator.Communicator
 				.BeginRead(registers, ECommunicatorRequestPriority.VeryHigh, feedBack =>
 				{
 					// Failed cycles are skipped silently and the timer keeps firing; the graph is
 					// redrawn without default scaling so the user's zoom is kept.
 					if (feedBack.State != ECommunicatorRequestState.CompletedWithSuccess) return;
-					BuildGraph();
+					Locator.VisualController.Dispatcher.BeginInvoke(() => BuildGraph());
 				});
 		}
 

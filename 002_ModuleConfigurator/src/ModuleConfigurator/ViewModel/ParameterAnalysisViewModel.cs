@@ -361,9 +361,11 @@ namespace ModuleConfigurator.ViewModel
 
         private void AnalysisReadTimerCallback(Object o)
         {
-            // Runs on a timer thread; all registers are read in one request, and the reply is
-            // handled on the UI dispatcher.
-            debuggerViewModel.SelectedCommunicator.Communicator.BeginRead(Parameters.Select(x => x.Register), ECommunicatorRequestPriority.Normal, (s) =>
+            // Runs on a timer thread; all registers are read in one request, listed on the UI
+            // dispatcher where parameters are removed, and the reply is handled there too.
+            List<IRegister> registers = null;
+            Locator.VisualController.Dispatcher.Invoke(() => registers = Parameters.Select(x => x.Register).ToList());
+            debuggerViewModel.SelectedCommunicator.Communicator.BeginRead(registers, ECommunicatorRequestPriority.Normal, (s) =>
             {
                 // Only final states are handled; intermediate progress reports are ignored.
                 if (s.State == ECommunicatorRequestState.InProcess)

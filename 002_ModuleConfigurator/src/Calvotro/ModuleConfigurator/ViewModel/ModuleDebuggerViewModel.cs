@@ -547,8 +547,9 @@ namespace ModuleConfigurator.ViewModel
                         if (isRead)
                         {
                             // isRead is always true inside this branch. The graph is rebuilt with
-                            // default scaling, so the axes fit the newly read values.
-                            BuildGraph(true);
+                            // default scaling, so the axes fit the newly read values, on the UI
+                            // thread that owns the plot and the rows.
+                            Locator.VisualController.Dispatcher.BeginInvoke(() => BuildGraph(true));
                         }
                     }
                 });
@@ -578,23 +579,26 @@ namespace ModuleConfigurator.ViewModel
         }
 
         /// <summary>
-        /// This runs on a thread-pool thread, not the UI thread. It copies Data while the UI can
-        /// still add or remove rows. Only a completed read redraws the graph, and it keeps the
-        /// user's current zoom instead of resetting the scale.
+        /// This runs on a thread-pool thread, not the UI thread. It copies Data on the UI thread,
+        /// where rows are added and removed. Only a completed read redraws the graph, there too,
+        /// and it keeps the user's current zoom instead of resetting the scale.
         /// </summary>
         private void CyclicRead(Object o)
         {
             var registers = new List<IRegister>();
-            foreach (DebugRegisterViewModel debugRegisterViewModel in Data)
+            Locator.VisualController.Dispatcher.Invoke(() =>
             {
-                registers.Add(debugRegisterViewModel.Register);
-            }
+                foreach (DebugRegisterViewModel debugRegisterViewModel in Data)
+                {
+                    registers.Add(debugRegisterViewModel.Register);
+                }
+            });
 
             selectedCommunicator.Communicator.BeginRead(registers, ECommunicatorRequestPriority.Normal, feedBack =>
             {
                 if (feedBack.State == ECommunicatorRequestState.Completed)
                 {
-                    BuildGraph();
+                    Locator.VisualController.Dispatcher.BeginInvoke(() => BuildGraph());
                 }
             });            
         }
