@@ -614,8 +614,8 @@ namespace ModuleConfigurator.ViewModel
         }
 
         /// <summary>
-        /// This can be called with a null sender from the connect callback or the constructor. It
-        /// resets the buttons but does not stop a running cyclic timer.
+        /// This can be called with a null sender from the connect callback or the constructor. On
+        /// disconnect it stops the cyclic timer and clears the busy flag, as Stop does.
         /// </summary>
         private void Communicator_ConnectionChanged(object sender, CommunicatorConnectionChangedEventArgs e)
         {
@@ -634,6 +634,7 @@ namespace ModuleConfigurator.ViewModel
                 {
                     CommunicatorSettingsEnable = true;
                 }
+                StopCyclicReadCommand.Execute(null);
                 DisconnectVisibility = Visibility.Collapsed;
                 ConnectVisibility = Visibility.Visible;                
                 ConnectingProcessVisibility = Visibility.Collapsed;
