@@ -152,7 +152,7 @@ namespace ModuleConfigurator.ViewModel
                                                        {
                                                            BeginReadOrWriteWithProgress(true);                                                           
                                                        }
-                                                   }, () => this.selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
+                                                   }, () => this.selectedCommunicator != null && this.selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
 
             StopCyclicReadCommand = new RelayCommand(() =>
                                                          {
@@ -175,13 +175,13 @@ namespace ModuleConfigurator.ViewModel
                                                     {
                                                         isReadOrWriteNow = true;
                                                         BeginReadOrWriteWithProgress(false);
-                                                    }, () => this.selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
+                                                    }, () => this.selectedCommunicator != null && this.selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
 
             WriteCommandDataCommand = new RelayCommand(() =>
             {
                 isReadOrWriteNow = true;
                 BeginReadOrWriteWithProgress(false, true);
-            }, () => this.selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
+            }, () => this.selectedCommunicator != null && this.selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
 
             ExportToCSVCommand = new RelayCommand(() =>
                                                       {
