@@ -658,9 +658,9 @@ namespace ModuleConfigurator.ViewModel
             {
                 if (regVM.Value != null)
                 {
-                    // Each column gets category index -1, so Min and Max of CategoryIndex below
-                    // both come out as -1.
-                    items.Add(new ColumnItem(Convert.ToDouble(regVM.Value), -1));
+                    // Each column gets the next category index, so Min and Max of CategoryIndex
+                    // below span the columns.
+                    items.Add(new ColumnItem(Convert.ToDouble(regVM.Value), items.Count));
                 }
             }
             var columnSeries = new ColumnSeries { ItemsSource = items, };
