@@ -48,10 +48,6 @@ namespace ModuleConfigurator.ViewModel
                     Locator.VisualController.ShowMessageBox("Нет  параметров", MessageBoxButton.OK, MessageBoxIcon.Asterisk, null);
                     return;
                 }
-                // Settings are locked before the registers are rebuilt, so nothing edits them
-                // while a run is in progress.
-                SetEnableControls(false);
-
                 foreach (var analyzeParameterViewModel in Parameters)
                 {
                     var parameterAddress = XmlConfigurationParser.ParseHexOrDecValue(analyzeParameterViewModel.ParameterAddress, out var useHex);
@@ -77,6 +73,9 @@ namespace ModuleConfigurator.ViewModel
                     // again at 1.
                     analyzeParameterViewModel.Samples.Clear();
                 }
+                // Settings are locked once the registers are rebuilt, so nothing edits them while
+                // a run is in progress, and a field that does not parse leaves them unlocked.
+                SetEnableControls(false);
                 // The series are rebuilt so each line's ItemsSource matches the now-empty sample
                 // lists that UpdateLinearGraph appends to.
                 BuildLinearGraph(true);
