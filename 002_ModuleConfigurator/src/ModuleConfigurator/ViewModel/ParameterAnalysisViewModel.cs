@@ -398,10 +398,12 @@ namespace ModuleConfigurator.ViewModel
         }
 
         /// <summary>
-        /// Replaces the whole list with a single parameter at the given address.
+        /// Replaces the whole list with a single parameter at the given address. A run in progress
+        /// is stopped: the new parameter gets its register only when a run starts.
         /// </summary>
         public void SetToAnalysis(int address, bool use_hex, EBaseType baseType)
         {
+            StopReadCommand.Execute(null);
             Parameters.Clear();
             Parameters.Add(new AnalyzeParameterViewModel(this, address, use_hex, baseType));
         }
