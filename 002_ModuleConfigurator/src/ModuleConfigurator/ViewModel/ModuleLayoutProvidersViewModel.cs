@@ -103,32 +103,33 @@ namespace ModuleConfigurator.ViewModel
 
     /// <summary>
     /// Runs on a worker thread. EquipmentGroups is null until the first call and is replaced by a
-    /// new list right away. The UI is told only after the list is complete.
+    /// new list only once that list is complete; then the UI is told.
     /// </summary>
     public void UpdateConfigInfos()
     {
       Task.Factory.StartNew(
         () =>
         {
-          EquipmentGroups = new List<EquipmentGroup>();
+          var equipmentGroups = new List<EquipmentGroup>();
           var moduleConfigurationInfoViewModels = Provider.GetModuleLayoutInfos().Select(info => new ModuleConfigurationInfoViewModel(info, selectedConfigurationChanged)).ToList();
           moduleConfigurationInfoViewModels.Sort((x1, x2) => string.Compare(x1.Name, x2.Name, StringComparison.Ordinal));
           // GroupBy keeps the name order, so the items inside each group stay sorted.
           foreach (IGrouping<string, ModuleConfigurationInfoViewModel> grouping in moduleConfigurationInfoViewModels.GroupBy(x => x.ModuleConfigurationInfo.EquipmentName))
           {
-            EquipmentGroups.Add(new EquipmentGroup { GroupName = grouping.Key, ConfigurationInfos = grouping.ToList() });
+            equipmentGroups.Add(new EquipmentGroup { GroupName = grouping.Key, ConfigurationInfos = grouping.ToList() });
           }
-          EquipmentGroups.Sort((x1, x2) => string.Compare(x1.GroupName, x2.GroupName, StringComparison.Ordinal));
+          equipmentGroups.Sort((x1, x2) => string.Compare(x1.GroupName, x2.GroupName, StringComparison.Ordinal));
           // The uncategorised group is moved to the end and "All" goes first. For example, sorted
           // [A, N, Z] with N uncategorised becomes [All, A, Z, N].
-          var index = EquipmentGroups.IndexOf(EquipmentGroups.FirstOrDefault(b => b.GroupName == XmlModuleConfigurationsProvider.Properties.Resources.NoCategory));
+          var index = equipmentGroups.IndexOf(equipmentGroups.FirstOrDefault(b => b.GroupName == XmlModuleConfigurationsProvider.Properties.Resources.NoCategory));
           if (index >= 0)
           {
-            var temp = EquipmentGroups[index];
-            EquipmentGroups.RemoveAt(index);
-            EquipmentGroups.Add(temp);
+            var temp = equipmentGroups[index];
+            equipmentGroups.RemoveAt(index);
+            equipmentGroups.Add(temp);
           }
-          EquipmentGroups.Insert(0, new EquipmentGroup() { GroupName = Resources.All, ConfigurationInfos = moduleConfigurationInfoViewModels });
+          equipmentGroups.Insert(0, new EquipmentGroup() { GroupName = Resources.All, ConfigurationInfos = moduleConfigurationInfoViewModels });
+          EquipmentGroups = equipmentGroups;
           System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() => { RaisePropertyChanged("EquipmentGroups"); }));
         });
     }

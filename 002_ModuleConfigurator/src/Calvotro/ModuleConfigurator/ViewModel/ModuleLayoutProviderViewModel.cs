@@ -69,12 +69,12 @@ namespace ModuleConfigurator.ViewModel
         public object SettingsEditor { get; }
 
         /// <summary>
-        /// Runs on a background task; EquipmentGroups is rebuilt from scratch and the view is
-        /// notified only once the list is complete.
+        /// Runs on a background task; EquipmentGroups is rebuilt from scratch, replaced only once
+        /// the new list is complete, and the view is notified then.
         /// </summary>
         public void UpdateConfigInfos() => Task.Factory.StartNew(() =>
         {
-                EquipmentGroups= new List<EquipmentGroup>();
+                var equipmentGroups = new List<EquipmentGroup>();
 
                 var configInfos = Provider.GetModuleLayoutInfos()
                         .Select(info => new ModuleConfigurationInfoViewModel(info, selectedConfigurationChanged))
@@ -101,27 +101,28 @@ namespace ModuleConfigurator.ViewModel
                 var groups = configInfos.GroupBy(x => x.ModuleConfigurationInfo.EquipmentName);
                 foreach (var group in groups)
                 {
-                    EquipmentGroups.Add(new EquipmentGroup { GroupName = group.Key, ConfigurationInfos = group.ToList() });
+                    equipmentGroups.Add(new EquipmentGroup { GroupName = group.Key, ConfigurationInfos = group.ToList() });
                 }
-                EquipmentGroups.Sort((x1,x2) => String.Compare(x1.GroupName, x2.GroupName, StringComparison.Ordinal));
+                equipmentGroups.Sort((x1,x2) => String.Compare(x1.GroupName, x2.GroupName, StringComparison.Ordinal));
                 // IndexOf(null) returns -1 when there is no uncategorised group, so the move below
                 // is skipped.
-                var noCategoryGroupIndex = EquipmentGroups.IndexOf(EquipmentGroups.FirstOrDefault(b => b.GroupName == ProviderResources.
+                var noCategoryGroupIndex = equipmentGroups.IndexOf(equipmentGroups.FirstOrDefault(b => b.GroupName == ProviderResources.
                     NoCategory ));
                 if (noCategoryGroupIndex >= 0)
                 {
                     // Moves the uncategorised group to the end, after the name sort.
-                    var buf = EquipmentGroups[noCategoryGroupIndex];
-                    EquipmentGroups.RemoveAt(noCategoryGroupIndex);
-                    EquipmentGroups.Add(buf);
+                    var buf = equipmentGroups[noCategoryGroupIndex];
+                    equipmentGroups.RemoveAt(noCategoryGroupIndex);
+                    equipmentGroups.Add(buf);
                 }
                 // The "all" group is inserted last so it sits at index 0 and holds every remaining
                 // configuration, already sorted by name.
-                EquipmentGroups.Insert(0, new EquipmentGroup
+                equipmentGroups.Insert(0, new EquipmentGroup
                 {
                     GroupName = Resources.All,
                     ConfigurationInfos = configInfos
                 });
+                EquipmentGroups = equipmentGroups;
                 // Raised through the dispatcher because this code runs off the UI thread;
                 // ApplicationIdle defers the refresh until pending UI work is done.
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle,
