@@ -213,12 +213,15 @@ namespace ModuleConfigurator
             set
             {
                 // The new culture is applied only after a restart, so the getters keep reporting
-                // the current UI culture until then. Setting false still switches to this
-                // language.
-                App.Language = System.Globalization.CultureInfo.GetCultureInfo(RuRu);
-                Locator.VisualController.ShowMessageBox(
-                    Properties.Resources.MainViewModel_For_the_change_to_take_effect__you_must_restart_the_application,
-                    MessageBoxButton.OK, MessageBoxIcon.Information);
+                // the current UI culture until then. Setting false (the user unchecks this
+                // language) switches nothing; the notifications check the current one again.
+                if (value)
+                {
+                    App.Language = System.Globalization.CultureInfo.GetCultureInfo(RuRu);
+                    Locator.VisualController.ShowMessageBox(
+                        Properties.Resources.MainViewModel_For_the_change_to_take_effect__you_must_restart_the_application,
+                        MessageBoxButton.OK, MessageBoxIcon.Information);
+                }
                 RaisePropertyChanged("EnLocalization");
                 RaisePropertyChanged("RuLocalization");
             }
@@ -233,10 +236,13 @@ namespace ModuleConfigurator
             get { return System.Globalization.CultureInfo.CurrentUICulture.Name == EnUs; }
             set
             {
-                App.Language = System.Globalization.CultureInfo.GetCultureInfo(EnUs);
-                Locator.VisualController.ShowMessageBox(
-                    Properties.Resources.MainViewModel_For_the_change_to_take_effect__you_must_restart_the_application,
-                    MessageBoxButton.OK, MessageBoxIcon.Information);
+                if (value)
+                {
+                    App.Language = System.Globalization.CultureInfo.GetCultureInfo(EnUs);
+                    Locator.VisualController.ShowMessageBox(
+                        Properties.Resources.MainViewModel_For_the_change_to_take_effect__you_must_restart_the_application,
+                        MessageBoxButton.OK, MessageBoxIcon.Information);
+                }
                 RaisePropertyChanged("EnLocalization");
                 RaisePropertyChanged("RuLocalization");
             }

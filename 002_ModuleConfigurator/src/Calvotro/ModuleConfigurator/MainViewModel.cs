@@ -177,8 +177,8 @@ namespace ModuleConfigurator
         internal const string RuRu = "ru-RU";
 
         /// <summary>
-        /// Both localization setters ignore the assigned value: setting either one, true or false,
-        /// switches App.Language to that culture. The getters read CurrentUICulture, which does not
+        /// Setting either localization to true switches App.Language to that culture; false (the
+        /// user unchecks it) switches nothing. The getters read CurrentUICulture, which does not
         /// change until restart, so the check marks keep showing the running culture.
         /// </summary>
         [Localizable(true)]
@@ -187,8 +187,11 @@ namespace ModuleConfigurator
             get { return CultureInfo.CurrentUICulture.Name == RuRu; }
             set
             {
-                App.Language = CultureInfo.GetCultureInfo(RuRu);
-                Locator.VisualController.ShowMessageBox(Resources.MainViewModel_For_the_change_to_take_effect__you_must_restart_the_application);
+                if (value)
+                {
+                    App.Language = CultureInfo.GetCultureInfo(RuRu);
+                    Locator.VisualController.ShowMessageBox(Resources.MainViewModel_For_the_change_to_take_effect__you_must_restart_the_application);
+                }
                 // Both properties are raised because they act as a radio pair.
                 RaisePropertyChanged("EnLocalization");
                 RaisePropertyChanged("RuLocalization");
@@ -202,8 +205,11 @@ namespace ModuleConfigurator
             get { return CultureInfo.CurrentUICulture.Name == EnUs; }
             set
             {
-                App.Language = CultureInfo.GetCultureInfo(EnUs);
-                Locator.VisualController.ShowMessageBox(Resources.MainViewModel_For_the_change_to_take_effect__you_must_restart_the_application);
+                if (value)
+                {
+                    App.Language = CultureInfo.GetCultureInfo(EnUs);
+                    Locator.VisualController.ShowMessageBox(Resources.MainViewModel_For_the_change_to_take_effect__you_must_restart_the_application);
+                }
                 RaisePropertyChanged("EnLocalization");
                 RaisePropertyChanged("RuLocalization");
             }
