@@ -75,7 +75,7 @@ namespace ModuleConfigurator.ViewModel
         public void RemoveTab(ITab tab)
         {
             Tabs.Remove(tab);
-            existConfigEditors.Remove(existConfigEditors.Find(x => x.Content == tab));
+            existConfigEditors.Remove(existConfigEditors.Find(x => x.Content == tab.Content));
             // When the last checked tab is removed, the last remaining tab is checked so something
             // is always shown.
             if (Tabs.Count > 0 && Tabs.ToList().FindAll(x => x.IsChecked).Count == 0)
@@ -85,7 +85,8 @@ namespace ModuleConfigurator.ViewModel
             else
             {
                 UpdateCheckedTabsEditors();
-                AlignmentVisibility = Visibility.Collapsed;
+                if (Tabs.Count == 0)
+                    AlignmentVisibility = Visibility.Collapsed;
             }
             if (Tabs.Count == 0)
                 mainViewModel.RecentConfigurationsVisible = true;

@@ -71,7 +71,7 @@ namespace ModuleConfigurator.ViewModel
 		public void RemoveTab(ITab tab)
 		{
 			this.Tabs.Remove(tab);
-			this.existConfigEditors.Remove(this.existConfigEditors.Find(x => x.Content == tab));
+			this.existConfigEditors.Remove(this.existConfigEditors.Find(x => x.Content == tab.Content));
 			// When tabs remain but none is checked, the last tab is checked; its notification
 			// rebuilds the layout.
 			if (this.Tabs.Count > 0 && this.Tabs.ToList().FindAll(x => x.IsChecked).Count == 0)
@@ -81,7 +81,10 @@ namespace ModuleConfigurator.ViewModel
 			else
 			{
 				this.UpdateCheckedTabsEditors();
-				this.AlignmentVisibility = Visibility.Collapsed;
+				if (this.Tabs.Count == 0)
+				{
+					this.AlignmentVisibility = Visibility.Collapsed;
+				}
 			}
 			if (this.Tabs.Count == 0)
 			{
