@@ -48,10 +48,6 @@ namespace ModuleConfigurator.ViewModel
                     Locator.VisualController.ShowMessageBox("Нет  параметров", MessageBoxButton.OK, MessageBoxIcon.Asterisk, null);
                     return;
                 }
-                // Settings are locked before the registers are rebuilt, so nothing edits them
-                // while a run is in progress.
-                SetEnableControls(false);
-
                 foreach (var analyzeParameterViewModel in Parameters)
                 {
                     var parameterAddress = XmlConfigurationParser.ParseHexOrDecValue(analyzeParameterViewModel.ParameterAddress, out var useHex);
@@ -77,6 +73,9 @@ namespace ModuleConfigurator.ViewModel
                     // again at 1.
                     analyzeParameterViewModel.Samples.Clear();
                 }
+                // Settings are locked once the registers are rebuilt, so nothing edits them while
+                // a run is in progress, and a field that does not parse leaves them unlocked.
+                SetEnableControls(false);
                 // The series are rebuilt so each line's ItemsSource matches the now-empty sample
                 // lists that UpdateLinearGraph appends to.
                 BuildLinearGraph(true);
@@ -361,9 +360,11 @@ namespace ModuleConfigurator.ViewModel
 
         private void AnalysisReadTimerCallback(Object o)
         {
-            // Runs on a timer thread; all registers are read in one request, and the reply is
-            // handled on the UI dispatcher.
-            debuggerViewModel.SelectedCommunicator.Communicator.BeginRead(Parameters.Select(x => x.Register), ECommunicatorRequestPriority.Normal, (s) =>
+            // Runs on a timer thread; all registers are read in one request, listed on the UI
+            // dispatcher where parameters are removed, and the reply is handled there too.
+            List<IRegister> registers = null;
+            Locator.VisualController.Dispatcher.Invoke(() => registers = Parameters.Select(x => x.Register).ToList());
+            debuggerViewModel.SelectedCommunicator.Communicator.BeginRead(registers, ECommunicatorRequestPriority.Normal, (s) =>
             {
                 // Only final states are handled; intermediate progress reports are ignored.
                 if (s.State == ECommunicatorRequestState.InProcess)
@@ -397,10 +398,12 @@ namespace ModuleConfigurator.ViewModel
         }
 
         /// <summary>
-        /// Replaces the whole list with a single parameter at the given address.
+        /// Replaces the whole list with a single parameter at the given address. A run in progress
+        /// is stopped: the new parameter gets its register only when a run starts.
         /// </summary>
         public void SetToAnalysis(int address, bool use_hex, EBaseType baseType)
         {
+            StopReadCommand.Execute(null);
             Parameters.Clear();
             Parameters.Add(new AnalyzeParameterViewModel(this, address, use_hex, baseType));
         }

@@ -152,7 +152,7 @@ namespace ModuleConfigurator.ViewModel
                                                        {
                                                            BeginReadOrWriteWithProgress(true);                                                           
                                                        }
-                                                   }, () => this.selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
+                                                   }, () => this.selectedCommunicator != null && this.selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
 
             StopCyclicReadCommand = new RelayCommand(() =>
                                                          {
@@ -175,13 +175,13 @@ namespace ModuleConfigurator.ViewModel
                                                     {
                                                         isReadOrWriteNow = true;
                                                         BeginReadOrWriteWithProgress(false);
-                                                    }, () => this.selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
+                                                    }, () => this.selectedCommunicator != null && this.selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
 
             WriteCommandDataCommand = new RelayCommand(() =>
             {
                 isReadOrWriteNow = true;
                 BeginReadOrWriteWithProgress(false, true);
-            }, () => this.selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
+            }, () => this.selectedCommunicator != null && this.selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
 
             ExportToCSVCommand = new RelayCommand(() =>
                                                       {
@@ -547,8 +547,9 @@ namespace ModuleConfigurator.ViewModel
                         if (isRead)
                         {
                             // isRead is always true inside this branch. The graph is rebuilt with
-                            // default scaling, so the axes fit the newly read values.
-                            BuildGraph(true);
+                            // default scaling, so the axes fit the newly read values, on the UI
+                            // thread that owns the plot and the rows.
+                            Locator.VisualController.Dispatcher.BeginInvoke(() => BuildGraph(true));
                         }
                     }
                 });
@@ -578,23 +579,26 @@ namespace ModuleConfigurator.ViewModel
         }
 
         /// <summary>
-        /// This runs on a thread-pool thread, not the UI thread. It copies Data while the UI can
-        /// still add or remove rows. Only a completed read redraws the graph, and it keeps the
-        /// user's current zoom instead of resetting the scale.
+        /// This runs on a thread-pool thread, not the UI thread. It copies Data on the UI thread,
+        /// where rows are added and removed. Only a completed read redraws the graph, there too,
+        /// and it keeps the user's current zoom instead of resetting the scale.
         /// </summary>
         private void CyclicRead(Object o)
         {
             var registers = new List<IRegister>();
-            foreach (DebugRegisterViewModel debugRegisterViewModel in Data)
+            Locator.VisualController.Dispatcher.Invoke(() =>
             {
-                registers.Add(debugRegisterViewModel.Register);
-            }
+                foreach (DebugRegisterViewModel debugRegisterViewModel in Data)
+                {
+                    registers.Add(debugRegisterViewModel.Register);
+                }
+            });
 
             selectedCommunicator.Communicator.BeginRead(registers, ECommunicatorRequestPriority.Normal, feedBack =>
             {
                 if (feedBack.State == ECommunicatorRequestState.Completed)
                 {
-                    BuildGraph();
+                    Locator.VisualController.Dispatcher.BeginInvoke(() => BuildGraph());
                 }
             });            
         }
@@ -610,8 +614,8 @@ namespace ModuleConfigurator.ViewModel
         }
 
         /// <summary>
-        /// This can be called with a null sender from the connect callback or the constructor. It
-        /// resets the buttons but does not stop a running cyclic timer.
+        /// This can be called with a null sender from the connect callback or the constructor. On
+        /// disconnect it stops the cyclic timer and clears the busy flag, as Stop does.
         /// </summary>
         private void Communicator_ConnectionChanged(object sender, CommunicatorConnectionChangedEventArgs e)
         {
@@ -630,6 +634,7 @@ namespace ModuleConfigurator.ViewModel
                 {
                     CommunicatorSettingsEnable = true;
                 }
+                StopCyclicReadCommand.Execute(null);
                 DisconnectVisibility = Visibility.Collapsed;
                 ConnectVisibility = Visibility.Visible;                
                 ConnectingProcessVisibility = Visibility.Collapsed;
@@ -653,9 +658,9 @@ namespace ModuleConfigurator.ViewModel
             {
                 if (regVM.Value != null)
                 {
-                    // Each column gets category index -1, so Min and Max of CategoryIndex below
-                    // both come out as -1.
-                    items.Add(new ColumnItem(Convert.ToDouble(regVM.Value), -1));
+                    // Each column gets the next category index, so Min and Max of CategoryIndex
+                    // below span the columns.
+                    items.Add(new ColumnItem(Convert.ToDouble(regVM.Value), items.Count));
                 }
             }
             var columnSeries = new ColumnSeries { ItemsSource = items, };
