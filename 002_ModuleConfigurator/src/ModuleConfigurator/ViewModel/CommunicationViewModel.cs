@@ -83,8 +83,8 @@ namespace ModuleConfigurator.ViewModel
 
             UploadAllCommand = new RelayCommand(() =>
             {
-                WriteGroup(configurationViewModel.ParameterGroupViewModel, true);
                 ConfigurationViewModel.TreeViewEnable = false;
+                WriteGroup(configurationViewModel.ParameterGroupViewModel, true);
             }, () =>
             {
                 if (SelectedCommunicator == null) return false;
@@ -102,8 +102,8 @@ namespace ModuleConfigurator.ViewModel
 
             UploadCurrentGroupCommand = new RelayCommand(() =>
             {
-                WriteGroup(configurationViewModel.SelectedGroup);
                 ConfigurationViewModel.TreeViewEnable = false;
+                WriteGroup(configurationViewModel.SelectedGroup);
             }, () =>
             {
                 if (SelectedCommunicator == null) return false;
@@ -116,17 +116,19 @@ namespace ModuleConfigurator.ViewModel
                        !ReadOrWriteNow;
             });
 
-            // The tree is locked only while a read runs: ReadGroup starts none for a group with
-            // nothing to read, and only the end of a read unlocks it.
+            // The tree is locked before the read starts, as its end may come on the queue thread
+            // at once, and unlocked again when ReadGroup starts none for a group with nothing to read.
             DownloadAllCommand = new RelayCommand(() =>
             {
+                ConfigurationViewModel.TreeViewEnable = false;
                 ReadGroup(configurationViewModel.ParameterGroupViewModel, false, false, true, true);
-                if (ReadOrWriteNow) ConfigurationViewModel.TreeViewEnable = false;
+                if (!ReadOrWriteNow) ConfigurationViewModel.TreeViewEnable = true;
             }, () => CheckCommandCanExecute());
             DownloadCurrentGroupCommand = new RelayCommand(() =>
             {
+                ConfigurationViewModel.TreeViewEnable = false;
                 ReadGroup(configurationViewModel.SelectedGroup, false, false, true, false);
-                if (ReadOrWriteNow) ConfigurationViewModel.TreeViewEnable = false;
+                if (!ReadOrWriteNow) ConfigurationViewModel.TreeViewEnable = true;
             }, () => CheckCommandCanExecute());
 
             UnLockAlarmLogicCommand = new RelayCommand(() =>
