@@ -60,12 +60,12 @@ namespace ModuleConfigurator.Splitter
                         // A register joins the current group only if its end stays within
                         // splitNumber bytes of the group start; any gap before it is left as zero
                         // bytes in the content.
-                        if (info.Address + info.Size <= @group.Address + splitNumber) //check if this is not outside of SplitNumber
+                        if (info.Address + info.Size <= group.Address + splitNumber) //check if this is not outside of SplitNumber
                         {
                             group.RegisterInfos.Add(info);
                             // Size is recomputed from the furthest end, so an overlapping or
                             // contained register never shrinks the group.
-                            @group.Size = group.RegisterInfos.Max(x => x.Address + x.Size) - group.Address;
+                            group.Size = group.RegisterInfos.Max(x => x.Address + x.Size) - group.Address;
                         }
                         else
                         {
@@ -83,11 +83,11 @@ namespace ModuleConfigurator.Splitter
                         // Without zero filling, a register also starts a new group when a gap
                         // separates it from the previous register; touching or overlapping
                         // registers stay together.
-                        if (info.Address + info.Size <= @group.Address + splitNumber &&
+                        if (info.Address + info.Size <= group.Address + splitNumber &&
                             !(lastInfo.Address + lastInfo.Size < info.Address)) //check if this is not outside of SplitNumber and not contain null-bytes between this and previous values
                         {
                             group.RegisterInfos.Add(info);
-                            @group.Size = group.RegisterInfos.Max(x => x.Address + x.Size) - group.Address;
+                            group.Size = group.RegisterInfos.Max(x => x.Address + x.Size) - group.Address;
                         }
                         else
                         {
@@ -102,8 +102,7 @@ namespace ModuleConfigurator.Splitter
 
             #endregion
 
-            List<RegistersGroup> groups = CombineRegistersGroupsWithTheSameAddress(registerGroups);
-            return groups;
+            return CombineRegistersGroupsWithTheSameAddress(registerGroups);
         }
 
         private static void JoinSameBytes(List<RegisterInfo> registerInfos)
