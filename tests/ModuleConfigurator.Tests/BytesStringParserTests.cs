@@ -6,8 +6,8 @@ using Xunit;
 namespace ModuleConfigurator.Tests
 {
     /// <summary>
-    /// Settings-file values as XmlConfigurationsStorage saves and loads them (BytesStringParser of 002,
-    /// compiled in here by a link since 002 is windows only).
+    /// Settings-file values as XmlConfigurationsStorage saves and loads them (BytesStringParser of the
+    /// program, compiled in here by a link since the program is windows only).
     /// </summary>
     public class BytesStringParserTests
     {
