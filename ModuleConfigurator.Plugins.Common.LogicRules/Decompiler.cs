@@ -178,11 +178,10 @@ namespace ModuleConfigurator.Plugins.Common.LogicRules
         {
             // The parser nests operators of one level on the right, so a binary operator wraps a
             // left side of its own level too: "(a ^ b) | c" parses back as it was compiled.
-            string result = lastPriority > CodeOperation[opCode].Priority
+            return lastPriority > CodeOperation[opCode].Priority
                             || (lastPriority == CodeOperation[opCode].Priority && opCode != Operation.ECode.Negation)
                             ? (string.Format(ParenthesisTemplate, Formula) )
                             : Formula;
-            return result;
         }
 
         /// <summary>

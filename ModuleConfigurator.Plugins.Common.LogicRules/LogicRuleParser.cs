@@ -54,7 +54,7 @@ namespace ModuleConfigurator.Plugins.Common.LogicRules
         {
             RULE_STATEMENT_MINUSGT = 0,   //  <Statement> ::= <LValue> '->' <LValue>
             RULE_STATEMENT         = 1,   //  <Statement> ::= <LogicRule>
-            RULE_LVALUE_GLOBALMEMORY_DOT_BITNUMBER = 2,   //  <LValue> ::= MemoryGlobal '.' BitNumber
+            RULE_LVALUE_MEMORYGLOBAL_DOT_BITNUMBER = 2,   //  <LValue> ::= MemoryGlobal '.' BitNumber
             RULE_LOGICRULE_PIPE    = 3,   //  <LogicRule> ::= <ConjExpr> '|' <LogicRule>
             RULE_LOGICRULE_CARET   = 4,   //  <LogicRule> ::= <ConjExpr> '^' <LogicRule>
             RULE_LOGICRULE         = 5,   //  <LogicRule> ::= <ConjExpr>
@@ -162,7 +162,7 @@ namespace ModuleConfigurator.Plugins.Common.LogicRules
         /// </summary>
         private static object CreateObjectFromTerminal(TerminalToken token)
         {
-            switch (((Symbol)token.Symbol).Id)
+            switch (token.Symbol.Id)
             {
                 case (int)SymbolConstants.SYMBOL_EOF:
                     return null;
@@ -258,7 +258,7 @@ namespace ModuleConfigurator.Plugins.Common.LogicRules
                     // <Statement> ::= <LogicRule>
                     return CreateExpression(token.Tokens[0]);
                 // The token at index 1 is the dot, so the bit number is at index 2.
-                case (int)RuleConstants.RULE_LVALUE_GLOBALMEMORY_DOT_BITNUMBER:
+                case (int)RuleConstants.RULE_LVALUE_MEMORYGLOBAL_DOT_BITNUMBER:
                     // <LValue> ::= MemoryGlobal '.' BitNumber
                     return new Variable(Variable.EType.MemoryGlobal, (byte)CreateObject(token.Tokens[2]));
                 case (int)RuleConstants.RULE_LOGICRULE_PIPE:
