@@ -56,11 +56,11 @@ namespace ModuleConfigurator.Plugins.MK32.MK32CellFaultMaskEditor
                 {
                     // Only members whose extracted value converts to true are listed, each
                     // followed by "; ".
-                    foreach (EnumDataType item in _union_data_type.Values)
+                    foreach (EnumDataType item in _unionDataType.Values)
                     {
                         object o = item.ExtractValue(Parameter.CurrentValue);
                         if(System.Convert.ToBoolean(o))
-                            sb.AppendFormat("{0}; ",((DataType)item).ConvertToString(o, Parameter.Format));
+                            sb.AppendFormat("{0}; ",item.ConvertToString(o, Parameter.Format));
                     }
                 }
                 return sb.ToString();
@@ -90,8 +90,7 @@ namespace ModuleConfigurator.Plugins.MK32.MK32CellFaultMaskEditor
                         sb.AppendLine();
                     }
                 }
-                var res = sb.ToString();
-                return res;
+                return sb.ToString();
             }
         } 
 
@@ -107,18 +106,18 @@ namespace ModuleConfigurator.Plugins.MK32.MK32CellFaultMaskEditor
             get { return "MK32CellFaultMask"; }
         }
 
-        ModuleConfigurator.XmlModuleConfigurationsProviderDataTypes.DataTypes.UnionDataType _union_data_type;
+        UnionDataType _unionDataType;
         public override void UpdateValue(string stringValue)
         {
             // Items are built only once, from the union keys, and Items[ind] is later matched by
             // position to the union values, so Keys and Values must enumerate in the same order.
-            _union_data_type = Parameter.DataType as UnionDataType;
+            _unionDataType = Parameter.DataType as UnionDataType;
             if (Items == null)
             {
                 Items = new List<Mk32CellFaultMaskItem>();
-                if (_union_data_type != null)
+                if (_unionDataType != null)
                 {
-                    foreach (string item in _union_data_type.Keys)
+                    foreach (string item in _unionDataType.Keys)
                     {
                         Items.Add(new Mk32CellFaultMaskItem(ParseValue) { Name = item });
                     }
@@ -130,9 +129,9 @@ namespace ModuleConfigurator.Plugins.MK32.MK32CellFaultMaskEditor
             if (!string.IsNullOrEmpty(stringValue))
             {
                 int ind = 0;
-                if (_union_data_type != null)
+                if (_unionDataType != null)
                 {
-                    foreach (EnumDataType item in _union_data_type.Values)
+                    foreach (EnumDataType item in _unionDataType.Values)
                     {
                         Items[ind].UpdateCheckWithoutParse(System.Convert.ToBoolean(item.ExtractValue(Parameter.CurrentValue)));
                         ind++;
@@ -158,10 +157,10 @@ namespace ModuleConfigurator.Plugins.MK32.MK32CellFaultMaskEditor
         {
             object cv = Parameter.CurrentValue;
             int ind = 0;
-            foreach (EnumDataType item in _union_data_type.Values)
+            foreach (EnumDataType item in _unionDataType.Values)
             {
                 // The 1 or 0 is converted to the union base type before it is introduced.
-                cv = item.IntroduceValue(Items[ind].IsChecked ? System.Convert.ChangeType(1, ((DataType)_union_data_type).GetBaseType()) : System.Convert.ChangeType(0, ((DataType)_union_data_type).GetBaseType()), cv);
+                cv = item.IntroduceValue(Items[ind].IsChecked ? System.Convert.ChangeType(1, _unionDataType.GetBaseType()) : System.Convert.ChangeType(0, _unionDataType.GetBaseType()), cv);
                 ind++;
             }
             OnValueChanged(cv.ToString());
