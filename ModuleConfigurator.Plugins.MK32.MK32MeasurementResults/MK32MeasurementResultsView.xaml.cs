@@ -106,15 +106,15 @@ namespace ModuleConfigurator.Plugins.MK32.MK32MeasurementResults
             string tag_address;
             // 0x08..0x0B covers the four channels. The same hex formatting as the constructor
             // keeps the keys identical.
-            for (int jump = 0x08; jump <= 0x0B; jump++)
+            for (int addressHighByte = 0x08; addressHighByte <= 0x0B; addressHighByte++)
             {
-                tag_address = $"ConstValueMin0{jump:X}18";
+                tag_address = $"ConstValueMin0{addressHighByte:X}18";
                 downloadingParameters.Add(Host.ModuleConfiguration.ParametersGroup.FindParameterByTagAndAddress(tag_address));
 
-                tag_address = $"ConstValueMax0{jump:X}1C";
+                tag_address = $"ConstValueMax0{addressHighByte:X}1C";
                 downloadingParameters.Add(Host.ModuleConfiguration.ParametersGroup.FindParameterByTagAndAddress(tag_address));
 
-                tag_address = $"VariableValueMax0{jump:X}20";
+                tag_address = $"VariableValueMax0{addressHighByte:X}20";
                 downloadingParameters.Add(Host.ModuleConfiguration.ParametersGroup.FindParameterByTagAndAddress(tag_address));
             }
 
@@ -133,7 +133,7 @@ namespace ModuleConfigurator.Plugins.MK32.MK32MeasurementResults
 
             // Parameter values may arrive on a communicator thread. The dictionary is bound to the
             // view, so writes are marshalled to the UI dispatcher when needed.
-            Action updateTestPointInView = () =>
+            Action updateStaticValuesInView = () =>
             {
                 if (Host.VisualController.Dispatcher.IsInvokeRequired)
                     Host.VisualController.Dispatcher.BeginInvoke(new Action(
@@ -155,13 +155,13 @@ namespace ModuleConfigurator.Plugins.MK32.MK32MeasurementResults
                     // The view is updated only when the read succeeds. In any other final
                     // state the static values stay as they were.
                     if (f.State == ECommunicatorRequestState.CompletedWithSuccess)
-                        updateTestPointInView.Invoke();
+                        updateStaticValuesInView.Invoke();
                 });
             }
             else
             {
                 // With no connection, the view shows whatever the parameters currently hold.
-                updateTestPointInView.Invoke();
+                updateStaticValuesInView.Invoke();
             }
         }
 
@@ -186,8 +186,8 @@ namespace ModuleConfigurator.Plugins.MK32.MK32MeasurementResults
         {
             for (int channelNumber = 1; channelNumber <= 4; channelNumber++)
             {
-                IParameter modeParameter = Parameters.Find(x => x.Tag == $"Channel{channelNumber}_MainValue");
-                ParameterValueDict[modeParameter.Tag].Value = modeParameter.ToString();
+                IParameter mainValueParameter = Parameters.Find(x => x.Tag == $"Channel{channelNumber}_MainValue");
+                ParameterValueDict[mainValueParameter.Tag].Value = mainValueParameter.ToString();
             }
         }
         /// <summary>
@@ -354,11 +354,11 @@ namespace ModuleConfigurator.Plugins.MK32.MK32MeasurementResults
         {
             for (int jumpNumber = 0; jumpNumber <= 7; jumpNumber++)
             {
-                IParameter modeParameter = Parameters.Find(x => x.Tag == $"ControlJumpLatch_0{jumpNumber}");
-                ParameterValueDict[modeParameter.Tag].Value = ConvertToBrush(modeParameter.ToString(), Colors.Red);
+                IParameter latchParameter = Parameters.Find(x => x.Tag == $"ControlJumpLatch_0{jumpNumber}");
+                ParameterValueDict[latchParameter.Tag].Value = ConvertToBrush(latchParameter.ToString(), Colors.Red);
 
-                IParameter modeParameterTwo = Parameters.Find(x => x.Tag == $"ControlJumpLatchActive_0{jumpNumber}");
-                ParameterValueDict[modeParameterTwo.Tag].Value = ConvertToBrush(modeParameterTwo.ToString(), Colors.Red);
+                IParameter latchActiveParameter = Parameters.Find(x => x.Tag == $"ControlJumpLatchActive_0{jumpNumber}");
+                ParameterValueDict[latchActiveParameter.Tag].Value = ConvertToBrush(latchActiveParameter.ToString(), Colors.Red);
             }
         }
 

@@ -11,7 +11,7 @@ namespace ModuleConfigurator.Tests
     public class MK32LayoutTests
     {
         /// <summary>
-        /// The measurement results browser (008, windows only) reads the parameters of the group that names it by
+        /// The measurement results browser (windows only) reads the parameters of the group that names it by
         /// tag and the layout's by tag and 4-digit hex address, with the keys its loops build (repeated here); a
         /// missing one ends in a NullReferenceException, a lamp that prints neither 0 nor 1 stays blank.
         /// </summary>
