@@ -254,18 +254,18 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
 
                             // Distinct registers of this packet, reported to the caller as the
                             // last finished operation.
-                            var registerInfos = new List<IRegister>();
+                            var registers = new List<IRegister>();
                             foreach (
-                                var registerInfo in
+                                var register in
                                     packet.RegisterCompletedActionsInfos.Select(x => x.Register)
-                                        .Where(registerInfo => !registerInfos.Contains(registerInfo)))
-                                registerInfos.Add(registerInfo);
+                                        .Where(register => !registers.Contains(register)))
+                                registers.Add(register);
 
-                            if (registerInfos.Count > 0)
+                            if (registers.Count > 0)
                             {
                                 var registersOperation = new RegistersOperationInfo
                                 {
-                                    Registers = registerInfos,
+                                    Registers = registers,
                                     IsSuccess = requestResult.IsSuccess,
                                     Message = requestResult.ErrorMessage
                                 };
@@ -592,7 +592,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
             ECommunicatorRequestType requestType)
         {
             // Enumerated once; all registers are split, but only access-checked ones get actions.
-            var registerInfoList = registers.ToList();
+            var registerList = registers.ToList();
             List<IRegister> checkedRegisters;
             var packets = new List<CommunicatorQueueTaskOperationData>();
 
@@ -600,7 +600,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
             {
                 case ECommunicatorRequestType.OnRead:
                     checkedRegisters =
-                        registerInfoList.ToList()
+                        registerList
                             .FindAll(
                                 x =>
                                     x.AccessMode == ERegisterAccessMode.ReadOnly ||
@@ -608,7 +608,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
                     break;
                 case ECommunicatorRequestType.OnWriteCommand:
                     checkedRegisters =
-                        registerInfoList.ToList()
+                        registerList
                             .FindAll(
                                 x =>
                                     x.AccessMode == ERegisterAccessMode.WriteOnly ||
@@ -616,7 +616,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
                     break;
                 case ECommunicatorRequestType.OnWrite:
                     checkedRegisters =
-                        registerInfoList.ToList()
+                        registerList
                             .FindAll(
                                 x =>
                                     x.AccessMode == ERegisterAccessMode.WriteOnly ||
@@ -631,7 +631,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
                 return packets;
 
             var registersInfo =
-                registerInfoList.Select(
+                registerList.Select(
                     register => new RegisterInfo(register.Address, register.Size, register.Content, register.AccessMode))
                     .ToList();
 

@@ -346,15 +346,15 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
     {
       List<CommunicatorQueueTaskOperationData> operations = new List<CommunicatorQueueTaskOperationData>();
 
-      List<IRegister> sputRegisters = registers.ToList();
+      List<IRegister> registerList = registers.ToList();
 
       // VirtualRO registers still shape the split, but they get no completion tracking and no
       // content copy.
-      var allRequiredRegsiters = sputRegisters.ToList().FindAll(x => x.AccessMode != ERegisterAccessMode.VirtualRO);
+      var allRequiredRegsiters = registerList.FindAll(x => x.AccessMode != ERegisterAccessMode.VirtualRO);
 
       List<RegistersGroup> registerGroups;
       List<RegisterInfo> forSplit =
-          sputRegisters.Select(
+          registerList.Select(
               register =>
               new RegisterInfo(register.Address, register.Size, register.Content)).ToList();
 
@@ -563,12 +563,12 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
               }
 
               var registers = new List<IRegister>();
-              var completedActionsInfos = operation.RegisterCompletedActionsInfos.Select(x => x.Register);
-              foreach (var completedActionsInfo in completedActionsInfos)
+              var operationRegisters = operation.RegisterCompletedActionsInfos.Select(x => x.Register);
+              foreach (var register in operationRegisters)
               {
-                if (!registers.Contains(completedActionsInfo))
+                if (!registers.Contains(register))
                 {
-                  registers.Add(completedActionsInfo);
+                  registers.Add(register);
                 }
               }
 
