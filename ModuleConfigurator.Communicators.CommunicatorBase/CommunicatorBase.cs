@@ -73,7 +73,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
                                                         // so later ticks return at once and do not report
                                                         // the loss again.
                                                         TimerIsEnable = false;
-                                                        testConnectionTimer?.Change(-1, -1);
+                                                        testConnectionTimer?.Change(Timeout.Infinite, Timeout.Infinite);
                                                         logger.Error(ex);
                                                         Disconnect();
                                                     }

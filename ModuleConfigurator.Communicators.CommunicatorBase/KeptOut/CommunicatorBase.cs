@@ -76,12 +76,12 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
                 // The timer is stopped before Disconnect so that no further tick runs another test
                 // on a link that is being torn down.
                 TimerIsEnable = false;
-                testConnectionTimer?.Change(-1, -1);
+                testConnectionTimer?.Change(Timeout.Infinite, Timeout.Infinite);
                 logger.Error(exception);
                 Disconnect();
               }
             }
-          }, null, -1, -1);
+          }, null, Timeout.Infinite, Timeout.Infinite);
 
 
       // The single consumer of the task queue. As a background thread it does not keep the process
@@ -693,7 +693,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
         else
         {
           TimerIsEnable = false;
-          testConnectionTimer.Change(-1, -1);
+          testConnectionTimer.Change(Timeout.Infinite, Timeout.Infinite);
 
         }
 
