@@ -43,7 +43,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
         /// </summary>
         private volatile bool isHandleQueue = true;
         private bool isConnected;
-        private string stateInfo;
+        private string stateMessage;
 
         [Localizable(true)]
         protected CommunicatorBase()
@@ -108,13 +108,13 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
             {
                 var isCompleted = false;
                 BeginRead(registers, ECommunicatorRequestPriority.High,
-                    f =>
+                    feedBack =>
                     {
                         // Intermediate changes such as progress also raise the callback, so only a
                         // final state ends the wait.
-                        if (f.State != ECommunicatorRequestState.CompletedWithSuccess 
-                            && f.State != ECommunicatorRequestState.CompleteWithError
-                            && f.State != ECommunicatorRequestState.Canceled)
+                        if (feedBack.State != ECommunicatorRequestState.CompletedWithSuccess 
+                            && feedBack.State != ECommunicatorRequestState.CompleteWithError
+                            && feedBack.State != ECommunicatorRequestState.Canceled)
                             return;
                         isCompleted = true;
                     });
@@ -134,10 +134,10 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
         {
             var isCompleted = false;
             BeginWrite(registers, ECommunicatorRequestPriority.Low, isCommand,
-                f =>
+                feedBack =>
                     {
-                        if (f.State != ECommunicatorRequestState.CompletedWithSuccess &&  f.State != ECommunicatorRequestState.CompleteWithError
-                            && f.State != ECommunicatorRequestState.Canceled)
+                        if (feedBack.State != ECommunicatorRequestState.CompletedWithSuccess &&  feedBack.State != ECommunicatorRequestState.CompleteWithError
+                            && feedBack.State != ECommunicatorRequestState.Canceled)
                             return;
                         isCompleted = true;
                     });
@@ -369,11 +369,11 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
 
         public string StateMessage
         {
-            get { return stateInfo; }
+            get { return stateMessage; }
             protected set
             {
-                stateInfo = value;
-                OnStateMessageChanged(stateInfo);
+                stateMessage = value;
+                OnStateMessageChanged(stateMessage);
             }
         }
 

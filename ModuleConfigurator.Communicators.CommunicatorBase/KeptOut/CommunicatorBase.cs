@@ -39,7 +39,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
     private int currentRequestNum;
     private bool isConnected;
     private volatile bool isHandleQueue = true;
-    private string stateInfo;
+    private string stateMessage;
 
     #region Constructors
 
@@ -662,11 +662,11 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
     #region Accessors
     public string StateMessage
     {
-      get { return stateInfo; }
+      get { return stateMessage; }
       protected set
       {
-        stateInfo = value;
-        OnStateMessageChanged(stateInfo);
+        stateMessage = value;
+        OnStateMessageChanged(stateMessage);
       }
     }
 
