@@ -187,7 +187,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
         return;
       }
 
-      var startConnectionThread = new Thread(() =>
+      connectingThread = new Thread(() =>
                                              {
                                                lock (connectionLocker)
                                                {
@@ -231,8 +231,7 @@ namespace ModuleConfigurator.Communicators.CommunicatorBase
         IsBackground = true,
         Name = "Connection thread"
       };
-      connectingThread = startConnectionThread;
-      startConnectionThread.Start();
+      connectingThread.Start();
     }
 
     [Localizable(true)]
