@@ -65,9 +65,9 @@ namespace ModuleConfigurator.Communicators.ModbusCommon
             // An odd byte count is padded with a trailing zero so every register gets two bytes.
             if (writeRegisters.Length%2 != 0)
             {
-                byte[] notParentWriteRegisters = new byte[writeRegisters.Length + 1];
-                Array.Copy(writeRegisters, notParentWriteRegisters, writeRegisters.Length);
-                writeRegisters = notParentWriteRegisters;
+                byte[] paddedWriteRegisters = new byte[writeRegisters.Length + 1];
+                Array.Copy(writeRegisters, paddedWriteRegisters, writeRegisters.Length);
+                writeRegisters = paddedWriteRegisters;
             }
 
             // Frame is address, function, two address bytes, two count bytes, byte count, data and
@@ -85,7 +85,7 @@ namespace ModuleConfigurator.Communicators.ModbusCommon
             int offset = 4;
             // After padding the length is always even, so this is half the byte count; 6 bytes
             // give 3 registers.
-            int lengthToWrite = ((ushort) writeRegisters.Length)%2 == 0
+            int lengthToWrite = writeRegisters.Length%2 == 0
                 ? writeRegisters.Length/2
                 : (writeRegisters.Length/2) + 1;
             arrayBuffer = BitConverter.GetBytes(lengthToWrite);

@@ -1,4 +1,4 @@
-// STAND-IN for the module (PLAN section 4), not part of the program: a Modbus RTU slave on TCP at
+// STAND-IN for the module, not part of the program: a Modbus RTU slave on TCP at
 // 127.0.0.1 holding a 16-bit register image. It takes raw RTU frames (no MBAP header), one request
 // at a time per connection, and answers 0x03 read, 0x10 write, 0x06 write single and 0x08 echo, each
 // reply in one write; an address out of the image gets an exception reply (addr, fc|0x80, 2, crc);
