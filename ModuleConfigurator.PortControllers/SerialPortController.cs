@@ -78,7 +78,7 @@ namespace ModuleConfigurator.PortControllers
             {
                 // открываем порт из нового потока, чтобы по буду
                 // это было прервано, если заблокируется
-                var th = new Thread(
+                var thread = new Thread(
                     () =>
                         {
                             try
@@ -93,16 +93,16 @@ namespace ModuleConfigurator.PortControllers
                          {
                              IsBackground = true
                          };
-                th.Start();
+                thread.Start();
                 // On timeout the thread is aborted and the method returns with a port that may be
                 // unopened; callers should check IsConnected.
-                if (th.Join(10000))
+                if (thread.Join(10000))
                     return;
 
                 try
                 {
                     // прерываем поток открытия порта в случае невозможности его открыть
-                    th.Abort();
+                    thread.Abort();
                 }
                 catch (Exception ex)
                 {

@@ -71,7 +71,7 @@ namespace ModuleConfigurator.PortControllers
             {
                 // Connect runs on a background thread, giving up after 4 seconds; failures inside
                 // are swallowed.
-                var th = new Thread(
+                var thread = new Thread(
                     () =>
                         {
                             try
@@ -85,16 +85,16 @@ namespace ModuleConfigurator.PortControllers
                          {
                              IsBackground = true
                          };
-                th.Start();
+                thread.Start();
                 // On timeout the thread is aborted and the socket may stay unconnected; callers
                 // should check IsConnected.
-                if (th.Join(4000))
+                if (thread.Join(4000))
                     return;
 
                 try
                 {
                     // прерываем поток открытия порта
-                    th.Abort();
+                    thread.Abort();
                 }
                 catch
                 {
