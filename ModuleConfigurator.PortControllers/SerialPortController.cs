@@ -280,25 +280,25 @@ namespace ModuleConfigurator.PortControllers
             {
                 foreach (var managementObject in searcher.GetInstances().Cast<ManagementObject>())
                 {
-                    var tmp = managementObject.GetPropertyValue("ClassGuid");
+                    var classGuid = managementObject.GetPropertyValue("ClassGuid");
                     // Only devices whose ClassGuid matches this class GUID are kept.
-                    if ((tmp == null) || tmp.ToString().ToUpper() != "{4D36E978-E325-11CE-BFC1-08002BE10318}")
+                    if ((classGuid == null) || classGuid.ToString().ToUpper() != "{4D36E978-E325-11CE-BFC1-08002BE10318}")
                         continue;
-                    var name = managementObject.GetPropertyValue("Caption").ToString();
+                    var description = managementObject.GetPropertyValue("Caption").ToString();
                     // Registry.GetValue returns the empty-string default when the value is
                     // missing and null when the key is, so such a device gets an empty Name.
                     var port = Registry.GetValue(
                         @"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Enum\" +
                         managementObject.GetPropertyValue("PnpDeviceID") + @"\Device Parameters", "PortName", "")
                                 ?.ToString() ?? "";
-                    var endIndex = name.IndexOf(" (COM", StringComparison.Ordinal);
+                    var endIndex = description.IndexOf(" (COM", StringComparison.Ordinal);
                     // A caption like "USB Serial (COM3)" becomes "USB Serial"; captions that start
                     // with " (COM" are kept whole.
                     if (endIndex > 0)
                         // кидам "description" порта
-                        name = name.Substring(0, endIndex);
+                        description = description.Substring(0, endIndex);
                     if (!port.ToLowerInvariant().Contains("lpt"))
-                        retVal.Add(new ComPortInfo(port, name));
+                        retVal.Add(new ComPortInfo(port, description));
                 }
             }
 

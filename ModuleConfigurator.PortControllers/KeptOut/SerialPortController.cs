@@ -258,23 +258,23 @@ namespace ModuleConfigurator.PortControllers
       {
         foreach (ManagementObject managementObject in managementClass.GetInstances())
         {
-          object propertyValue = managementObject.GetPropertyValue("ClassGuid");
+          object classGuid = managementObject.GetPropertyValue("ClassGuid");
           // Keeps only devices in the Ports device class given by this class GUID.
-          if (propertyValue != null && !(propertyValue.ToString().ToUpper() != "{4D36E978-E325-11CE-BFC1-08002BE10318}"))
+          if (classGuid != null && !(classGuid.ToString().ToUpper() != "{4D36E978-E325-11CE-BFC1-08002BE10318}"))
           {
-            string str = managementObject.GetPropertyValue("Caption").ToString();
+            string description = managementObject.GetPropertyValue("Caption").ToString();
             string pnpDeviceId = managementObject.GetPropertyValue("PnpDeviceID").ToString();
-            string name = "HKEY_LOCAL_MACHINE\\System\\CurrentControlSet\\Enum\\" + pnpDeviceId + "\\Device Parameters";
+            string registryKeyName = "HKEY_LOCAL_MACHINE\\System\\CurrentControlSet\\Enum\\" + pnpDeviceId + "\\Device Parameters";
             // The port name is read from the device's registry parameters; a missing value or key
             // gives an empty string.
-            string portName = Microsoft.Win32.Registry.GetValue(name, "PortName", "")?.ToString() ?? "";
+            string portName = Microsoft.Win32.Registry.GetValue(registryKeyName, "PortName", "")?.ToString() ?? "";
             // Strips the trailing " (COMn)" from the caption, so "USB Serial Port (COM3)" becomes
             // "USB Serial Port".
-            int num = str.IndexOf(" (COM", StringComparison.Ordinal);
-            if (num > 0)
-              str = str.Substring(0, num);
+            int endIndex = description.IndexOf(" (COM", StringComparison.Ordinal);
+            if (endIndex > 0)
+              description = description.Substring(0, endIndex);
             if (!portName.ToLowerInvariant().Contains("lpt"))
-              source.Add(new ComPortInfo(portName, str));
+              source.Add(new ComPortInfo(portName, description));
           }
         }
       }
