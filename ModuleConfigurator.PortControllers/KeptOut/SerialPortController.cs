@@ -35,16 +35,16 @@ namespace ModuleConfigurator.PortControllers
       {
         if (this.comPort == null)
           return false;
-        bool flag = false;
+        bool isOpen = false;
         try
         {
-          flag = this.comPort.IsOpen;
+          isOpen = this.comPort.IsOpen;
         }
         catch (Exception ex)
         {
           this.log.Error(ex);
         }
-        return flag;
+        return isOpen;
       }
     }
 
@@ -117,7 +117,7 @@ namespace ModuleConfigurator.PortControllers
       if (this.RequestTimeOut > 0)
         Thread.Sleep(this.RequestTimeOut);
       byte[] data = requestCommand.Data;
-      byte[] numArray1 = new byte[requestCommand.SuccessResponseSize];
+      byte[] receiveBuffer = new byte[requestCommand.SuccessResponseSize];
       try
       {
         this.comPort.Write(data, 0, data.Length);
@@ -127,11 +127,11 @@ namespace ModuleConfigurator.PortControllers
         this.CloseComPort();
         return null;
       }
-      StringBuilder stringBuilder1 = new StringBuilder();
-      foreach (byte num in data)
-        stringBuilder1.Append(" " + num);
-      this.log.Debug("Request:" + stringBuilder1);
-      int index1 = 0;
+      StringBuilder requestBuilder = new StringBuilder();
+      foreach (byte b in data)
+        requestBuilder.Append(" " + b);
+      this.log.Debug("Request:" + requestBuilder);
+      int curPos = 0;
       try
       {
         while (true)
@@ -144,31 +144,31 @@ namespace ModuleConfigurator.PortControllers
           this.log.Debug("Кол-во байт к прочтению: " + length);
           // Only what the reply buffer has room for is read; the rest is cleared before the next
           // request.
-          if (length + index1 > numArray1.Length)
-            length = numArray1.Length - index1;
-          this.comPort.Read(numArray1, index1, length);
-          index1 += length;
-          this.log.Debug("Байт прочитано: " + index1);
-          StringBuilder stringBuilder2 = new StringBuilder();
-          foreach (byte num in numArray1)
-            stringBuilder2.Append(" " + num);
-          this.log.Debug("Ответ: " + stringBuilder2);
-          if (index1 >= numArray1.Length)
+          if (length + curPos > receiveBuffer.Length)
+            length = receiveBuffer.Length - curPos;
+          this.comPort.Read(receiveBuffer, curPos, length);
+          curPos += length;
+          this.log.Debug("Байт прочитано: " + curPos);
+          StringBuilder responseBuilder = new StringBuilder();
+          foreach (byte b in receiveBuffer)
+            responseBuilder.Append(" " + b);
+          this.log.Debug("Ответ: " + responseBuilder);
+          if (curPos >= receiveBuffer.Length)
           {
             this.log.Debug("Ожидаемое количество байт принято");
             break;
           }
           // Once the partial reply is recognised as an error, the buffer shrinks to
           // ErrorResponseSize, so the loop ends as soon as that many bytes are counted.
-          if (requestCommand.IsResponseError(numArray1))
+          if (requestCommand.IsResponseError(receiveBuffer))
           {
-            byte[] destinationArray = new byte[requestCommand.ErrorResponseSize];
-            Array.Copy(numArray1, destinationArray, destinationArray.Length);
-            numArray1 = destinationArray;
-            StringBuilder stringBuilder3 = new StringBuilder();
-            foreach (byte num in numArray1)
-              stringBuilder3.Append(" " + num);
-            this.log.Debug("Error response: " + stringBuilder3);
+            byte[] errResponse = new byte[requestCommand.ErrorResponseSize];
+            Array.Copy(receiveBuffer, errResponse, errResponse.Length);
+            receiveBuffer = errResponse;
+            StringBuilder errorResponseBuilder = new StringBuilder();
+            foreach (byte b in receiveBuffer)
+              errorResponseBuilder.Append(" " + b);
+            this.log.Debug("Error response: " + errorResponseBuilder);
           }
         }
       }
@@ -176,7 +176,7 @@ namespace ModuleConfigurator.PortControllers
       {
         this.log.Debug(ex);
       }
-      return numArray1;
+      return receiveBuffer;
     }
 
     public void Close()
