@@ -18,9 +18,9 @@ namespace ModuleConfigurator.PortControllers
         public string Description { get; private set; }
         public override bool Equals(Object obj)
         {
-            var o = obj as ComPortInfo;
-            if (o == null) return false;
-            return o.Name.Equals(Name);
+            var comPortInfo = obj as ComPortInfo;
+            if (comPortInfo == null) return false;
+            return comPortInfo.Name.Equals(Name);
         }
         public override int GetHashCode()
         {
