@@ -32,16 +32,16 @@ namespace ModuleConfigurator.PortControllers
       {
         if (this.socket == null)
           return false;
-        bool flag = false;
+        bool isConnected = false;
         try
         {
-          flag = this.socket.Connected;
+          isConnected = this.socket.Connected;
         }
         catch (Exception ex)
         {
           this.logger.Error(ex);
         }
-        return flag;
+        return isConnected;
       }
     }
 
@@ -110,8 +110,8 @@ namespace ModuleConfigurator.PortControllers
         this.logger.Trace(string.Format("Expected: {0} bytes", requestCommand.SuccessResponseSize));
         try
         {
-          int num = this.socket.Send(data);
-          this.logger.Trace(string.Format("Sent {0} bytes", num));
+          int sentSize = this.socket.Send(data);
+          this.logger.Trace(string.Format("Sent {0} bytes", sentSize));
         }
         catch
         {
@@ -145,10 +145,10 @@ namespace ModuleConfigurator.PortControllers
             // that many bytes are in, a zero-length read or an exception.
             if (requestCommand.IsResponseError(response))
             {
-              byte[] destinationArray = new byte[requestCommand.ErrorResponseSize];
-              Array.Copy(response, destinationArray, destinationArray.Length);
-              response = destinationArray;
-              this.logger.Trace("Failed response: " + BitConverter.ToString(destinationArray));
+              byte[] errResponse = new byte[requestCommand.ErrorResponseSize];
+              Array.Copy(response, errResponse, errResponse.Length);
+              response = errResponse;
+              this.logger.Trace("Failed response: " + BitConverter.ToString(errResponse));
             }
           }
           while (length > 0 && receivedSize < response.Length);
