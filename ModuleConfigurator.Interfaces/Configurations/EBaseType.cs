@@ -17,7 +17,7 @@ namespace ModuleConfigurator.Interfaces.Configurations
         Byte,
         Char,
         Byte64,
-        // Kinds the parameter analysis (002) tests for; no layout base type and no data type list uses them.
+        // Kinds the program's parameter analysis tests for; no layout base type and no data type list uses them.
         Bit,
         Empty,
         Enum
