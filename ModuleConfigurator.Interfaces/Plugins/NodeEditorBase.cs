@@ -20,7 +20,7 @@ namespace ModuleConfigurator.Interfaces.Plugins
 		///</summary>
 		public abstract String Name { get; }
 
-		private Boolean? alarmLogicParameter;
+		private Boolean? isLockedAlarmLogic;
 		private ContentControl contentControl;
 
 		///<summary>
@@ -41,9 +41,9 @@ namespace ModuleConfigurator.Interfaces.Plugins
 					{
 						// The stored state starts as null, so the first module value change always
 						// notifies, and later ones only when the lock state differs.
-						if (alarmLogicParameter != Host.ModuleConfiguration.IsLockedAlarmLogic)
+						if (isLockedAlarmLogic != Host.ModuleConfiguration.IsLockedAlarmLogic)
 							AlarmLogicChanged(host.ModuleConfiguration.IsLockedAlarmLogic);
-						alarmLogicParameter = Host.ModuleConfiguration.IsLockedAlarmLogic;
+						isLockedAlarmLogic = Host.ModuleConfiguration.IsLockedAlarmLogic;
 					}
 				};
 			}
