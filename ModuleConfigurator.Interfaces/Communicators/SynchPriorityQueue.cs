@@ -43,13 +43,13 @@ namespace ModuleConfigurator.Interfaces.Communicators
             {
                 // Elements that compare equal go after the existing ones, which keeps FIFO order
                 // within a priority. For example, with 1, 2, 2, 3 queued, a new 2 lands before 3.
-                int stateIndex = list.FindIndex(new PrecedenceOrder(element).ComparePriority);
-                if (stateIndex == -1)
+                int insertIndex = list.FindIndex(new PrecedenceOrder(element).ComparePriority);
+                if (insertIndex == -1)
                 {
                     list.Add(element);
                     return;
                 }
-                list.Insert(stateIndex, element);
+                list.Insert(insertIndex, element);
             }
         }
 
