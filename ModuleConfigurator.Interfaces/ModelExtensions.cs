@@ -195,9 +195,8 @@ namespace ModuleConfigurator.Interfaces
 
             //Все дочерние группы должны содержать параметры одной группы
             var sampleChildNode = parameterGroup.ChildGroups.First();
-            foreach (var parameterSubGroup in parameterGroup.ChildGroups)
+            foreach (var childGroup in parameterGroup.ChildGroups)
             {
-                var childGroup = parameterSubGroup;
                 // Every child must be a leaf with parameters, and each parameter of the first
                 // child must occur exactly once in it by name, tag, flags and texts.
                 if (childGroup.Parameters.Any() && !childGroup.ChildGroups.Any() && (sampleChildNode == childGroup || (sampleChildNode.Parameters.Count().Equals(childGroup.Parameters.Count()) && !sampleChildNode.Parameters.Any(sampleParam => childGroup.Parameters.Count(x => x.Name == sampleParam.Name && x.Tag == sampleParam.Tag
