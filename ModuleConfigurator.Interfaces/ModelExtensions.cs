@@ -95,13 +95,13 @@ namespace ModuleConfigurator.Interfaces
             if (currIndex == arPath.Length)
                 return new List<IParameterGroup> { group };
             var outputList = new List<IParameterGroup>();
-            var childGroup = group.ChildGroups.ToList();
-            if (childGroup.Count > 0)
+            var childGroups = group.ChildGroups.ToList();
+            if (childGroups.Count > 0)
             {
                 var i = 0; 
                 do
                 {
-                    var foundItems = FindParameterGroupsByTagPath(childGroup[i], arPath, currIndex); 
+                    var foundItems = FindParameterGroupsByTagPath(childGroups[i], arPath, currIndex); 
                     if(foundItems != null)
                         outputList.AddRange(foundItems);
                     i++;
@@ -123,12 +123,12 @@ namespace ModuleConfigurator.Interfaces
             if (currIndex == arPath.Length)
                 return group;
             IParameterGroup foundItem = null;
-            var childGroup = group.ChildGroups.ToList();
-            if (childGroup.Count > 0)
+            var childGroups = group.ChildGroups.ToList();
+            if (childGroups.Count > 0)
             {
-                foundItem = FindParameterGroupByTagPath(childGroup[0], arPath, currIndex);
+                foundItem = FindParameterGroupByTagPath(childGroups[0], arPath, currIndex);
                 for (var i = 1; foundItem == null && i < group.ChildGroups.Count(); i++)
-                    foundItem = FindParameterGroupByTagPath(childGroup[i], arPath, currIndex);
+                    foundItem = FindParameterGroupByTagPath(childGroups[i], arPath, currIndex);
             }
             return foundItem;
         }
