@@ -39,7 +39,7 @@ namespace ModuleConfigurator.ModuleScanners
 			foreach (var comPortInfo in ComPortInfos)
 				if (comPortInfo.Name == Settings.Default.LastComPort)
 				{
-					SelectedComPortName = comPortInfo;
+					SelectedComPort = comPortInfo;
 					break;
 				}
 		}
@@ -71,7 +71,7 @@ namespace ModuleConfigurator.ModuleScanners
 
 		public ObservableCollection<ComPortInfo> ComPortInfos { get; private set; }
 
-		public ComPortInfo SelectedComPortName
+		public ComPortInfo SelectedComPort
 		{
 			// Resolved by name each time, so after the list is refreshed the same port stays
 			// selected if it still exists.
@@ -208,7 +208,7 @@ namespace ModuleConfigurator.ModuleScanners
 						var comInfo = new CommunicationInfo
 						              {
 						              	CommunicatorName = CommunicatorName,
-						              	Settings = String.Format("ComPortSpeed={0};ModuleAddress={1};ComPortName={2}", SelectedSpeed, address, SelectedComPortName.Name)
+						              	Settings = String.Format("ComPortSpeed={0};ModuleAddress={1};ComPortName={2}", SelectedSpeed, address, SelectedComPort.Name)
 						              };
 
 						var stateMessage = String.Format("{0}: {1}", Resources.Address, address);
