@@ -28,10 +28,10 @@ namespace ModuleConfigurator.ModuleScanners
 			configurationsProvider = _configurationsProvider;
 			ComPortInfos = new ObservableCollection<ComPortInfo>();
 
-			Int32 temp;
+			Int32 savedSpeed;
 			// A missing or unparsable saved speed falls back to 19200; the raw field is set here
 			// so no save happens while constructing.
-			selectedSpeed = Int32.TryParse(Settings.Default.LastSpeed, out temp) ? temp : 19200;
+			selectedSpeed = Int32.TryParse(Settings.Default.LastSpeed, out savedSpeed) ? savedSpeed : 19200;
 
 			UpdateComPortNames();
 
