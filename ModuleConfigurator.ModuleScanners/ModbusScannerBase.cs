@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using ModuleConfigurator.Common.MVVM;
+using ModuleConfigurator.Communicators.ModbusCommon;
 using ModuleConfigurator.Interfaces.Configurations;
 using ModuleConfigurator.Interfaces.ModuleScanner;
 using ModuleConfigurator.ModuleScanners.Properties;
@@ -201,7 +202,7 @@ namespace ModuleConfigurator.ModuleScanners
 
 					// Only an 8-byte reply echoing this address with function code 8 counts as a
 					// device; anything else is skipped silently.
-					var handledResponse = response != null && response.Length == 8 && response[0] == address && response[1] == 8;
+					var handledResponse = response != null && response.Length == 8 && response[0] == address && response[1] == (byte)EModbusFunctionCode.TestConnection;
 
 					if (handledResponse)
 					{
