@@ -6,7 +6,7 @@ namespace ModuleConfigurator.ModuleScanners
 {
     public class ModbusRtuScannerViewModel : ModbusScannerBase
 	{
-		public ModbusRtuScannerViewModel(IModuleLayoutsProvider configurationsProvider, ModbusScannerBase.CheckStopDelegate check)
+		public ModbusRtuScannerViewModel(IModuleLayoutsProvider configurationsProvider, CheckStopDelegate check)
 			: base(configurationsProvider, check)
 		{
 		}

@@ -23,7 +23,7 @@ namespace ModuleConfigurator.ModuleScanners
 		private Int32 selectedSpeed;
 		private readonly CheckStopDelegate CheckStop;
 
-		protected ModbusScannerBase(IModuleLayoutsProvider _configurationsProvider, ModbusScannerBase.CheckStopDelegate check)
+		protected ModbusScannerBase(IModuleLayoutsProvider _configurationsProvider, CheckStopDelegate check)
 		{
 			CheckStop = check;
 			configurationsProvider = _configurationsProvider;
