@@ -499,86 +499,86 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 		/// <summary>
 		///     Разбивает группу gui plugin Table на подгруппы, если задан параметр SplitColumnsNumber
 		/// </summary>
-		private static void SplitColumnTableGuiNodeIfRequired(XmlParameterGroup parameterGroups)
+		private static void SplitColumnTableGuiNodeIfRequired(XmlParameterGroup parameterGroup)
 		{
-			if (!string.IsNullOrWhiteSpace(parameterGroups.GuiPluginName)
-				&& parameterGroups.GuiPluginName.ToLower() == "table" && parameterGroups.SplitColumnsNumber != null
-				&& parameterGroups.IsEnableTable())
+			if (!string.IsNullOrWhiteSpace(parameterGroup.GuiPluginName)
+				&& parameterGroup.GuiPluginName.ToLower() == "table" && parameterGroup.SplitColumnsNumber != null
+				&& parameterGroup.IsEnableTable())
 			{
-				if (parameterGroups.TableView != ETableView.NodesAsColumns)
+				if (parameterGroup.TableView != ETableView.NodesAsColumns)
 				{
 					return;
 				}
 
-				if (EnableTableAsCombobox(parameterGroups))
+				if (EnableTableAsCombobox(parameterGroup))
 				{
 					return;
 				}
-				var curChildCount = parameterGroups.InternalChildGroups.Count;
+				var curChildCount = parameterGroup.InternalChildGroups.Count;
 				// Example: 10 columns with SplitColumnsNumber 4 give groups "N 1-4", "N 5-8" and
 				// "N 9-10". A single leftover column is named "N 9".
-				if (curChildCount < parameterGroups.SplitColumnsNumber)
+				if (curChildCount < parameterGroup.SplitColumnsNumber)
 				{
 					throw new InvalidOperationException(
 						"Ошибка разбиения столбцов таблицы на группы. Количество столбцов меньше числа разбиения (атрибут SplitColumnsNumber)");
 				}
 
 				// This requires a parent group, so a splittable table at the root throws here.
-				var curParentIndexOf = parameterGroups.InternalParentGroup.InternalChildGroups.IndexOf(parameterGroups);
-				for (var i = 0; i < curChildCount; i += (int)parameterGroups.SplitColumnsNumber)
+				var curParentIndexOf = parameterGroup.InternalParentGroup.InternalChildGroups.IndexOf(parameterGroup);
+				for (var i = 0; i < curChildCount; i += (int)parameterGroup.SplitColumnsNumber)
 				{
-					var num1 = i + 1;
-					var num2 = i + (int)parameterGroups.SplitColumnsNumber;
-					if (parameterGroups.InternalChildGroups.Count < num2)
+					var firstColumn = i + 1;
+					var lastColumn = i + (int)parameterGroup.SplitColumnsNumber;
+					if (parameterGroup.InternalChildGroups.Count < lastColumn)
 					{
-						num2 = parameterGroups.InternalChildGroups.Count;
+						lastColumn = parameterGroup.InternalChildGroups.Count;
 					}
 
-					var temp = new XmlParameterGroup();
-					if (num1 == num2)
+					var columnsGroup = new XmlParameterGroup();
+					if (firstColumn == lastColumn)
 					{
-						temp.Name = $"{parameterGroups.Name} {num1}";
-						temp.Tag = $"{parameterGroups.Tag}_{num1}";
+						columnsGroup.Name = $"{parameterGroup.Name} {firstColumn}";
+						columnsGroup.Tag = $"{parameterGroup.Tag}_{firstColumn}";
 
 					}
 					else
 					{
-						temp.Name = $"{parameterGroups.Name} {num1}-{num2}";
-						temp.Tag = $"{parameterGroups.Tag}_{num1}_{num2}";
+						columnsGroup.Name = $"{parameterGroup.Name} {firstColumn}-{lastColumn}";
+						columnsGroup.Tag = $"{parameterGroup.Tag}_{firstColumn}_{lastColumn}";
 					}
-					temp.Description = parameterGroups.Description + " (" + temp.Name + ")";
-					temp.GuiPluginName = parameterGroups.GuiPluginName;
-					temp.TableView = parameterGroups.TableView;
-					temp.InternalParentGroup = parameterGroups.InternalParentGroup;
-					temp.DisplayMode = parameterGroups.DisplayMode;
-					temp.IsRefreshing = parameterGroups.IsRefreshing;
-					temp.IsPrivateWriteAccess = parameterGroups.IsPrivateWriteAccess;
-					temp.FirmWareAvailabilityChecker = parameterGroups.FirmWareAvailabilityChecker;
-					temp.Address = parameterGroups.Address;
-					temp.Length = parameterGroups.Length;
-					temp.IsPrivateVisibleOnly = parameterGroups.IsPrivateVisibleOnly;
-					temp.SkipGlobalCommands = parameterGroups.SkipGlobalCommands;
+					columnsGroup.Description = parameterGroup.Description + " (" + columnsGroup.Name + ")";
+					columnsGroup.GuiPluginName = parameterGroup.GuiPluginName;
+					columnsGroup.TableView = parameterGroup.TableView;
+					columnsGroup.InternalParentGroup = parameterGroup.InternalParentGroup;
+					columnsGroup.DisplayMode = parameterGroup.DisplayMode;
+					columnsGroup.IsRefreshing = parameterGroup.IsRefreshing;
+					columnsGroup.IsPrivateWriteAccess = parameterGroup.IsPrivateWriteAccess;
+					columnsGroup.FirmWareAvailabilityChecker = parameterGroup.FirmWareAvailabilityChecker;
+					columnsGroup.Address = parameterGroup.Address;
+					columnsGroup.Length = parameterGroup.Length;
+					columnsGroup.IsPrivateVisibleOnly = parameterGroup.IsPrivateVisibleOnly;
+					columnsGroup.SkipGlobalCommands = parameterGroup.SkipGlobalCommands;
 
 					//Перекладываем общие команды для таблицы
-					temp.InternalCommands = parameterGroups.InternalCommands;
-					for (var j = i; j < i + parameterGroups.SplitColumnsNumber; ++j)
+					columnsGroup.InternalCommands = parameterGroup.InternalCommands;
+					for (var j = i; j < i + parameterGroup.SplitColumnsNumber; ++j)
 					{
-						if (parameterGroups.InternalChildGroups.Count > j)
+						if (parameterGroup.InternalChildGroups.Count > j)
 						{
-							temp.InternalChildGroups.Add(parameterGroups.InternalChildGroups[j]);
+							columnsGroup.InternalChildGroups.Add(parameterGroup.InternalChildGroups[j]);
 						}
 					}
 					// The new groups are inserted in order at the original position. The original
 					// group is removed afterwards.
-					parameterGroups.InternalParentGroup.InternalChildGroups.Insert(curParentIndexOf, temp);
+					parameterGroup.InternalParentGroup.InternalChildGroups.Insert(curParentIndexOf, columnsGroup);
 					curParentIndexOf++;
 				}
 
-				parameterGroups.InternalParentGroup.InternalChildGroups.Remove(parameterGroups);
+				parameterGroup.InternalParentGroup.InternalChildGroups.Remove(parameterGroup);
 			}
 			else
 			{
-				parameterGroups.InternalChildGroups.ToList().ForEach(SplitColumnTableGuiNodeIfRequired);
+				parameterGroup.InternalChildGroups.ToList().ForEach(SplitColumnTableGuiNodeIfRequired);
 			}
 		}
 		/// <summary>
