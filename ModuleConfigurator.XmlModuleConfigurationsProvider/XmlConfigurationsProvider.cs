@@ -262,10 +262,10 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 		{
 			if (CultureInfo.CurrentUICulture.Name != "ru-RU")
 			{
-				var engSdOntopPath = Path.Combine(FullDir, "en-US");
-				if (Directory.Exists(engSdOntopPath))
+				var englishPath = Path.Combine(FullDir, "en-US");
+				if (Directory.Exists(englishPath))
 				{
-					return Directory.GetFiles(engSdOntopPath, "*.xml", SearchOption.TopDirectoryOnly);
+					return Directory.GetFiles(englishPath, "*.xml", SearchOption.TopDirectoryOnly);
 				}
 			}
 
