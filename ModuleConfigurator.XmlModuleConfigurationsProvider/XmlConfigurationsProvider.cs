@@ -632,13 +632,13 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 			foreach (var parameter in parameters)
 			{
 				var curRegister = parameter.Register;
-				var samePlus = normalizedCopyToFindParameters.FindAll(x => !x.Register.Equals(curRegister) && x.Register.Address == curRegister.Address &&
+				var sameRegisterParameters = normalizedCopyToFindParameters.FindAll(x => !x.Register.Equals(curRegister) && x.Register.Address == curRegister.Address &&
 																		   x.Register.Content.Length == curRegister.Content.Length && x.Register.Size == curRegister.Size && x.Register.AccessMode == curRegister.AccessMode);
 				normalizedCopyToFindParameters.Remove(parameter);
-				foreach (var plusParameter in samePlus)
+				foreach (var sameRegisterParameter in sameRegisterParameters)
 				{
-					((XmlParameter)plusParameter).Register = curRegister;
-					((XmlParameter) plusParameter).RegisterDependencyParameter((XmlParameter)parameter);
+					((XmlParameter)sameRegisterParameter).Register = curRegister;
+					((XmlParameter) sameRegisterParameter).RegisterDependencyParameter((XmlParameter)parameter);
 				}
 			}
 		}
