@@ -28,8 +28,8 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 				var startPos = matche.Value.IndexOf(">", StringComparison.Ordinal) + 1;
 				var endPos = matche.Value.IndexOf("<", startPos, StringComparison.Ordinal);
 
-				var dllPath = matche.Value.Substring(startPos, endPos - startPos).Trim();
-				var absolutePath = Path.GetFullPath(Path.Combine(sourceFileInfo.DirectoryName ?? throw new InvalidOperationException(), dllPath));
+				var includePath = matche.Value.Substring(startPos, endPos - startPos).Trim();
+				var absolutePath = Path.GetFullPath(Path.Combine(sourceFileInfo.DirectoryName ?? throw new InvalidOperationException(), includePath));
 
 				if (File.Exists(absolutePath) == false)
 				{
