@@ -315,7 +315,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                         string columnWidth;
                         subgroup.ColumnWidth = string.IsNullOrWhiteSpace(columnWidth = reader.GetAttribute("ColumnWidth")) ? null : (int?)int.Parse(columnWidth);
                         subgroup.SplitColumnsView = (ESplitColumnsView)Enum.Parse(typeof(ESplitColumnsView), reader.GetAttribute("SplitColumnsView"), true);
-                        bool privateVisibleGroup = bool.Parse(reader.GetAttribute("PCVisible"));
+                        bool pcVisible = bool.Parse(reader.GetAttribute("PCVisible"));
                         // Private write access is inherited: once a parent has it, the child has
                         // it whatever its own attribute says.
                         subgroup.IsPrivateWriteAccess = (group.IsPrivateWriteAccess) ? group.IsPrivateWriteAccess : bool.Parse(reader.GetAttribute("PrivateWriteAccess"));
@@ -332,7 +332,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 
                         // A category with PCVisible false is still parsed below so that the reader
                         // moves past its content, but it is never attached to the tree.
-                        if (privateVisibleGroup)
+                        if (pcVisible)
                             group.InternalChildGroups.Add(subgroup);
 
                         ParsePropertyCategory(reader, configuration, subgroup);
