@@ -925,7 +925,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                     uint vRegSize = (uint)item.DataType.GetByteLength();
                     for (int i = 0; i < uLength; i++)
                     {
-                        XmlParameter temp = new XmlParameter
+                        XmlParameter elementParameter = new XmlParameter
                         {
                             Name = string.Format(item.Name, i * step + startIndex),
                             Tag = string.Format(item.Tag, i * step + startIndex),
@@ -940,8 +940,8 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                             ImmediateWrite = item.ImmediateWrite,
                             IsPrivateWriteAccess = item.IsPrivateWriteAccess
                         };
-                        temp.AdditionalInfo = item.AdditionalInfo;
-                        targetList.Add(temp);
+                        elementParameter.AdditionalInfo = item.AdditionalInfo;
+                        targetList.Add(elementParameter);
                     }
                     break;
                 case "StructItem":
@@ -1010,7 +1010,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 
                             foreach (var parameter in structGroup.Parameters)
                             {
-                                XmlParameter temp = new XmlParameter
+                                XmlParameter elementParameter = new XmlParameter
                                 {
                                     Name = string.Format(parameter.Name, i * step + startIndex),
                                     Tag = string.Format(parameter.Tag, i * step + startIndex),
@@ -1020,12 +1020,12 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                                     DataType = parameter.DataType,
                                     Description = parameter.Description,
                                 };
-                                    temp.AdditionalInfo = parameter.AdditionalInfo;
-                                    temp.IsRefreshing = parameter.IsRefreshing;
-                                    temp.SeparatorGroupName = parameter.SeparatorGroupName;
-                                    temp.ImmediateWrite = parameter.ImmediateWrite;
-                                    temp.IsPrivateWriteAccess = parameter.IsPrivateWriteAccess;
-                                    newGroup.InternalParameters.Add(temp);
+                                    elementParameter.AdditionalInfo = parameter.AdditionalInfo;
+                                    elementParameter.IsRefreshing = parameter.IsRefreshing;
+                                    elementParameter.SeparatorGroupName = parameter.SeparatorGroupName;
+                                    elementParameter.ImmediateWrite = parameter.ImmediateWrite;
+                                    elementParameter.IsPrivateWriteAccess = parameter.IsPrivateWriteAccess;
+                                    newGroup.InternalParameters.Add(elementParameter);
                             }
 
                             newGroup.TableId = configuration.NTableLastId;
