@@ -576,7 +576,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                 // ushort.
                 var nAddress = (ushort)ParseHexValue(address);
                 if (group.Address.HasValue)
-                    nAddress = (ushort)((int)nAddress + group.Address);
+                    nAddress = (ushort)(nAddress + group.Address);
 
                 ERegisterAccessMode registerAccessMode = (ERegisterAccessMode)Enum.Parse(typeof(ERegisterAccessMode), reader.GetAttribute("AccessMode"));
                 var typeName = reader.GetAttribute("Type");
@@ -653,7 +653,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 
             // Convert.ToUInt16 throws OverflowException when the shifted address goes past 0xFFFF.
             if (groupTemplate.Address.HasValue)
-                group.Address = (int?)Convert.ToUInt16(groupTemplate.Address + uOffset);
+                group.Address = Convert.ToUInt16(groupTemplate.Address + uOffset);
 
             if (groupTemplate.Length.HasValue)
                 group.Length = groupTemplate.Length;
@@ -1002,7 +1002,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                                 // Named element groups are placed at the template address plus the
                                 // running offset, e.g. template 0x40 and Length 0x10 give 0x40,
                                 // 0x50, 0x60.
-                                newGroup.Address = (int?)Convert.ToUInt16(structGroup.Address + offset);
+                                newGroup.Address = Convert.ToUInt16(structGroup.Address + offset);
                             }
                             newGroup.IsRefreshing = structGroup.IsRefreshing;
                             newGroup.SkipGlobalCommands = structGroup.SkipGlobalCommands;

@@ -51,7 +51,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProviderDataTypes.DataTypes
                 return;
             }
             var array = (Array)value;
-            for (var i = 0; i < Math.Min(array.Length, (int)Length); i++)
+            for (var i = 0; i < Math.Min(array.Length, Length); i++)
                 base.CommitValue(array.GetValue(i), data, destinationIndex + i * ElementLength);
         }
 
