@@ -141,12 +141,12 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                     if (!reader.IsStartElement("EnumValue"))
                         continue;
 
-                    var firmWareAvailabilityChecker = reader.GetAttribute("FirmWareVisibility");
+                    var firmWareVisibility = reader.GetAttribute("FirmWareVisibility");
                     // Value is hex with 0x or decimal; the element text is the caption.
                     var bit = (uint)ParseHexOrDecValue(reader.GetAttribute("Value"));
                     var caption = reader.ReadString();
 
-                    fieldType.Add(bit, caption, firmWareAvailabilityChecker);
+                    fieldType.Add(bit, caption, firmWareVisibility);
                 }
 
                 type.Add(fildName, fieldType);
@@ -171,9 +171,9 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                 if (!reader.IsStartElement("EnumValue"))
                     continue;
 
-                var firmWareAvailabilityChecker = reader.GetAttribute("FirmWareVisibility");
+                var firmWareVisibility = reader.GetAttribute("FirmWareVisibility");
 
-                type.Add((uint)ParseHexOrDecValue(reader.GetAttribute("Value")), reader.ReadString(), firmWareAvailabilityChecker);
+                type.Add((uint)ParseHexOrDecValue(reader.GetAttribute("Value")), reader.ReadString(), firmWareVisibility);
             }
         }
         #endregion
@@ -395,7 +395,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
             var splitColumnsView = (ESplitColumnsView)Enum.Parse(typeof(ESplitColumnsView), reader.GetAttribute("SplitColumnsView"), true);
             string columnWidth = reader.GetAttribute("ColumnWidth");
             int? nColumnWidth = string.IsNullOrWhiteSpace(columnWidth) ? null : (int?)int.Parse(columnWidth);
-            var firmWareAvailabilityChecker = reader.GetAttribute("FirmWareVisibility");
+            var firmWareVisibility = reader.GetAttribute("FirmWareVisibility");
             bool isRefreshing = bool.Parse(reader.GetAttribute("Refresh"));
 
             XmlParameterGroup currentGroup;
@@ -411,7 +411,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                 currentGroup = new XmlParameterGroup()
                 {
                     Name = currentGroupName,
-                    FirmWareAvailabilityChecker = new AvailabilityChecker(firmWareAvailabilityChecker),
+                    FirmWareAvailabilityChecker = new AvailabilityChecker(firmWareVisibility),
                     DisplayMode = group.DisplayMode,
                     Tag = currentGroupTag,
                     IsRefreshing = isRefreshing,
@@ -468,7 +468,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                     currentStruct.IsRefreshing = isRefreshing;
                     currentStruct.Name = columnNames[k];
                     currentStruct.TableId = configuration.NTableLastId;
-                    currentStruct.FirmWareAvailabilityChecker = new AvailabilityChecker(firmWareAvailabilityChecker);
+                    currentStruct.FirmWareAvailabilityChecker = new AvailabilityChecker(firmWareVisibility);
                     // Parameter tags are prefixed with the column tag only in group view or when a
                     // GUI plug-in is named; otherwise they keep the template tag.
                     if (currentGroup.DisplayMode == EDisplayMode.PluginOnly || guiPl != null)
@@ -502,12 +502,12 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
         public static void ParseSeparator(XmlReader reader, ModuleConfiguration configuration, XmlParameterGroup group)
         {
             string header = reader.GetAttribute("Header");
-            string firmWareAvailabilityChecker = reader.GetAttribute("FirmWareVisibility");
+            string firmWareVisibility = reader.GetAttribute("FirmWareVisibility");
 
             Separator separator = new Separator
             {
                 GroupName = header,
-                FirmWareAvailabilityChecker = new AvailabilityChecker(firmWareAvailabilityChecker),
+                FirmWareAvailabilityChecker = new AvailabilityChecker(firmWareVisibility),
             };
 
             // A separator adds no node; it only sets the header that later parameters in the group
@@ -548,7 +548,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                 bool refresh = bool.Parse(reader.GetAttribute("Refresh"));
                 bool immediateWrite = bool.Parse(reader.GetAttribute("ImmediateWrite"));
                 bool privateWriteAccess = bool.Parse(reader.GetAttribute("PrivateWriteAccess"));
-                var firmWareAvailabilityChecker = reader.GetAttribute("FirmWareVisibility");
+                var firmWareVisibility = reader.GetAttribute("FirmWareVisibility");
                 IFormatMeasure formatMeasure = null;
 
                 // The Format attribute is optional, but when present it must name a format
@@ -605,7 +605,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                     Tag = paramTag,
                     Register = new XmlRegister(nAddress, (int)registerSize, registerAccessMode),
                     Format = formatMeasure,
-                    FirmWareAvailabilityChecker = new AvailabilityChecker(firmWareAvailabilityChecker),
+                    FirmWareAvailabilityChecker = new AvailabilityChecker(firmWareVisibility),
                     DataType = valueType,
                     AdditionalInfo = additionalDescription,
                     Description = description,
@@ -871,7 +871,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
             string currentGroupName = reader.GetAttribute("Title");
             string currentGroupTag = reader.GetAttribute("Tag");
 
-            string firmWareAvailabilityChecker = reader.GetAttribute("FirmWareVisibility");
+            string firmWareVisibility = reader.GetAttribute("FirmWareVisibility");
             // An array without a Title puts its elements straight into the parent group; with a
             // Title it gets a child group that takes the parent's address, refresh and private
             // write flags.
@@ -886,7 +886,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                 {
                     Name = currentGroupName,
                     Tag = currentGroupTag,
-                    FirmWareAvailabilityChecker = new AvailabilityChecker(firmWareAvailabilityChecker)
+                    FirmWareAvailabilityChecker = new AvailabilityChecker(firmWareVisibility)
                 };
                 if (group.Address != null)
                 {
@@ -1065,7 +1065,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                 bool visible = bool.Parse(reader.GetAttribute("Visible"));
                 bool privateVisibleOnly = bool.Parse(reader.GetAttribute("PrivateVisibleOnly"));
                 var resetInterval = ushort.Parse(reader.GetAttribute("ResetInterval"));
-                var firmWareAvailabilityChecker = reader.GetAttribute("FirmWareVisibility");
+                var firmWareVisibility = reader.GetAttribute("FirmWareVisibility");
                 var notify = bool.Parse(reader.GetAttribute("Notify"));
                 var isRequiresConfirmationStr = reader.GetAttribute("IsRequiresConfirmation");
                 bool isRequiresConfirmation;
@@ -1118,7 +1118,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                     IsPrivateVisibleOnly = privateVisibleOnly,
                     Code = commandType.Parse(ParseHexValue(strCode).ToString(), null),
                     ResetInterval = resetInterval,
-                    FirmWareAvailabilityChecker = new AvailabilityChecker(firmWareAvailabilityChecker)
+                    FirmWareAvailabilityChecker = new AvailabilityChecker(firmWareVisibility)
                 };
 
                 // The code is pushed into the register only after Code and Register are both set.
