@@ -388,7 +388,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 
             string currentGroupName = reader.GetAttribute("Title");
             string currentGroupTag = reader.GetAttribute("Tag");
-            var guiPl = reader.GetAttribute("GuiNode");
+            var guiPluginName = reader.GetAttribute("GuiNode");
             var guiView = (ETableView)Enum.Parse(typeof(ETableView), reader.GetAttribute("TableView"), true);
             string splitColumnsNumberStr = reader.GetAttribute("SplitColumnsNumber");
             int? splitColumnsNumber = string.IsNullOrWhiteSpace(splitColumnsNumberStr) ? null : (int?)int.Parse(splitColumnsNumberStr);
@@ -415,7 +415,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                     DisplayMode = group.DisplayMode,
                     Tag = currentGroupTag,
                     IsRefreshing = isRefreshing,
-                    GuiPluginName = guiPl,
+                    GuiPluginName = guiPluginName,
                     TableView = guiView,
                     SplitColumnsNumber = splitColumnsNumber,
                     ColumnWidth = nColumnWidth,
@@ -471,7 +471,7 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
                     currentStruct.FirmWareAvailabilityChecker = new AvailabilityChecker(firmWareVisibility);
                     // Parameter tags are prefixed with the column tag only in group view or when a
                     // GUI plug-in is named; otherwise they keep the template tag.
-                    if (currentGroup.DisplayMode == EDisplayMode.PluginOnly || guiPl != null)
+                    if (currentGroup.DisplayMode == EDisplayMode.PluginOnly || guiPluginName != null)
                     {
                         var parameters = GetAllParameters(currentStruct);
                         foreach (XmlParameter parameter in parameters)
