@@ -475,12 +475,12 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 			else
 			{
 				GetModuleLayoutInfos();
-				var tempConfig = xmlModuleConfigurationInfos.Find(x => x.Name == moduleConfigurationInfo.Name &&
+				var matchingInfo = xmlModuleConfigurationInfos.Find(x => x.Name == moduleConfigurationInfo.Name &&
 																	   x.Description == moduleConfigurationInfo.Description &&
 																	   x.Version == moduleConfigurationInfo.Version);
-				if (tempConfig != null)
+				if (matchingInfo != null)
 				{
-					curPath = tempConfig.FileName;
+					curPath = matchingInfo.FileName;
 				}
 			}
 
