@@ -209,7 +209,7 @@ namespace ModuleConfigurator
         [System.ComponentModel.Localizable(true)]     
         public bool RuLocalization
         {
-            get { return System.Globalization.CultureInfo.CurrentUICulture.Name == RuRu; }
+            get { return CultureInfo.CurrentUICulture.Name == RuRu; }
             set
             {
                 // The new culture is applied only after a restart, so the getters keep reporting
@@ -217,7 +217,7 @@ namespace ModuleConfigurator
                 // language) switches nothing; the notifications check the current one again.
                 if (value)
                 {
-                    App.Language = System.Globalization.CultureInfo.GetCultureInfo(RuRu);
+                    App.Language = CultureInfo.GetCultureInfo(RuRu);
                     Locator.VisualController.ShowMessageBox(
                         Properties.Resources.MainViewModel_For_the_change_to_take_effect__you_must_restart_the_application,
                         MessageBoxButton.OK, MessageBoxIcon.Information);
@@ -233,12 +233,12 @@ namespace ModuleConfigurator
         [System.ComponentModel.Localizable(true)]
         public bool EnLocalization
         {
-            get { return System.Globalization.CultureInfo.CurrentUICulture.Name == EnUs; }
+            get { return CultureInfo.CurrentUICulture.Name == EnUs; }
             set
             {
                 if (value)
                 {
-                    App.Language = System.Globalization.CultureInfo.GetCultureInfo(EnUs);
+                    App.Language = CultureInfo.GetCultureInfo(EnUs);
                     Locator.VisualController.ShowMessageBox(
                         Properties.Resources.MainViewModel_For_the_change_to_take_effect__you_must_restart_the_application,
                         MessageBoxButton.OK, MessageBoxIcon.Information);
