@@ -43,8 +43,7 @@ namespace ModuleConfigurator
             var plugin = Instance.Plugins.ToList().Find(x => x.Name == name);
             // A fresh instance is made from the plugin's type, so the plugin needs a public
             // parameterless constructor. The MEF-composed instance itself is never handed out.
-            var result = plugin != null ? (T)Activator.CreateInstance(plugin.GetType()) : default(T);
-            return result;
+            return plugin != null ? (T)Activator.CreateInstance(plugin.GetType()) : default(T);
         }
 
         public static List<T> GetNewPluginInstancesByType<T>()
@@ -59,10 +58,10 @@ namespace ModuleConfigurator
         
         private PluginHost()
         {
-            var pluginDirectory =Path.Combine(AssemblyDirectory, "plugins", "communicators");
-            var pluginDirectory2 = Path.Combine(AssemblyDirectory, "plugins");
+            var communicatorDirectory =Path.Combine(AssemblyDirectory, "plugins", "communicators");
+            var pluginDirectory = Path.Combine(AssemblyDirectory, "plugins");
             // A DirectoryCatalog throws on a missing folder.
-            Directory.CreateDirectory(pluginDirectory);
+            Directory.CreateDirectory(communicatorDirectory);
 
             // Both the "plugins\communicators" folder and the "plugins" folder are scanned.
             // DirectoryCatalog reads only the top level of each folder, so the two catalogs do not
@@ -71,8 +70,8 @@ namespace ModuleConfigurator
             {
                 Catalogs =
                 {
-                    new DirectoryCatalog(pluginDirectory),
-                    new DirectoryCatalog(pluginDirectory2)
+                    new DirectoryCatalog(communicatorDirectory),
+                    new DirectoryCatalog(pluginDirectory)
                 }
             };
 
