@@ -48,7 +48,7 @@ namespace ModuleConfigurator.DefaultPlugins
         /// </summary>
         private void cellEditor_LostFocus(object sender, RoutedEventArgs e)
         {
-            ((ParameterViewModel)((sender as System.Windows.Controls.ContentControl)?.Content)).UpdateValueEditor();
+            ((ParameterViewModel)((sender as ContentControl)?.Content)).UpdateValueEditor();
         }
 
         private void GridParameters_OnCurrentCellChanged(object sender, EventArgs e)

@@ -170,12 +170,12 @@ namespace ModuleConfigurator.DefaultPlugins
       public CollectionView ParametersCollectionView { get; private set; }
       public List<ParameterViewModel> ParameterViewModels { get; private set; }
 
-      public System.Windows.Visibility ParametersNotFound
+      public Visibility ParametersNotFound
       {
          get { return ParameterViewModels.Count == 0 ? Visibility.Visible : Visibility.Collapsed; }
       }
 
-      public System.Windows.Visibility ParametersVisibility
+      public Visibility ParametersVisibility
       {
          get { return ParameterViewModels.Count > 0 ? Visibility.Visible : Visibility.Collapsed; }
       }
@@ -296,16 +296,15 @@ namespace ModuleConfigurator.DefaultPlugins
       /// </summary>
       private void Copy(bool withChild)
       {
-         IEnumerable<IParameter> parameterViewModels;
+         IEnumerable<IParameter> copiedParameters;
          if (withChild)
          {
-            List<IParameter> parameters = ParameterGroup.GetAllParametersFromParameterGroup().FindAll(IsCopied);
-            parameterViewModels = parameters;
+            copiedParameters = ParameterGroup.GetAllParametersFromParameterGroup().FindAll(IsCopied);
          }
          else
-            parameterViewModels = ParameterGroup.Parameters.Where(IsCopied);
+            copiedParameters = ParameterGroup.Parameters.Where(IsCopied);
 
-         var data = parameterViewModels.Select(param => new ClipboardParameterGroupData
+         var data = copiedParameters.Select(param => new ClipboardParameterGroupData
                                                         {
                                                            DataTypeInfo = param.DataType.ToString(), Value = param.CurrentValue
                                                         }).ToList();
