@@ -384,15 +384,15 @@ namespace ModuleConfigurator.DefaultPlugins
       public List<DefaultNodeEditorViewModel> GetAllGroupViewModels()
       {
          var groupList = new List<DefaultNodeEditorViewModel>();
-         FillParametersListFromParametersGroup(this, groupList);
+         FillGroupListFromParametersGroup(this, groupList);
          return groupList;
       }
 
-      private static void FillParametersListFromParametersGroup(DefaultNodeEditorViewModel group, List<DefaultNodeEditorViewModel> groupList)
+      private static void FillGroupListFromParametersGroup(DefaultNodeEditorViewModel group, List<DefaultNodeEditorViewModel> groupList)
       {
          groupList.AddRange(group.ParameterGroupViewModels);
          foreach (DefaultNodeEditorViewModel parameterGroupViewModel in group.ParameterGroupViewModels)
-            FillParametersListFromParametersGroup(parameterGroupViewModel, groupList);
+            FillGroupListFromParametersGroup(parameterGroupViewModel, groupList);
       }
 
       #endregion

@@ -455,7 +455,7 @@ namespace ModuleConfigurator.DefaultPlugins
 		{
 			var groupList = new List<DefaultNodeEditorViewModel>();
 
-			FillParametersListFromParametersGroup( this, groupList );
+			FillGroupListFromParametersGroup( this, groupList );
 
 			return groupList;
 		}
@@ -464,12 +464,12 @@ namespace ModuleConfigurator.DefaultPlugins
 		/// Only descendants are added, not the group itself; the order is each level's children,
 		/// followed by each child's descendants.
 		/// </summary>
-		private static void FillParametersListFromParametersGroup( DefaultNodeEditorViewModel group, List<DefaultNodeEditorViewModel> groupList )
+		private static void FillGroupListFromParametersGroup( DefaultNodeEditorViewModel group, List<DefaultNodeEditorViewModel> groupList )
 		{
 			groupList.AddRange( group.ParameterGroupViewModels );
 			foreach( DefaultNodeEditorViewModel defaultNodeEditorViewModel in group.ParameterGroupViewModels )
 			{
-				FillParametersListFromParametersGroup( defaultNodeEditorViewModel, groupList );
+				FillGroupListFromParametersGroup( defaultNodeEditorViewModel, groupList );
 			}
 		}
 
