@@ -141,22 +141,22 @@ namespace ModuleConfigurator.DefaultPlugins
             var selected = ((DataGrid)sender).SelectedItems;
             // Only Ctrl+Shift+C with a selection copies; the first selected item decides whether
             // parameter or group names are copied.
-            if (!(selected.Count > 0 && @e.Key == Key.C &&
-                  @e.KeyboardDevice.Modifiers == (ModifierKeys.Control | ModifierKeys.Shift))) return;
+            if (!(selected.Count > 0 && e.Key == Key.C &&
+                  e.KeyboardDevice.Modifiers == (ModifierKeys.Control | ModifierKeys.Shift))) return;
             var stringBuilder = new StringBuilder();
             if (selected[0] is ParameterRowItem)
             {
-                foreach (ParameterRowItem parameter in selected)
+                foreach (ParameterRowItem parameterRow in selected)
                 {
-                    stringBuilder.Append(parameter.TableParameterHeader.ParameterViewModel.Name);
+                    stringBuilder.Append(parameterRow.TableParameterHeader.ParameterViewModel.Name);
                     stringBuilder.AppendLine();
                 }
             }
             if (selected[0] is GroupRowItem)
             {
-                foreach (GroupRowItem parameter in selected)
+                foreach (GroupRowItem groupRow in selected)
                 {
-                    stringBuilder.Append(parameter.TableGroupHeader.DefaultNodeEditorViewModel.ParameterGroup.Name);
+                    stringBuilder.Append(groupRow.TableGroupHeader.DefaultNodeEditorViewModel.ParameterGroup.Name);
                     stringBuilder.AppendLine();
                 }
             }
@@ -173,9 +173,9 @@ namespace ModuleConfigurator.DefaultPlugins
             if (DataGrid != null) return;
             CreateNewDataGrid();
 
-            var currentParameterNumber =
+            var childGroupsNumber =
                 defaultNodeEditorViewModel.ParameterGroup.ChildGroups.Count();
-            var currentParameterPerGroupNumber =
+            var parametersPerGroupNumber =
                      defaultNodeEditorViewModel.ParameterGroup.ChildGroups.First().Parameters.Count();
 
             switch (defaultNodeEditorViewModel.ParameterGroup.TableView)
@@ -183,7 +183,7 @@ namespace ModuleConfigurator.DefaultPlugins
                 case ETableView.Auto:
                     // Auto puts the longer dimension down the rows: more parameters per group than
                     // groups means parameters become rows.
-                    if (currentParameterPerGroupNumber > currentParameterNumber)
+                    if (parametersPerGroupNumber > childGroupsNumber)
                         BuildParametersAsRowsView(defaultNodeEditorViewModel.ParameterGroupViewModels);
                     else
                         BuildParametersAsColumnsView();
@@ -349,11 +349,11 @@ namespace ModuleConfigurator.DefaultPlugins
             DataTemplate dataTemplate = new DataTemplate();
             var content =
                 new FrameworkElementFactory(typeof(ContentControl));
-            var groupHeaderViewModelBindng = new Binding("DataContext.TableParameterHeader")
+            var parameterHeaderViewModelBindng = new Binding("DataContext.TableParameterHeader")
             {
                 RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(DataGridRowHeader), 1)
             };
-            content.SetBinding(ContentControl.ContentProperty, groupHeaderViewModelBindng);
+            content.SetBinding(ContentControl.ContentProperty, parameterHeaderViewModelBindng);
             dataTemplate.VisualTree = content;
             DataGrid.RowHeaderTemplate = dataTemplate;
 
