@@ -203,7 +203,7 @@ namespace ModuleConfigurator.DefaultPlugins
                         case ESplitColumnsView.Auto:
                             // Up to 32 groups fit on one page; more are split into combo-box
                             // pages.
-                            if (defaultNodeEditorViewModel.ParameterGroupViewModels.Count <= 32)
+                            if (defaultNodeEditorViewModel.ParameterGroupViewModels.Count <= XmlConfigurationsProvider.BuildTableAsNodesMaxGroupsLength)
                                 goto case ESplitColumnsView.AsNodes;
                             goto case ESplitColumnsView.AsComboBox;
                         case ESplitColumnsView.AsNodes:
@@ -274,7 +274,7 @@ namespace ModuleConfigurator.DefaultPlugins
                 {
                     continue;
                 }
-                var contentPresenter = cellInfo.Column.GetCellContent(cellInfo.Item) as FrameworkElement;
+                var contentPresenter = cellInfo.Column.GetCellContent(cellInfo.Item);
                 if (contentPresenter != null)
                 {
                     var columnIndex = DataGrid.Columns.IndexOf(cellInfo.Column);

@@ -198,7 +198,7 @@ namespace ModuleConfigurator.DefaultPlugins {
                         // Default split view uses tabs above 32 groups, per the existing
                         // table-limit comment; 32 or fewer are shown as columns.
                         if (splitColumnsView == ESplitColumnsView.Default)
-                            splitColumnsView = defaultNodeEditorViewModel.ParameterGroupViewModels.Count > 32 //линия ограничения таблицы
+                            splitColumnsView = defaultNodeEditorViewModel.ParameterGroupViewModels.Count > XmlConfigurationsProvider.BuildTableAsNodesMaxGroupsLength //линия ограничения таблицы
                                 ? ESplitColumnsView.TabsForColumns
                                 : ESplitColumnsView.ColumnsInColumns;
                         switch (splitColumnsView) {
