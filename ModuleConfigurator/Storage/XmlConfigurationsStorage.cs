@@ -27,13 +27,13 @@ namespace ModuleConfigurator.Storage
             if (configuration == null) { throw new ArgumentNullException("configuration"); }
             // The save happens in the dialog's result callback, not after ShowDialog returns. The
             // last argument, false, is passed where the load dialogs pass true.
-            var dsavingGroups = new DialogSavingGroupsViewModel(configuration.SavingGroups, r =>
+            var savingGroupsDialog = new DialogSavingGroupsViewModel(configuration.SavingGroups, r =>
             {
                 // Success is reported only when the handler has written the file; after a failed
                 // write the changes stay unsaved.
                 if (DialogSavingGroupsResultHandler(r, fileName, configuration) && successSavedAction != null) successSavedAction(new SuccessSettingsSavedInfo(fileName, r.SelectedGroupInfos));
             }, Resources.XmlConfigurationsStorage_SaveParameters + " " + configuration.ModuleInfo.Name, false);
-            Locator.VisualController.ShowDialog(dsavingGroups);
+            Locator.VisualController.ShowDialog(savingGroupsDialog);
         }
 
         public static void SaveAs(IModuleLayout configuration, Action<SuccessSettingsSavedInfo> successSavedAction)
@@ -175,7 +175,7 @@ namespace ModuleConfigurator.Storage
                         break;
                     default:
                         string message = string.Format(Resources.XmlConfigurationsStorage_FileIsNotMC, fileInfo.Extension);
-                        Locator.VisualController.ShowMessageBox(message, MessageBoxButton.OK, System.Windows.Forms.MessageBoxIcon.Hand, null);
+                        Locator.VisualController.ShowMessageBox(message, MessageBoxButton.OK, MessageBoxIcon.Hand, null);
                         return null;
                 }
             }
@@ -198,7 +198,7 @@ namespace ModuleConfigurator.Storage
                     x => string.Equals(x.Name, deserializedSavingObject.Model, StringComparison.CurrentCultureIgnoreCase) && x.Version == "0.0.0.1");
                 if (!findedConfigs.Any())
                 {
-                    Locator.VisualController.ShowMessageBox(Resources.XmlConfigurationsStorage_NotExistOldConfig, MessageBoxButton.OK, System.Windows.Forms.MessageBoxIcon.Hand, null);
+                    Locator.VisualController.ShowMessageBox(Resources.XmlConfigurationsStorage_NotExistOldConfig, MessageBoxButton.OK, MessageBoxIcon.Hand, null);
                 }
                 else
                 {
@@ -249,7 +249,7 @@ namespace ModuleConfigurator.Storage
                 x => string.Equals(x.Name, deserializedSavingObject.Model, StringComparison.CurrentCultureIgnoreCase));
                 if (!findedConfigs.Any())
                 {
-                    Locator.VisualController.ShowMessageBox(Resources.XmlConfigurationsStorage_NotFoundConfig, MessageBoxButton.OK, System.Windows.Forms.MessageBoxIcon.Hand, null);
+                    Locator.VisualController.ShowMessageBox(Resources.XmlConfigurationsStorage_NotFoundConfig, MessageBoxButton.OK, MessageBoxIcon.Hand, null);
                 }
                 else
                 {
@@ -346,7 +346,7 @@ namespace ModuleConfigurator.Storage
                 if (message != null)
                     Locator.VisualController.ShowMessageBox(
                         string.Format(message, fileName),
-                        MessageBoxButton.OK, System.Windows.Forms.MessageBoxIcon.Hand, null);
+                        MessageBoxButton.OK, MessageBoxIcon.Hand, null);
             }
         }
 
@@ -398,7 +398,7 @@ namespace ModuleConfigurator.Storage
                         loadedAction(null, null);
                         Locator.VisualController.ShowMessageBox(
                             string.Format(Resources.XmlConfigurationsStorage_FileIsNotBeOpen, fileName, ex.Message),
-                                MessageBoxButton.OK, System.Windows.Forms.MessageBoxIcon.Hand, null);
+                                MessageBoxButton.OK, MessageBoxIcon.Hand, null);
                     }
                 }
             }
@@ -420,7 +420,7 @@ namespace ModuleConfigurator.Storage
             {
                 Locator.VisualController.ShowMessageBox(string.Format(Resources.XmlConfigurationsStorage_FileIsNotImport,
                                 deserializedSavingObject.Model, configuration.ModuleInfo.Name),
-                            MessageBoxButton.OK, System.Windows.Forms.MessageBoxIcon.Hand, null);
+                            MessageBoxButton.OK, MessageBoxIcon.Hand, null);
             }
             else
             {
@@ -464,7 +464,7 @@ namespace ModuleConfigurator.Storage
                     else
                     {
                         Locator.VisualController.ShowMessageBox("Старый файл настроек " + deserializedSavingObject.Model + " нельзя импортировать в новую конфигурацию " + configuration.ModuleInfo.Name,
-                            MessageBoxButton.OK, System.Windows.Forms.MessageBoxIcon.Hand, null);
+                            MessageBoxButton.OK, MessageBoxIcon.Hand, null);
                     }
                 }
                 else if (deserializedSavingObject is SavingContainerForAddress)
