@@ -13,7 +13,7 @@ namespace ModuleConfigurator.Styles.Animations
             circleBrush = Brushes.Red;
         }
 
-        private System.Windows.Media.Brush circleBrush;
+        private Brush circleBrush;
         public Brush CircleBrush
         {
             get { return circleBrush; }
