@@ -24,9 +24,8 @@ namespace ModuleConfigurator.View
     public override ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo)
     {
       var str = value as string;
-      UInt16 temp;
       var isHex = str != null && str.StartsWith("0x", StringComparison.OrdinalIgnoreCase);
-      return str == null || UInt16.TryParse(isHex ? str.Substring(2) : str, isHex ? System.Globalization.NumberStyles.AllowHexSpecifier : System.Globalization.NumberStyles.None, null, out temp) ? ValidationResult.ValidResult : new ValidationResult(false, Properties.Resources.AddressHexValidation_PleaseEnterAddressInHex);
+      return str == null || UInt16.TryParse(isHex ? str.Substring(2) : str, isHex ? System.Globalization.NumberStyles.AllowHexSpecifier : System.Globalization.NumberStyles.None, null, out _) ? ValidationResult.ValidResult : new ValidationResult(false, Properties.Resources.AddressHexValidation_PleaseEnterAddressInHex);
     }
   }
 }
