@@ -27,7 +27,7 @@ namespace ModuleConfigurator.View.Tabs
 
         private readonly Action<TabModuleConfigurationViewModel> close;
 
-        private readonly TabsPanelViewModel configurationsViewModel;
+        private readonly TabsPanelViewModel tabsPanelViewModel;
         
         private bool isChecked;
 
@@ -37,13 +37,13 @@ namespace ModuleConfigurator.View.Tabs
 
         #region ctor.
 
-        public TabModuleConfigurationViewModel(Action<TabModuleConfigurationViewModel> close, IModuleLayout moduleConfiguration, TabsPanelViewModel configurationsViewModel, string fileName = null)
+        public TabModuleConfigurationViewModel(Action<TabModuleConfigurationViewModel> close, IModuleLayout moduleConfiguration, TabsPanelViewModel tabsPanelViewModel, string fileName = null)
         {
             // Closing from the layout model goes through the same save prompt as the close
             // command.
             Model = new ModuleLayoutViewModel(CloseConfiguration, moduleConfiguration, fileName);
             this.close = close;
-            this.configurationsViewModel = configurationsViewModel;
+            this.tabsPanelViewModel = tabsPanelViewModel;
             CloseCommand = new RelayCommand(CloseConfiguration);
         }
 
@@ -88,7 +88,7 @@ namespace ModuleConfigurator.View.Tabs
             set
             {
                 // Не снимаем выбор, если в панели осталась последняя закладка.
-                if (!value && configurationsViewModel.GetCheckedTabs() == 1)
+                if (!value && tabsPanelViewModel.GetCheckedTabs() == 1)
                 {
                     // Keeps at least one tab checked. If the count is already 1, unchecking is
                     // ignored, even when this tab is not the checked one.
@@ -141,7 +141,7 @@ namespace ModuleConfigurator.View.Tabs
             Locator.VisualController.ShowMessageBox(message, MessageBoxButton.YesNoCancel, MessageBoxIcon.Question,
                                                     d =>
                                                         {
-                                                            if (d == System.Windows.Forms.DialogResult.Yes)
+                                                            if (d == DialogResult.Yes)
                                                             {
                                                                 if (requiredSaveToFile)
                                                                 {
@@ -175,7 +175,7 @@ namespace ModuleConfigurator.View.Tabs
                                                                 return;
                                                             }
 
-                                                            if (d == System.Windows.Forms.DialogResult.No)
+                                                            if (d == DialogResult.No)
                                                             {
                                                                 close(this);
                                                             }

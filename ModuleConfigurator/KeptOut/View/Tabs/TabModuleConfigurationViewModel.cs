@@ -12,18 +12,18 @@ namespace ModuleConfigurator.View.Tabs
     {
         private readonly Action<TabModuleConfigurationViewModel> close;
 
-        private readonly TabsPanelViewModel configurationsViewModel;
+        private readonly TabsPanelViewModel tabsPanelViewModel;
         private bool isChecked;
         private bool isАccented;
 
-        public TabModuleConfigurationViewModel(Action<TabModuleConfigurationViewModel> _close, IModuleLayout moduleConfiguration, TabsPanelViewModel _configurationsViewModel, string fileName = null)
+        public TabModuleConfigurationViewModel(Action<TabModuleConfigurationViewModel> _close, IModuleLayout moduleConfiguration, TabsPanelViewModel _tabsPanelViewModel, string fileName = null)
         {
             // The model gets CloseConfiguration, not the raw close action, so closing from the
             // model also asks about saving.
             Model = new ModuleLayoutViewModel(CloseConfiguration, moduleConfiguration, fileName);
 
             close = _close;
-            configurationsViewModel = _configurationsViewModel;
+            tabsPanelViewModel = _tabsPanelViewModel;
 
             CloseCommand = new RelayCommand(CloseConfiguration);
         }
@@ -59,7 +59,7 @@ namespace ModuleConfigurator.View.Tabs
             set
             {
                 //переключение возможно если вкладок больше одной или данная уже отключена
-                if (!value && (configurationsViewModel.GetCheckedTabs() == 1)) return;
+                if (!value && (tabsPanelViewModel.GetCheckedTabs() == 1)) return;
 
                 isChecked = value;
                 RaisePropertyChanged(nameof(IsChecked));
