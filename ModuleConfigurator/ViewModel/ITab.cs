@@ -7,7 +7,7 @@ namespace ModuleConfigurator.ViewModel
     /// </summary>
     public interface ITab : IDisposable
     {
-        bool IsАccented { get; set;}
+        bool IsAccented { get; set;}
         bool IsChecked { get; set; }
         
         object Content { get; }

@@ -222,14 +222,14 @@ namespace ModuleConfigurator.ViewModel
             {
                 var tab = it as TabModuleConfigurationViewModel;
                 // Tabs are matched to the configuration by module name only.
-                if (tab != null && configurationInfo.Name == tab.Model.ModuleConfiguration.ModuleInfo.Name) tab.IsАccented = true;
+                if (tab != null && configurationInfo.Name == tab.Model.ModuleConfiguration.ModuleInfo.Name) tab.IsAccented = true;
             }
         }
 
         public void ClearConfigurationAccents()
         {
             foreach (ITab tab in Tabs)
-                tab.IsАccented = false;
+                tab.IsAccented = false;
         }
 
         public void Dispose()

@@ -243,7 +243,7 @@ namespace ModuleConfigurator.ViewModel
 					// accented.
 					if (configurationInfo.Name == configurationViewModel.Model.ModuleConfiguration.ModuleInfo.Name)
 					{
-						configurationViewModel.IsАccented = true;
+						configurationViewModel.IsAccented = true;
 					}
 				}
 			}
@@ -253,7 +253,7 @@ namespace ModuleConfigurator.ViewModel
 		{
 			foreach (var tab in this.Tabs)
 			{
-				tab.IsАccented = false;
+				tab.IsAccented = false;
 			}
 		}
 

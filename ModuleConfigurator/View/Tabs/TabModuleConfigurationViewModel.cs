@@ -31,7 +31,7 @@ namespace ModuleConfigurator.View.Tabs
         
         private bool isChecked;
 
-        private bool isАccented;
+        private bool isAccented;
         
         #endregion
 
@@ -100,12 +100,12 @@ namespace ModuleConfigurator.View.Tabs
             }
         }
 
-        public bool IsАccented
+        public bool IsAccented
         {
-            get => isАccented;
+            get => isAccented;
             set
             {
-                isАccented = value;
+                isAccented = value;
                 RaisePropertyChanged();
             }
         }

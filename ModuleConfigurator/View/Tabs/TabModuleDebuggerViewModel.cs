@@ -11,7 +11,7 @@ namespace ModuleConfigurator.View.Tabs
         private readonly TabsPanelViewModel tabsPanelViewModel;
 
         private bool _isChecked;
-        private bool _isАccented;
+        private bool _isAccented;
 
         public TabModuleDebuggerViewModel(Action close, TabsPanelViewModel _tabsPanelViewModel)
         {
@@ -60,13 +60,13 @@ namespace ModuleConfigurator.View.Tabs
             }
         }
 
-        public bool IsАccented
+        public bool IsAccented
         {
-            get => _isАccented;
+            get => _isAccented;
             set
             {
-                _isАccented = value;
-                RaisePropertyChanged(nameof(IsАccented));
+                _isAccented = value;
+                RaisePropertyChanged(nameof(IsAccented));
             }
         } 
 

@@ -14,7 +14,7 @@ namespace ModuleConfigurator.View.Tabs
 
         private readonly TabsPanelViewModel tabsPanelViewModel;
         private bool isChecked;
-        private bool isАccented;
+        private bool isAccented;
 
         public TabModuleConfigurationViewModel(Action<TabModuleConfigurationViewModel> _close, IModuleLayout moduleConfiguration, TabsPanelViewModel _tabsPanelViewModel, string fileName = null)
         {
@@ -66,13 +66,13 @@ namespace ModuleConfigurator.View.Tabs
             }
         }
 
-        public bool IsАccented
+        public bool IsAccented
         {
-            get => isАccented;
+            get => isAccented;
             set
             {
-                isАccented = value;
-                RaisePropertyChanged(nameof(IsАccented));
+                isAccented = value;
+                RaisePropertyChanged(nameof(IsAccented));
             }
         } 
 
