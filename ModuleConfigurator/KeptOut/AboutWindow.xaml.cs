@@ -21,8 +21,7 @@ namespace ModuleConfigurator
             {
                 // This is the file version resource of the executable, which can differ from the
                 // assembly version.
-                var correctVer = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
-                return correctVer;
+                return FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
             }
         }
 

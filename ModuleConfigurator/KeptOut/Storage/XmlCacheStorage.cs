@@ -34,8 +34,7 @@ namespace ModuleConfigurator.Storage
         public Dictionary<string, string> ReadCache(string tagIdValue)
         {
             var fileName = GetGuidFromString(tagIdValue);
-            var g = ReadCacheItems(fileName.ToString());
-            return g;
+            return ReadCacheItems(fileName.ToString());
         }
 
         /// <summary>
@@ -213,8 +212,7 @@ namespace ModuleConfigurator.Storage
 
                 byte[] newArray = new byte[16];
                 Array.Copy(hash, newArray, 16);
-                var g = new Guid(newArray);
-                return g;
+                return new Guid(newArray);
             }
         }
     }
