@@ -390,7 +390,7 @@ namespace ModuleConfigurator.ViewModel
         public void Dispose()
         {
             SelectedCommunicator.Communicator.Dispose();
-            alarmLogicTimer.Change(-1, -1);
+            alarmLogicTimer.Change(Timeout.Infinite, Timeout.Infinite);
             alarmLogicTimer.Dispose();
             LogWindow.UnregisterCommunicationLogger(selectedCommunicator.Communicator);
         }
@@ -665,9 +665,8 @@ namespace ModuleConfigurator.ViewModel
                     {
                         var name = new StringBuilder();
 
-                        foreach (var registerErr in errRegInfo.Registers)
+                        foreach (var register in errRegInfo.Registers)
                         {
-                            var register = registerErr;
                             // One register can back several parameters, so every parameter sharing
                             // that register is listed by name.
                             foreach (var par in allParameters.FindAll(x => x.Parameter.Register == register))
@@ -740,14 +739,14 @@ namespace ModuleConfigurator.ViewModel
             {
                 // Communicators whose plugin cannot be created are skipped silently, so the list
                 // may hold fewer entries than the configuration lists.
-                var сommunicatorWidget = PluginHost
+                var communicatorWidget = PluginHost
                     .GetNewPluginInstanceByName<CommunicatorWidgetBase>(
                         info.CommunicatorName);
 
-                if (сommunicatorWidget != null)
+                if (communicatorWidget != null)
                 {
-                    CommunicatorWidgetBase.InitializeCommunicatorWidget(сommunicatorWidget, info);
-                    Communicators.Add(сommunicatorWidget);
+                    CommunicatorWidgetBase.InitializeCommunicatorWidget(communicatorWidget, info);
+                    Communicators.Add(communicatorWidget);
                 }
             }
         }
