@@ -157,7 +157,6 @@ namespace ModuleConfigurator.ViewModel
                 RaisePropertyChanged("StopBtnVisibility");
                 RaisePropertyChanged("ReadBtnVisibility");
 				isReadOrWriteNow = false;
-				isReadOrWriteNow = false;
 			});
 
 			WriteDataCommand = new RelayCommand(() =>
@@ -419,9 +418,9 @@ namespace ModuleConfigurator.ViewModel
 
 		#endregion
 
-		private void SentParameterToAnalysis(int address, bool use_hex, EBaseType baseType)
+		private void SentParameterToAnalysis(int address, bool useHex, EBaseType baseType)
 		{
-			ParameterAnalysisViewModel.SetToAnalysis(address, use_hex, baseType);
+			ParameterAnalysisViewModel.SetToAnalysis(address, useHex, baseType);
 			IsSelectedParameterAnalysis = true;
 		}
 
@@ -569,19 +568,19 @@ namespace ModuleConfigurator.ViewModel
 
 		private void BuildHistogramGraph(bool isDefaultScale = false)
 		{
-			var listBarItemBases = new List<ColumnItem>();
+			var columnItems = new List<ColumnItem>();
 			foreach (var reg in Data)
 			{
 				// Unread registers are skipped, so bar positions follow the count of read values,
 				// not the row index.
 				if (reg.Value == null)
 					continue;
-				listBarItemBases.Add(new ColumnItem(Convert.ToDouble(reg.Value), listBarItemBases.Count));
+				columnItems.Add(new ColumnItem(Convert.ToDouble(reg.Value), columnItems.Count));
 			}
 
-			var barL = new ColumnSeries();
+			var columnSeries = new ColumnSeries();
 			{
-				barL.ItemsSource = listBarItemBases;
+				columnSeries.ItemsSource = columnItems;
 			}
 
 			var categoryAxis = new CategoryAxis();
@@ -598,12 +597,12 @@ namespace ModuleConfigurator.ViewModel
 
 			// Default scaling fits both axes tightly to the data; with no values the axes are left
 			// to auto-range.
-			if (listBarItemBases.Count > 0 && isDefaultScale)
+			if (columnItems.Count > 0 && isDefaultScale)
 			{
-				categoryAxis.Minimum = listBarItemBases.Min(x => x.CategoryIndex);
-				categoryAxis.Maximum = listBarItemBases.Max(x => x.CategoryIndex);
-				valueAxis.Minimum = listBarItemBases.Min(x => x.Value);
-				valueAxis.Maximum = listBarItemBases.Max(x => x.Value);
+				categoryAxis.Minimum = columnItems.Min(x => x.CategoryIndex);
+				categoryAxis.Maximum = columnItems.Max(x => x.CategoryIndex);
+				valueAxis.Minimum = columnItems.Min(x => x.Value);
+				valueAxis.Maximum = columnItems.Max(x => x.Value);
 			}
 
 			// Axes are rebuilt every time, so switching between line and bar mode never leaves a
@@ -613,7 +612,7 @@ namespace ModuleConfigurator.ViewModel
 			PlotModel.Axes.Add(categoryAxis);
 			PlotModel.Axes.Add(valueAxis);
 			PlotModel.Series.Clear();
-			PlotModel.Series.Add(barL);
+			PlotModel.Series.Add(columnSeries);
 
 			PlotModel.InvalidatePlot(true);
 		}
@@ -644,10 +643,10 @@ namespace ModuleConfigurator.ViewModel
 				line.StrokeThickness = 0.7;
 			}
 
-			var categoryAxis = new LinearAxis();
+			var sampleAxis = new LinearAxis();
 			{
-				categoryAxis.Position = AxisPosition.Bottom;
-				categoryAxis.Title = Resources.ModuleDebuggerViewModel_Sample;
+				sampleAxis.Position = AxisPosition.Bottom;
+				sampleAxis.Title = Resources.ModuleDebuggerViewModel_Sample;
 			}
 
 			var valueAxis = new LinearAxis();
@@ -658,15 +657,15 @@ namespace ModuleConfigurator.ViewModel
 
 			if (points.Count > 0 && isDefaultScale)
 			{
-				categoryAxis.Minimum = points.Min(x => x.X);
-				categoryAxis.Maximum = points.Max(x => x.X);
+				sampleAxis.Minimum = points.Min(x => x.X);
+				sampleAxis.Maximum = points.Max(x => x.X);
 				valueAxis.Minimum = points.Min(x => x.Y);
 				valueAxis.Maximum = points.Max(x => x.Y);
 			}
 
 			PlotModel.Axes.Clear();
 			PlotModel.ResetAllAxes();
-			PlotModel.Axes.Add(categoryAxis);
+			PlotModel.Axes.Add(sampleAxis);
 			PlotModel.Axes.Add(valueAxis);
 			PlotModel.Series.Clear();
 			PlotModel.Series.Add(line);

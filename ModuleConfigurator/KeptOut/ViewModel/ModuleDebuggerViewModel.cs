@@ -64,9 +64,9 @@ namespace ModuleConfigurator.ViewModel
                 // before falling back to the first one.
                 communicators = PluginHost.GetNewPluginInstancesByType<CommunicatorWidgetBase>();
                 communicators.ForEach(x => x.DisplayMode = ECommunicatorWidgetMode.Modules);
-                if (!string.IsNullOrEmpty(ModuleConfigurator.Properties.Settings.Default.LastCommunicatorName))
+                if (!string.IsNullOrEmpty(Settings.Default.LastCommunicatorName))
                 {
-                    var lastCommunicator = communicators.Find(x => x.Title == ModuleConfigurator.Properties.Settings.Default.LastCommunicatorName);
+                    var lastCommunicator = communicators.Find(x => x.Title == Settings.Default.LastCommunicatorName);
                     if (lastCommunicator != null)
                     {
                         SelectedCommunicator = lastCommunicator;
@@ -156,9 +156,9 @@ namespace ModuleConfigurator.ViewModel
 
             StopCyclicReadCommand = new RelayCommand(() =>
                                                          {
-                                                             // -1 is Timeout.Infinite, so this stops the timer
+                                                             // Timeout.Infinite for both stops the timer
                                                              // and also cancels any pending tick.
-                                                             cyclicReadTimer.Change(-1, -1);
+                                                             cyclicReadTimer.Change(Timeout.Infinite, Timeout.Infinite);
                                                              StopBtnVisibility = Visibility.Collapsed;
                                                              ReadBtnVisibility = Visibility.Visible;
                                                              RaisePropertyChanged("StopBtnVisibility");
@@ -167,7 +167,6 @@ namespace ModuleConfigurator.ViewModel
                                                              // The flag is cleared only here for cyclic reads,
                                                              // because CyclicRead never resets it. Until Stop
                                                              // runs, Read, Write and Export stay disabled.
-                                                             isReadOrWriteNow = false;
                                                              isReadOrWriteNow = false;
                                                          });
 
