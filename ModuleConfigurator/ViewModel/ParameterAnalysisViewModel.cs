@@ -271,21 +271,20 @@ namespace ModuleConfigurator.ViewModel
 
         private void UpdateLinearGraph()
         {
-            foreach (var parameterAnalysisViewModel in Parameters)
+            foreach (var analyzeParameterViewModel in Parameters)
             {
-                var model = parameterAnalysisViewModel;
                 // Each series is matched to its parameter by Tag; parameters without a series are
                 // skipped until the next rebuild.
-                var series = PlotModel.Series.FirstOrDefault(x => x.Tag == model) as OxyPlot.Series.LineSeries;
+                var series = PlotModel.Series.FirstOrDefault(x => x.Tag == analyzeParameterViewModel) as OxyPlot.Series.LineSeries;
                 if (series == null)
                     continue;
                 // Only new samples are appended, and X is the 1-based sample number, so the line
                 // grows without being rebuilt.
                 var list = (List<DataPoint>)series.ItemsSource;
-                if (list.Count < parameterAnalysisViewModel.Samples.Count)
+                if (list.Count < analyzeParameterViewModel.Samples.Count)
                 {
-                    for (var i = list.Count; i < parameterAnalysisViewModel.Samples.Count; i++)
-                        list.Add(new DataPoint(i + 1, parameterAnalysisViewModel.Samples[i].Value));
+                    for (var i = list.Count; i < analyzeParameterViewModel.Samples.Count; i++)
+                        list.Add(new DataPoint(i + 1, analyzeParameterViewModel.Samples[i].Value));
                 }
             }
             PlotModel.InvalidatePlot(true);
@@ -307,13 +306,13 @@ namespace ModuleConfigurator.ViewModel
             var colorIndex = 0;
             foreach (var parameter in Parameters)
             {
-                var series1 = new List<DataPoint>();
+                var points = new List<DataPoint>();
                 for (var i = 0; i < parameter.Samples.Count; i++)
-                    series1.Add(new DataPoint(i + 1, parameter.Samples[i].Value));
+                    points.Add(new DataPoint(i + 1, parameter.Samples[i].Value));
 
                 var line = new OxyPlot.Series.LineSeries
                 {
-                    ItemsSource = series1,
+                    ItemsSource = points,
                     Tag = parameter,
                     StrokeThickness = 0.7
                 };
@@ -326,12 +325,12 @@ namespace ModuleConfigurator.ViewModel
 
                 // Only non-empty series are used to widen the axis range, and only when the
                 // default scale is asked for.
-                if (series1.Count <= 0 || !isDefaultScale) continue;
+                if (points.Count <= 0 || !isDefaultScale) continue;
 
-                var minSeriesX = series1.Min(x => x.X);
-                var maxSeriesX = series1.Max(x => x.X);
-                var minSeriesY = series1.Min(x => x.Y);
-                var maxSeriesY = series1.Max(x => x.Y);
+                var minSeriesX = points.Min(x => x.X);
+                var maxSeriesX = points.Max(x => x.X);
+                var minSeriesY = points.Min(x => x.Y);
+                var maxSeriesY = points.Max(x => x.Y);
                 if (xAxis.Minimum > minSeriesX)
                     xAxis.Minimum = minSeriesX;
                 if (xAxis.Maximum < maxSeriesX)
@@ -401,11 +400,11 @@ namespace ModuleConfigurator.ViewModel
         /// Replaces the whole list with a single parameter at the given address. A run in progress
         /// is stopped: the new parameter gets its register only when a run starts.
         /// </summary>
-        public void SetToAnalysis(int address, bool use_hex, EBaseType baseType)
+        public void SetToAnalysis(int address, bool useHex, EBaseType baseType)
         {
             StopReadCommand.Execute(null);
             Parameters.Clear();
-            Parameters.Add(new AnalyzeParameterViewModel(this, address, use_hex, baseType));
+            Parameters.Add(new AnalyzeParameterViewModel(this, address, useHex, baseType));
         }
 
         private void Communicator_ConnectionChanged(object sender, CommunicatorConnectionChangedEventArgs e)
