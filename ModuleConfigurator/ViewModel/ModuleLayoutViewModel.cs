@@ -38,7 +38,7 @@ namespace ModuleConfigurator.ViewModel
         private readonly Dictionary<DefaultNodeEditorViewModel, NodeEditorBase> existEditors = new Dictionary<DefaultNodeEditorViewModel, NodeEditorBase>();
         private Task setEditorTask = Task.CompletedTask;
         private readonly IModuleLayout baseModuleConfiguration;
-        private readonly object ob = new object();
+        private readonly object refreshLock = new object();
         private readonly Action _close;
         private readonly Stack<ISimpleCommand> redoCommandsStack = new Stack<ISimpleCommand>();
         private readonly Stack<ISimpleCommand> undoCommandsStack = new Stack<ISimpleCommand>();
@@ -510,7 +510,7 @@ namespace ModuleConfigurator.ViewModel
             // The timer callback runs on a thread-pool thread, and a tick that runs longer than
             // RefreshPeriod can overlap the next one; the lock keeps two reads from running at
             // once.
-            lock (ob)
+            lock (refreshLock)
             {
                 if (SelectedGroup != null)
                 {
@@ -655,9 +655,8 @@ namespace ModuleConfigurator.ViewModel
                 // display text from the matching live editor, matched by TagsPath and Name.
                 foreach (IParameterGroup reportGroup in ModuleConfiguration.ReportGroups)
                 {
-                    foreach (IParameter parameter in reportGroup.GetAllParametersFromParameterGroup())
+                    foreach (IParameter param in reportGroup.GetAllParametersFromParameterGroup())
                     {
-                        var param = parameter;
                         ParameterViewModel parameterViewModel = ParameterGroupViewModel.GetAllParameterViewModels(false).Find(x => x.Parameter.TagsPath == param.TagsPath && x.Parameter.Name == param.Name);
                         if (parameterViewModel != null && param.CurrentValue != null)  
                             param.CurrentValueString = parameterViewModel.ValueEditor.ReportValue;
@@ -736,9 +735,8 @@ namespace ModuleConfigurator.ViewModel
             if (openFileDialog.ShowDialog() != DialogResult.OK)
                 return;
 
-            foreach (string fileName in openFileDialog.FileNames)
+            foreach (string importedFileName in openFileDialog.FileNames)
             {
-                string importedFileName = fileName;
                 XmlConfigurationsStorage.ImportToConfiguration(baseModuleConfiguration, importedFileName, () =>
                 {
                     // With no version selected, the tree is rebuilt from the base layout;
@@ -860,10 +858,9 @@ namespace ModuleConfigurator.ViewModel
 
                 foreach (IParameter lastSavingParameter in LastSavingParameters)
                 {
-                    var lastSavingParameter1 = lastSavingParameter;
                     // Parameters are matched by TagsPath; a saved parameter with no match in the
                     // current tree is not counted as a change.
-                    if (parameters.Find(x => x.TagsPath == lastSavingParameter1.TagsPath && !IsEqualObjectValues(x.CurrentValue, lastSavingParameter1.CurrentValue)) != null)
+                    if (parameters.Find(x => x.TagsPath == lastSavingParameter.TagsPath && !IsEqualObjectValues(x.CurrentValue, lastSavingParameter.CurrentValue)) != null)
                         return true;
                 }
             }
