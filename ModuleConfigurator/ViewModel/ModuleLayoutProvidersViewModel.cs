@@ -40,7 +40,7 @@ namespace ModuleConfigurator.ViewModel
 
     public string Description => ModuleConfigurationInfo.Description;
 
-    public Brush Icon => new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Blue);
+    public Brush Icon => new SolidColorBrush(Colors.Blue);
 
     public bool IsSelected
     {
@@ -124,13 +124,13 @@ namespace ModuleConfigurator.ViewModel
           var index = equipmentGroups.IndexOf(equipmentGroups.FirstOrDefault(b => b.GroupName == XmlModuleConfigurationsProvider.Properties.Resources.NoCategory));
           if (index >= 0)
           {
-            var temp = equipmentGroups[index];
+            var noCategoryGroup = equipmentGroups[index];
             equipmentGroups.RemoveAt(index);
-            equipmentGroups.Add(temp);
+            equipmentGroups.Add(noCategoryGroup);
           }
           equipmentGroups.Insert(0, new EquipmentGroup() { GroupName = Resources.All, ConfigurationInfos = moduleConfigurationInfoViewModels });
           EquipmentGroups = equipmentGroups;
-          System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() => { RaisePropertyChanged("EquipmentGroups"); }));
+          Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() => { RaisePropertyChanged("EquipmentGroups"); }));
         });
     }
   }
@@ -153,8 +153,7 @@ namespace ModuleConfigurator.ViewModel
     public ModuleLayoutsProvidersViewModel(Action closeAction, Action<IModuleLayout> openConfiguration)
     {
       if (closeAction == null) throw new ArgumentNullException("closeAction");
-      ICommand closeCommand = new RelayCommand(closeAction);
-      CloseCommand = closeCommand;
+      CloseCommand = new RelayCommand(closeAction);
       Providers = new List<ModuleLayoutProviderViewModel>();
       foreach (var configurationProviderSettingsWidget in InstanceFromDllCreator<IConfigurationProviderSettingsWidget>.GetInstancesFromFile(AssemblyDirectory))
       {
@@ -163,17 +162,17 @@ namespace ModuleConfigurator.ViewModel
         Application.Current.Resources.MergedDictionaries.Add(configurationProviderSettingsWidget.ResourceDictionary);
         // The event is read when a selection happens, so handlers added after construction still
         // receive it.
-        var info = new ModuleLayoutProviderViewModel(configurationProviderSettingsWidget.ConfigurationProvider, configurationProviderSettingsWidget.ConfigurationProviderSettingsViewModel, openConfiguration, (b, c) => { if (SelectedConfigurationChanged != null) SelectedConfigurationChanged(b, c); });
+        var providerViewModel = new ModuleLayoutProviderViewModel(configurationProviderSettingsWidget.ConfigurationProvider, configurationProviderSettingsWidget.ConfigurationProviderSettingsViewModel, openConfiguration, (b, c) => { if (SelectedConfigurationChanged != null) SelectedConfigurationChanged(b, c); });
         // When a provider's settings change, its layout list is read again.
-        configurationProviderSettingsWidget.ConfigurationProviderSettingsViewModel.SettingsChanged += info.UpdateConfigInfos;
+        configurationProviderSettingsWidget.ConfigurationProviderSettingsViewModel.SettingsChanged += providerViewModel.UpdateConfigInfos;
         configurationProviderSettingsWidget.SetVisualController(Locator.VisualController);
-        Providers.Add(info);
+        Providers.Add(providerViewModel);
       }
       // The first provider is selected by default. With no plugins, both selections stay null.
       if (Providers.Count > 0)
       {
         SelectedProvider = Providers[0].Provider;
-        ProviderTemp = Providers[0];
+        SelectedProviderViewModel = Providers[0];
       }
     }
 
@@ -181,7 +180,7 @@ namespace ModuleConfigurator.ViewModel
 
     public List<ModuleLayoutProviderViewModel> Providers { get; private set; }
 
-    public ModuleLayoutProviderViewModel ProviderTemp { get; set; }
+    public ModuleLayoutProviderViewModel SelectedProviderViewModel { get; set; }
 
     public IModuleLayoutsProvider SelectedProvider { get; set; }
 

@@ -111,9 +111,9 @@ namespace ModuleConfigurator.ViewModel
                 if (noCategoryGroupIndex >= 0)
                 {
                     // Moves the uncategorised group to the end, after the name sort.
-                    var buf = equipmentGroups[noCategoryGroupIndex];
+                    var noCategoryGroup = equipmentGroups[noCategoryGroupIndex];
                     equipmentGroups.RemoveAt(noCategoryGroupIndex);
-                    equipmentGroups.Add(buf);
+                    equipmentGroups.Add(noCategoryGroup);
                 }
                 // The "all" group is inserted last so it sits at index 0 and holds every remaining
                 // configuration, already sorted by name.
