@@ -41,13 +41,13 @@ namespace ModuleConfigurator.ViewModel
             set { Settings.Default.RecentConfigHistory = string.Join("|", value); }
         }
 
-        public void AddItemLogFileInHistory(RecentConfigurationInfo configurationDirectory)
+        public void AddItemLogFileInHistory(RecentConfigurationInfo configurationInfo)
         {
             try
             {
-                if (configurationDirectory != null && !string.IsNullOrWhiteSpace(configurationDirectory.FileName))
+                if (configurationInfo != null && !string.IsNullOrWhiteSpace(configurationInfo.FileName))
                 {
-                    string newRecentConfigPath = ConcatString(configurationDirectory);
+                    string newRecentConfigPath = ConcatString(configurationInfo);
                     List<string> history = RecentConfigHistory;
                     if (history != null && history.Count > 0)
                     {
@@ -59,7 +59,7 @@ namespace ModuleConfigurator.ViewModel
                             RecentConfigHistory = new List<string> { newRecentConfigPath };
                         else
                         {
-                            history.RemoveAll(x => ParseItem(x)?.FileName == configurationDirectory.FileName);
+                            history.RemoveAll(x => ParseItem(x)?.FileName == configurationInfo.FileName);
                             history.Insert(0, newRecentConfigPath);
                             RecentConfigHistory = history;
                         }
@@ -160,8 +160,8 @@ namespace ModuleConfigurator.ViewModel
         /// </summary>
         private void ClearNotExistsLogFileInHistory()
         {
-            List<string> rch = RecentConfigHistory;
-            if (rch == null || rch.Count <= 0) return;
+            List<string> history = RecentConfigHistory;
+            if (history == null || history.Count <= 0) return;
             int i = 0;
             do
             {
@@ -169,26 +169,26 @@ namespace ModuleConfigurator.ViewModel
                 {
                     if (i > 3)
                     {
-                        rch.RemoveAt(i);
+                        history.RemoveAt(i);
                         continue;
                     }
 
-                    RecentConfigurationInfo info = ParseItem(rch[i]);
+                    RecentConfigurationInfo info = ParseItem(history[i]);
                     if (info != null)
                     {
                         i++;
                         continue;
                     }
-                    rch.RemoveAt(i);
+                    history.RemoveAt(i);
                 }
                 catch
                 {
                     i++;
                 }
 
-            } while (rch.Count > i);
+            } while (history.Count > i);
 
-            RecentConfigHistory = rch;
+            RecentConfigHistory = history;
             try { Settings.Default.Save(); }
             catch { Settings.Default.Save(); }
         }
