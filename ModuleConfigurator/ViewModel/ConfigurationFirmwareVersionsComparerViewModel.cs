@@ -145,7 +145,7 @@ namespace ModuleConfigurator.ViewModel
 		{
 			// Every dependent visibility is raised here because those properties are computed from
 			// CompareResult and raise no notification of their own.
-			CompareResult = firmwareVersionsComparer.Compare(SelectedOldVersion as IVersion, SelectedNewVersion as IVersion);
+			CompareResult = firmwareVersionsComparer.Compare(SelectedOldVersion, SelectedNewVersion);
 			RaisePropertyChanged("CompareResult");
 			RaisePropertyChanged("ChangedParametersVisibility");
 			RaisePropertyChanged("NewCommandsVisibility");
