@@ -139,13 +139,13 @@ namespace ModuleConfigurator.ViewModel
                 foreach (ITab checkedTab in checkedTabs)
                 {
                     content.ColumnDefinitions.Add(new ColumnDefinition());
-                    var configurationEditor = new Binding();
+                    var binding = new Binding();
                     ContentControl contControl = existConfigEditors.Find(x => x.Content == checkedTab.Content);
                     if (contControl == null)
                     {
                         contControl = new ContentControl();
-                        configurationEditor.Source = checkedTab.Content;
-                        contControl.SetBinding(ContentControl.ContentProperty, configurationEditor);
+                        binding.Source = checkedTab.Content;
+                        contControl.SetBinding(ContentControl.ContentProperty, binding);
                         existConfigEditors.Add(contControl);
                     }
                     else
@@ -179,13 +179,13 @@ namespace ModuleConfigurator.ViewModel
                 foreach (ITab checkedTab in checkedTabs)
                 {
                     content.RowDefinitions.Add(new RowDefinition());
-                    var configurationEditor = new Binding();
+                    var binding = new Binding();
                     ContentControl contControl = existConfigEditors.Find(x => x.Content == checkedTab.Content);
                     if (contControl == null)
                     {
                         contControl = new ContentControl();
-                        configurationEditor.Source = checkedTab.Content;
-                        contControl.SetBinding(ContentControl.ContentProperty, configurationEditor);
+                        binding.Source = checkedTab.Content;
+                        contControl.SetBinding(ContentControl.ContentProperty, binding);
                         existConfigEditors.Add(contControl);
                     }
                     else
