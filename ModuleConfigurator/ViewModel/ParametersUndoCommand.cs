@@ -11,9 +11,9 @@ namespace ModuleConfigurator.ViewModel
     {
         private readonly List<ParameterUndoCommand> parameterCommands;
 
-        public ParametersUndoCommand(List<ParameterUndoCommand> parameter)
+        public ParametersUndoCommand(List<ParameterUndoCommand> commands)
         {
-            parameterCommands = parameter;
+            parameterCommands = commands;
         }
 
         public void Undo()
