@@ -22,7 +22,7 @@ namespace ModuleConfigurator.ViewModel
 		bool valueIsNotValid;
 
 		public ParameterViewModel(IParameter parameter, Action<ISimpleCommand> addCommandAction,
-			DefaultPlugins.DefaultNodeEditorViewModel groupViewModel, ModuleLayoutViewModel configurationViewModel)
+			DefaultNodeEditorViewModel groupViewModel, ModuleLayoutViewModel configurationViewModel)
 		{
 			this.Parameter = parameter;
 			parameter.ModuleValueOrCurrentValueChanged += (s, e) =>
@@ -211,10 +211,9 @@ namespace ModuleConfigurator.ViewModel
 			// undo steps.
 			if (this.Parameter.CurrentValue != null)
 			{
-				object defaultValue = null;
 				// Undo step is queued before the value changes, holding the old value for undo and
 				// null for redo.
-				this.addCommandAction(new ParameterUndoCommand(this, this.Parameter.CurrentValue, defaultValue));
+				this.addCommandAction(new ParameterUndoCommand(this, this.Parameter.CurrentValue, null));
 				this.Parameter.CurrentValue = null;
 				this.UpdateValueEditor();
 			}
@@ -321,7 +320,7 @@ namespace ModuleConfigurator.ViewModel
 						messageType: EInfoMessageType.Error));
 				}
 
-				this.valueEditor = new DefaultPlugins.SimpleCellEditorViewModel();
+				this.valueEditor = new SimpleCellEditorViewModel();
 			}
 			this.valueEditor.SetParameter(this.Parameter);
 			this.valueEditor.SetHost(this.configurationViewModel);
