@@ -93,13 +93,13 @@ namespace ModuleConfigurator.ViewModel
                     // Exclamation's, and Information shares Asterisk's, so those aliases land in
                     // the matching case. None and other values are logged and give no icon. A new
                     // dictionary is created on every read.
-                    MessageBoxIcons microsoftResourcesDictionary = new MessageBoxIcons();
+                    MessageBoxIcons icons = new MessageBoxIcons();
                     switch (icon)
                     {
-                        case NMessageBoxIcon.Hand: return microsoftResourcesDictionary.Error;
-                        case NMessageBoxIcon.Question: return microsoftResourcesDictionary.Question;
-                        case NMessageBoxIcon.Exclamation: return microsoftResourcesDictionary.Warning;
-                        case NMessageBoxIcon.Asterisk: return microsoftResourcesDictionary.Information;
+                        case NMessageBoxIcon.Hand: return icons.Error;
+                        case NMessageBoxIcon.Question: return icons.Question;
+                        case NMessageBoxIcon.Exclamation: return icons.Warning;
+                        case NMessageBoxIcon.Asterisk: return icons.Information;
                         default: throw new NotSupportedException(icon.ToString());
                     }
                 }
