@@ -188,7 +188,7 @@ namespace ModuleConfigurator.ViewModel
 						RestoreDirectory = true,
 						DefaultExt = ".csv"
 					};
-					if (save.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					if (save.ShowDialog() != DialogResult.OK)
 						return;
 
 					var csv = new CsvExport();
