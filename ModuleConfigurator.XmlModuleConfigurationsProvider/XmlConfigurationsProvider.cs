@@ -403,10 +403,10 @@ namespace ModuleConfigurator.XmlModuleConfigurationsProvider
 
 		private static void SetParents(XmlParameterGroup group)
 		{
-			group.InternalParameters.ForEach(x => x.ParameterGroup = @group);
+			group.InternalParameters.ForEach(x => x.ParameterGroup = group);
 			foreach (var parameterGroup in group.InternalChildGroups)
 			{
-				parameterGroup.InternalParentGroup = @group;
+				parameterGroup.InternalParentGroup = group;
 				SetParents(parameterGroup);
 			}
 		}
